@@ -1,0 +1,10 @@
+/*
+ * Names the two ways a value can rank: higher is better, or lower is better.
+ */
+using UnityEngine;
+
+public enum BetterOrientation
+{
+    moreBetter,
+    lessBetter,
+}

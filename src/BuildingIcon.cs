@@ -1,0 +1,140 @@
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+using UnityEngine.EventSystems;
+
+public class BuildingIcon : MonoBehaviour,IPointerDownHandler,IPointerUpHandler {
+
+    public Button myButton;
+    public Image myIcon;
+
+    public BuildConstruct buildConstruct;
+    public BuildInfo myInfo;
+    PlayerStats playerStats;
+
+    public string Id { get; set; }
+    public UIHint hint { get; set; }
+
+    bool wEnough;
+    bool sEnough;
+    bool lEnough;
+    bool iEnough;
+
+    bool active;
+
+    Color pressedColor = new Color(0.9f, 0.9f, 0.9f);
+    Color disabledColor = new Color(0.5f, 0.5f, 0.5f);
+    bool pressed;
+
+    public void Init()
+    {
+        playerStats = GUICanvasSoul.Instance.GUICanvasPlayerStats;
+        myIcon.color = disabledColor;
+        myButton.interactable = false;
+        CheckForRes();
+
+        GUICanvasSoul.Instance.GUICanvasPlayerInventory.inventoryChangedEvent += CheckForRes;
+    }
+
+    public void CheckForRes()
+    {
+        for (int g = 0; g < buildConstruct.alreadyBuildsBuilded.Count; g++)
+        {
+            if (buildConstruct.alreadyBuildsBuilded[g] == myInfo.id)
+            {
+                SetMeActive(false);
+                return;
+            } 
+        }
+        foreach (KeyValuePair<ResourceTypes, int> value in myInfo.resRequires)
+        {
+            switch (value.Key)
+            {
+                case ResourceTypes.Wood:
+                    if (value.Value <= playerStats.mainLogic.Inventory.GetItemCount("Item:Wood"))
+                    {
+                        wEnough = true;
+                    }
+                    break;
+                case ResourceTypes.Stone:
+                    if (value.Value <= playerStats.mainLogic.Inventory.GetItemCount("Item:Stone"))
+                    {
+                        sEnough = true;
+                    }
+                    break;
+                case ResourceTypes.Leather:
+                    if (value.Value <= playerStats.mainLogic.Inventory.GetItemCount("Item:Leather"))
+                    {
+                        lEnough = true;
+                    }
+                    break;
+                case ResourceTypes.Iron:
+                    if (value.Value <= playerStats.mainLogic.Inventory.GetItemCount("Item:Iron"))
+                    {
+                        iEnough = true;
+                    }
+                    break;
+            }
+        }
+        if (wEnough&&sEnough&&lEnough&&iEnough)
+        {
+            SetMeActive(true);
+        }
+        else
+        {
+            SetMeActive(false);
+        }
+
+        wEnough = sEnough = lEnough = iEnough = false;
+    }
+
+    void SetMeActive(bool _isActive)
+    {
+        if (_isActive)
+        {
+            if (!active)
+            {
+                myIcon.color = Color.white;
+                myButton.interactable = true;
+                active = true;
+            }
+        }
+        else
+        {
+            if (active)
+            {
+                myIcon.color = disabledColor;
+                myButton.interactable = false;
+                active = false;
+            }
+        }
+    }
+    public void OnPointerDown(PointerEventData eventData)
+    {
+        pressed = true;
+        if (active)
+        {
+            pressed = true;
+        }
+    }
+
+    public void OnPointerUp(PointerEventData eventData)
+    {
+        if (pressed)
+        {
+            if (active)
+            {
+                BackgroundSound.instance.PlaySound("MouseClick", 0f);
+                myIcon.color = Color.white;
+            }
+            else
+            {
+                BackgroundSound.instance.PlaySound("NoResources", 0f);
+            }
+        }
+    }
+    private void OnDestroy()
+    {
+        GUICanvasSoul.Instance.GUICanvasPlayerInventory.inventoryChangedEvent -= CheckForRes;
+    }
+}

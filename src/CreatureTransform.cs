@@ -1,0 +1,99 @@
+using UnityEngine;
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine.Networking;
+
+public class CreatureTransform : MonoBehaviour
+{   
+    /*
+    Received positions are collected in a list and a coroutine lerps through them,
+    which keeps network traffic low and movement smooth.
+    */
+
+    float lastRot;
+    Vector3 lastPos;
+    Transform tr;
+    public List<Vector3> Positions = new List<Vector3>( );
+    float lerpRatePos = 60.0f;
+    float treshold = 0.1f;
+    float rotationTreshold = 5;
+    public List<NetworkInstanceId> Pretenders = new List<NetworkInstanceId>( );
+    private AIBase aiBase;
+    public AIBase AiBase
+    {
+        get
+        {
+            return aiBase;
+        }
+    }
+    private float closeEnoughPos = 0.2f;
+
+    void Start()
+    {
+        if ( NetworkManager.singleton == null )
+        {
+            return;
+        }
+        this.aiBase = GetComponent<AIBase>();
+        StartCoroutine( WaitManager( ) );
+        lastPos = transform.position;
+        tr = transform;
+        StartCoroutine( SendPos( ) );
+        StartCoroutine( LerpingPositions( ) );
+    }
+
+    IEnumerator WaitManager()
+    {
+        while(CreatureManager.GetManager() == null)
+        {
+            yield return new WaitForEndOfFrame();
+        }
+        if ( ! CreatureManager.GetManager( ).Creatures.ContainsKey( gameObject.name ) )
+            CreatureManager.GetManager( ).AddCreature( gameObject.name, this );
+        yield return null;
+    }
+
+    IEnumerator LerpingPositions()
+    {
+        while ( true )
+        {
+            if ( Positions.Count == 0 )
+            {
+                yield return new WaitForEndOfFrame( );
+                continue;
+            }
+            tr.position = Vector3.Lerp( tr.position, Positions [0], lerpRatePos );
+            float sqrMgn = ( tr.position - Positions [0] ).sqrMagnitude;
+            if ( sqrMgn < ( closeEnoughPos * closeEnoughPos ) )
+            {
+                Positions.RemoveAt( 0 );
+            }
+            yield return new WaitForEndOfFrame( );
+        }
+    }
+
+    IEnumerator SendPos()
+    {
+        CreatureLogic log = (CreatureLogic) AiBase.Ccontroller.actorLogic;
+        while ( true )
+        {
+            if ( !AiBase.IsEnabled )
+            {
+                yield return new WaitForEndOfFrame( );
+                continue;
+            }
+            if ( ( tr.position - lastPos ).sqrMagnitude > treshold * treshold )
+            {
+                CreatureManager.GetManager( ).SetPositions( log.CreatureID, tr.position, AiBase.Ccontroller.actorLogic.tileSeed.Pos );
+                lastPos = tr.position;
+            }
+
+            if ( Mathf.Abs( tr.localEulerAngles.y - lastRot ) > rotationTreshold )
+            {
+                lastRot = tr.localEulerAngles.y;
+                CreatureManager.GetManager( ).SetRotation( log.CreatureID, lastRot );
+            }
+            yield return new WaitForEndOfFrame( );
+        }
+    }
+}

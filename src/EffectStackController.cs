@@ -1,0 +1,71 @@
+using UnityEngine;
+using System.Collections.Generic;
+
+public class EffectStackController
+{
+
+    private EffectsController effectController;
+    private Dictionary<string, List<EffectStackSystem.StackCondition>> balance;
+    
+    public EffectStackController(EffectsController effectController)
+    {
+        this.effectController = effectController;
+        this.balance = EffectStackSystem.GetInstance().Balance;
+    }
+
+    public string GetStackEffect(string currEffect)
+    {
+        string res = string.Empty;
+        for (int i = 0; i < balance[currEffect].Count; i++)
+        {
+            res = CheckCondition(balance[currEffect][i]);
+            if (res != string.Empty)
+            {
+                CreateEffect(currEffect, balance[currEffect][i]);
+                return res;
+            }
+        }
+        return string.Empty;
+    }
+
+    private string CheckCondition(EffectStackSystem.StackCondition condition)
+    {
+        foreach (KeyValuePair<string, int> effect in condition.quaredEffectIDS)
+        {
+            if (!FindEffects(effect))
+            {
+                return string.Empty;
+            }
+        }
+        return condition.resultEffectID;
+    }
+
+    private bool FindEffects(KeyValuePair<string,int> effect)
+    {
+        bool res = effectController.GetActiveEffects(effect.Key) != null && effectController.GetActiveEffects(effect.Key).Count >= effect.Value;
+        if (res)
+            return true;
+        return false;
+    }
+
+    private void CreateEffect(string currEffectID, EffectStackSystem.StackCondition condition)
+    {
+        if(condition.type == EffectStackSystem.StackEffectCreateType.NewEffect)
+        {
+            return;
+        }
+        int currEffQuanty = condition.quaredEffectIDS[currEffectID];
+        switch(condition.type)
+        {
+            case EffectStackSystem.StackEffectCreateType.StackFactorLT1:
+                currEffQuanty--;
+                break;
+        }
+        foreach (KeyValuePair<string, int> effect in condition.quaredEffectIDS)
+        {
+            for (int i = 0; i < currEffQuanty; i++) {
+                effectController.RemoveEffect(effect.Key);
+            }
+        }
+    }
+}

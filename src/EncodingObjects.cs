@@ -1,0 +1,11 @@
+using UnityEngine;
+using WorldGeneration;
+
+public class EncodingObjects : MonoBehaviour 
+{
+
+	public EncodingObjects()
+	{
+
+	}
+}

@@ -1,0 +1,12 @@
+/*
+ * Damage contract with two overloads: one takes the sender and an amount, the other also takes a
+ * WeaponType.
+ */
+using ItemSystem;
+
+public interface IDamagable
+{
+    void GetDamage(MainLogic sender, float value);
+
+    void GetDamage(MainLogic sender, float damage, WeaponType weaponType);
+}

@@ -1,0 +1,97 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+
+public class MessagesPanelLine : MonoBehaviour {
+    // options
+    public MessagesPanel myPanel;
+    public RectTransform myRect;
+    public Text myText;
+    public Animator myAnimator;
+    public float myTime;
+    public float myDelayTime;    
+    // additional
+    public float myStartYOffset;
+    // internal
+    private bool timeout = false;
+    private bool coolAnimate = false;
+    public bool appearEnd = false;
+    public bool disappearEnd = false;
+    // cache
+    private Vector3 startVector = Vector3.zero;
+    private Vector3 moveVector = Vector3.zero;
+    private float _elapsedTime, _time;
+
+    void Start()
+    {
+        // cache
+        Color colExit = myText.color;
+        // main
+        colExit.a = 0;
+        myText.color = colExit;
+        if (myStartYOffset != 0f)
+        {
+            coolAnimate = true;
+        }
+        StartCoroutine(Appear());
+    }
+
+    #region Time
+    private IEnumerator Appear()
+    {
+        yield return new WaitForSeconds(myDelayTime);
+        myAnimator.SetInteger("State", 1);
+
+        if (coolAnimate)
+        {
+            _elapsedTime = 0f;
+            startVector = myRect.localPosition;
+            startVector.y = myRect.localPosition.y - myStartYOffset;
+            moveVector = myRect.localPosition;
+            myRect.localPosition = startVector;
+            _time = myAnimator.GetCurrentAnimatorStateInfo(0).length;
+        }
+
+        while (!appearEnd)
+        {
+            if (coolAnimate)
+            {
+                myRect.localPosition = Vector3.Lerp(myRect.localPosition, moveVector, (_elapsedTime / _time));
+                _elapsedTime += Time.deltaTime;
+            }
+            yield return new WaitForEndOfFrame();
+        }
+
+        StartCoroutine(Active());
+    }
+
+    private IEnumerator Active()
+    {
+        while (!timeout)
+        {
+            yield return new WaitForSeconds(myTime);
+            timeout = true;
+        }
+
+        StartCoroutine(Disappear());
+    }
+
+    private IEnumerator Disappear()
+    {
+        myAnimator.SetInteger("State", 2);
+        while (!disappearEnd)
+        {
+            yield return new WaitForEndOfFrame();
+        }
+
+        DestroyLine();
+    }
+
+    public void DestroyLine()
+    {
+        myPanel.linesQueue.Dequeue();
+        Destroy(this.gameObject);
+    }
+    #endregion
+}

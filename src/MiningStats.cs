@@ -1,0 +1,6 @@
+using MindClasses;
+
+public class MiningStats : MainStats
+{
+    public string MiningResName = "Wood";
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+using System;
+[System.Serializable]
+public class PlayerEquipment : MainEquipment
+{
+    public PlayerEquipment()
+    { 
+    
+    }
+}

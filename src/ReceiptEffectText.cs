@@ -1,0 +1,7 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class ReceiptEffectText : MonoBehaviour
+{
+    public Text effectName;
+}

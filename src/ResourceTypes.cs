@@ -1,0 +1,12 @@
+/*
+ * The four resource kinds: wood, stone, leather and iron.
+ */
+using UnityEngine;
+
+public enum ResourceTypes
+{
+    Wood,
+    Stone,
+    Leather,
+    Iron
+}

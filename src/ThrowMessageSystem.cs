@@ -1,0 +1,68 @@
+using UnityEngine;
+using System.Collections.Generic;
+
+public class ThrowMessageSystem : BaseMessageSystem
+{
+    public const string MessageName = "Throw";
+    private ItemObject throwItemObject;
+    public ThrowMessageSystem(MainLogic senderLogic) : base(MessageName, senderLogic)
+    {
+    }
+
+    public virtual Message GetGeneratedMessage(MainLogic target,ItemObject throwItemObject)
+    {
+        this.throwItemObject = throwItemObject; 
+        ThrowMessage attackMassage = new ThrowMessage(GetDamageValue().ToString(), SenderLogic, target);
+        List<Effect> effectList = GetEffects();
+        foreach (Effect effect in effectList)
+        {
+            attackMassage.AddEffect(effect);
+        }
+        return attackMassage;
+    }
+
+    /// <summary>
+    /// Get DamageValue from enemy and weapon
+    /// </summary>
+    /// <returns></returns>
+    private float GetDamageValue()
+    {
+        float damage = 0;
+        string id = throwItemObject.Id;
+        if (throwItemObject.ParentId != string.Empty)
+        {
+            id = throwItemObject.ParentId;
+        }
+        float damageMin = WeaponSystem.GetInstance().GetBalance(id).minValue;
+        float damageMax = WeaponSystem.GetInstance().GetBalance(id).maxValue;
+        damage = Random.Range(damageMin, damageMax);
+        return damage;
+    }
+
+    /// <summary>
+    /// Get effects from equiped weapon
+    /// </summary>
+    /// <returns></returns>
+    private List<Effect> GetEffects()
+    {
+        List<Effect> effects = new List<Effect>();
+        if (SenderLogic != null) {
+            if (throwItemObject != null)
+            {
+                foreach (Effect effect in throwItemObject.EffectList)
+                {
+                    if (ItemSystem.GetInstance().GetBalance(throwItemObject.Id).effects[effect.EffectName].usableOnHit)
+                        effects.Add(effect);
+                }
+            }
+            if (SenderLogic.Stat.UnlockedDropItems.Count > 0)
+            {
+                foreach (string str in SenderLogic.Stat.UnlockedDropItems.Keys)
+                {
+                    effects.Add(EffectsSystem.GetInstance().CreateEffect("Eff_" + str));
+                }
+            }
+        }
+        return effects;
+    }
+}

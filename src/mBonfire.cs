@@ -1,0 +1,52 @@
+using UnityEngine;
+using Bson;
+using UnityEngine.Networking;
+
+public class mBonfire : NetworkBehaviour {
+
+	private BonfireLogic selfLogic;
+	private NetworkInstanceId lastSender;
+
+	void Awake () {
+		
+	}
+	void Start () {
+		selfLogic = GetComponent<BonfireLogic> ();
+
+	}
+
+	public void LightFireRequest(){
+		CallCmd_LightFire ();
+	}
+
+
+	public void FurnaceFire(MainLogic sender) {
+		lastSender = sender.GetComponent<NetworkIdentity>().netId;
+
+		CallCmd_Furnace(lastSender);
+	}
+
+	[Command]
+	void Cmd_Furnace(NetworkInstanceId id) {
+		CallRpc_Furnace (id);
+	}
+
+	[ClientRpc]
+	void Rpc_Furnace(NetworkInstanceId id) {
+		if (lastSender != id) {
+			selfLogic.Stat.Health.Value +=5;
+		}
+	}
+
+	[Command]
+	void Cmd_LightFire() {
+		CallRpc_LightFire();
+	}
+
+	[ClientRpc]
+	void Rpc_LightFire() {
+	    if (!selfLogic.isBurning) {
+			selfLogic.LightFire();
+		}
+	}
+}
