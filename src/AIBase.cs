@@ -210,7 +210,7 @@ public class AIBase : AIPath {
 
         if (CreatureManager.GetManager())
         {
-            int creatureId = ((CreatureLogic)Ccontroller.actorLogic).CreatureID;
+            string creatureId = ((CreatureLogic)Ccontroller.actorLogic).CreatureID;
             CreatureManager.GetManager().CreatureGetHit(creatureId, message);
         }
 

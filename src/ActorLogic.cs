@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections;
-using ItemSystem;
+using static ItemSystem;
 using System.Collections.Generic;
 using Bson;
 

@@ -70,7 +70,7 @@ public class AttackMessageSystem : BaseMessageSystem
                             PopUpWorldTextController.CreatePopUpText(weapon.Id.Replace("Item:", string.Empty).ToUpper() + " " + LocalizationSystem.GetInstance().GetText("Item:Broken"), senderActorLogic.myTransform.position+Vector3.up);
                             senderActorLogic.GetMainSound.PlaySound("ItemBroken", true);
                             senderActorLogic.GetEquipment.PopItemObject(ItemSystem.ItemType.Weapon);
-                            ((GUICanvasPlayerLogic)GUICanvasSoul.Instance.GUICanvasPlayerLogic).NotifyObservers();
+                            ((PlayerLogic)GUICanvasSoul.Instance.GUICanvasPlayerLogic).NotifyObservers();
                         }
                     }
                 }

@@ -36,7 +36,7 @@ public static class ComponentSeeker
 	}
 	
 	//the method for changing layer of the object
-	public static void ChangeLayer(Transform root, int layer)
+	public static void ChangeLayer(this Transform root, int layer)
 	{
 		root.gameObject.layer = layer;
 		foreach (Transform child in root)

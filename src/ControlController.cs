@@ -335,7 +335,7 @@ public class ControlController : MonoBehaviour
             float equiped;
             if (weapon != null)
             {
-                WeaponBalanceBase weaponBalance = Singleton<WeaponSystem>.GetInstance().GetBalance(weapon.Id);
+                WeaponSystem.WeaponBalance weaponBalance = Singleton<WeaponSystem>.GetInstance().GetBalance(weapon.Id);
                 equiped = (int)weaponBalance.animType / 5f;
             }
             else

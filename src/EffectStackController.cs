@@ -57,7 +57,7 @@ public class EffectStackController
         int currEffQuanty = condition.quaredEffectIDS[currEffectID];
         switch(condition.type)
         {
-            case EffectStackSystem.StackEffectCreateType.StackFactorLT1:
+            case EffectStackSystem.StackEffectCreateType.DellAll_NewEffect:
                 currEffQuanty--;
                 break;
         }

@@ -2,7 +2,7 @@
  * Damage contract with two overloads: one takes the sender and an amount, the other also takes a
  * WeaponType.
  */
-using ItemSystem;
+using static ItemSystem;
 
 public interface IDamagable
 {

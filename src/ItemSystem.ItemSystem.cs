@@ -49,6 +49,7 @@ public class ItemSystem : Singleton<ItemSystem>
     EndEquipmentItems = Ammo,
     Resources,
     Build,
+    Max,
   }
 
   private const string pathFile = "Data/ItemList";

@@ -67,7 +67,7 @@ public class LifeStatsChanger : MonoBehaviour
 		{
 			if (affectedParameter != null)
 			{
-				affectedParameter.Value = Mathf.Clamp(affectedParameter.Value + (value * (orientation == BetterOrientation.increasing ? 1 : -1)), affectedParameter.MinValue, affectedParameter.MaxValue);
+				affectedParameter.Value = Mathf.Clamp(affectedParameter.Value + (value * (orientation == BetterOrientation.moreBetter ? 1 : -1)), affectedParameter.MinValue, affectedParameter.MaxValue);
 			}
 			yield return new WaitForSeconds(delay);
 		}

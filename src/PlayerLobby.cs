@@ -178,4 +178,8 @@ public class PlayerLobby : NetworkLobbyPlayer
         MultiplayerWindow.instance.mpLobby.GetPlayerLine(slotId).LeaveLine();
         MultiplayerWindow.instance.mpLobby.RemovePlayer(this);
     }
+
+    // The senders that the network code generator writes for each command; in a one-process host session they run the body.
+    public void CallCmd_CallLoadingScreen() { Cmd_CallLoadingScreen(); }
+    public void CallCmd_SetDontDestroy() { Cmd_SetDontDestroy(); }
 }

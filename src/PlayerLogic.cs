@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using MivaTor.UsefulFunctions;
 using Bson;
 using System;
 using UnityEngine.Networking;

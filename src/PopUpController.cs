@@ -192,7 +192,7 @@ public class PopUpController : MonoBehaviour,
 				}
 			}
 		}
-		else if (Singleton<ItemSystem>.GetInstance().GetBalance(inv.ItemId).fireusable && _type == ItemSystem.ItemType.Resource)
+		else if (Singleton<ItemSystem>.GetInstance().GetBalance(inv.ItemId).fireusable && _type == ItemSystem.ItemType.Resources)
 		{
 			popup.cookText.text = LocalizationSystem.GetInstance().GetText("Interface:cookable").ToUpper();
 			popup.iscook = true;
@@ -225,7 +225,7 @@ public class PopUpController : MonoBehaviour,
 				}
 			}
 		}
-		else if (Singleton<ItemSystem>.GetInstance().GetBalance(equip.ItemID).fireusable && _type == ItemSystem.ItemType.Resource)
+		else if (Singleton<ItemSystem>.GetInstance().GetBalance(equip.ItemID).fireusable && _type == ItemSystem.ItemType.Resources)
 		{
 			popup.cookText.text = LocalizationSystem.GetInstance().GetText("Interface:cookable").ToUpper();
 			popup.iscook = true;
@@ -283,7 +283,7 @@ public class PopUpController : MonoBehaviour,
 				popup.equipText.text = LocalizationSystem.GetInstance().GetText("Interface:equippable").ToUpper();
 				popup.isequip = true;
 			}
-			else if (Singleton<ItemSystem>.GetInstance().GetBalance(rec.id).fireusable && _type == ItemSystem.ItemType.Resource)
+			else if (Singleton<ItemSystem>.GetInstance().GetBalance(rec.id).fireusable && _type == ItemSystem.ItemType.Resources)
 			{
 				popup.cookText.text = LocalizationSystem.GetInstance().GetText("Interface:cookable").ToUpper();
 				popup.iscook = true;

@@ -1,10 +1,5 @@
 using WorldGeneration;
-using Data;
-using LifeSystem;
-using CraftSystem;
 using UnityEngine.UI;
-using GUIElementSystem;
-using DataDigger;
 using UnityEngine;
 
 public class PopUpUIWindow : MonoBehaviour

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Data;
 
 public class ResourceStatListener : MonoBehaviour
 {

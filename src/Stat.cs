@@ -9,7 +9,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using Data.Settings;
 using System;
 
 /// <summary>

@@ -63,4 +63,10 @@ public class Transport : NetworkBehaviour {
 	{
 		WorldBridge.instance.Rpc_ChangeWeather(inGameHour, duration);
 	}
+
+	// The senders that the network code generator writes for each command; in a one-process host session they run the body.
+	public void CallCmd_CallEndLoading() { Cmd_CallEndLoading(); }
+	public void CallCmd_playerFinished() { Cmd_playerFinished(); }
+	public void CallCmd_SendWorld(WorldManager.TileConfig[] tileConfig, Vector2i worldBounds) { Cmd_SendWorld(tileConfig, worldBounds); }
+	public void CallCmd_ChangeObjectStat(string objectName, string statName, float value, Vector2i pos) { Cmd_ChangeObjectStat(objectName, statName, value, pos); }
 }

@@ -49,4 +49,10 @@ public class mBonfire : NetworkBehaviour {
 			selfLogic.LightFire();
 		}
 	}
+
+	// The senders that the network code generator writes for each command and RPC; in a one-process host session they run the body.
+	public void CallCmd_Furnace(NetworkInstanceId id) { Cmd_Furnace(id); }
+	public void CallRpc_Furnace(NetworkInstanceId id) { Rpc_Furnace(id); }
+	public void CallCmd_LightFire() { Cmd_LightFire(); }
+	public void CallRpc_LightFire() { Rpc_LightFire(); }
 }

@@ -1,0 +1,34 @@
+// Stand-in for the Unity engine's AudioSource: nothing sounds; it keeps what it was told, and plays a clip for the clip's length.
+namespace UnityEngine
+{
+    public class AudioSource : Behaviour
+    {
+        bool m_Playing;
+        float m_StartTime;
+
+        public AudioClip clip { get; set; }
+        public bool loop { get; set; }
+        public float volume { get; set; } = 1f;
+        public float pitch { get; set; } = 1f;
+        public bool mute { get; set; }
+        public bool playOnAwake { get; set; } = true;
+
+        /// <summary>True from Play until Stop, or until the clip's length has passed when not looping; never while disabled.</summary>
+        public bool isPlaying
+        {
+            get { return m_Playing && isActiveAndEnabled && (loop || Time.unscaledTime - m_StartTime < clip.length); }
+        }
+
+        public void Play()
+        {
+            m_Playing = clip != null;
+            m_StartTime = Time.unscaledTime;
+        }
+        public void Stop() { m_Playing = false; }
+        public void PlayOneShot(AudioClip clip) { }
+        public void PlayOneShot(AudioClip clip, float volumeScale) { }
+
+        void OnEnable() { if (playOnAwake && !m_Playing) Play(); }
+        void OnDisable() { m_Playing = false; }
+    }
+}

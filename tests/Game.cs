@@ -1,0 +1,39 @@
+// Starts the game as the host does, in a scratch home folder, and drives it frame by frame.
+using System;
+using System.IO;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Tests
+{
+    public static class Game
+    {
+        /// <summary>A fresh engine on the main menu, with a new home folder (so no save and no preferences).</summary>
+        public static string Start(bool withSave = false)
+        {
+            string home = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(home);
+            Environment.SetEnvironmentVariable("HOME", home);
+            Environment.SetEnvironmentVariable("XDG_DOCUMENTS_DIR", Path.Combine(home, "Documents"));
+            if (withSave) Directory.CreateDirectory(Path.Combine(home, "Documents", "welnoDex", "Wild8", "Saves", "Save1"));
+            Singleton<GameSaveSystem.SaveSystem>.ShutDown();
+            Engine.Reset();
+            Host.Program.Start();
+            Frames(2);
+            return home;
+        }
+
+        public static void Frames(int count) { Host.Program.Frames(count); }
+
+        public static GameObject Find(string path) { return Host.Program.Find(path); }
+
+        public static void Click(string path)
+        {
+            PointerDriver.Click(Find(path));
+            Frames(1);
+        }
+    }
+}
