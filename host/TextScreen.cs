@@ -15,7 +15,20 @@ namespace Host
             foreach (Canvas canvas in Object.FindObjectsOfType<Canvas>().Where(c => c.transform.parent == null))
                 Tree(sb, canvas.transform, 0);
             GameObject player = GameObject.FindGameObjectWithTag("Player");
-            if (player != null) sb.AppendLine("player at " + player.transform.position);
+            if (player != null)
+            {
+                sb.Append("player at " + player.transform.position);
+                if (AdapterWorldManager.GetInstance().worldManager != null && AdapterWorldManager.GetInstance().gameWorld != null)
+                {
+                    WorldGeneration.Vector2i tile = AdapterWorldManager.GetInstance().playerCurrPos;
+                    sb.Append(" on tile " + tile + " " + AdapterWorldManager.GetInstance().gameWorld[tile.x, tile.y].Id);
+                }
+                var stats = player.GetComponent<PlayerStats>();
+                foreach (string stat in new[] { "Health", "Stamina", "Hunger", "Cold" })
+                    sb.Append(", " + stat + " " + stats.GetStat(stat).Value.ToString("0"));
+                sb.AppendLine();
+            }
+            if (Camera.main != null) sb.AppendLine("camera at " + Camera.main.transform.position + " facing " + Camera.main.transform.eulerAngles);
             return sb.ToString();
         }
 
@@ -34,6 +47,7 @@ namespace Host
             if (c is Text text) return text.enabled ? " \"" + text.text.Replace("\n", "\\n") + "\"" : "";
             if (c is Image image)
                 return !image.enabled || image.sprite == null ? "" : " [" + image.sprite.name + (image.fillAmount < 1f ? " " + image.fillAmount.ToString("0.00") : "") + "]";
+            if (c is StatListener listener) return listener.ListeningStat == null ? "" : " [" + listener.StatName + " " + listener.ListeningStat.Value.ToString("0") + "]";
             if (c is Slider slider) return " [slider " + slider.value.ToString("0.00") + "]";
             if (c is InputField input) return " [input \"" + input.text + "\"]";
             if (c is Toggle toggle) return toggle.isOn ? " [x]" : " [ ]";

@@ -92,6 +92,8 @@ public class GUICanvasSoul : MonoBehaviour
 	private void Awake()
 	{
 		Instance = this;
+		//the play scene's databases come first: the HUD is the scene's first object
+		InitializeScene.GetInstance();
 
 		//single player: the player is in the scene; in multiplayer PlayerPicker calls Init for the local player
 		GameObject player = GameObject.FindGameObjectWithTag("Player");

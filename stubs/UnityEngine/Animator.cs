@@ -14,6 +14,14 @@ namespace UnityEngine
         /// <summary>The state entered when this one's length has passed; null = stay.</summary>
         public string next;
         internal List<AnimatorEvent> events = new List<AnimatorEvent>();
+        internal List<AnimatorCurve> curves = new List<AnimatorCurve>();
+
+        /// <summary>Animates a float field of the behaviours on the Animator's GameObject from start to end over the state's length.</summary>
+        public AnimatorState AddCurve(string field, float start, float end)
+        {
+            curves.Add(new AnimatorCurve { field = field, start = start, end = end });
+            return this;
+        }
 
         /// <summary>At <paramref name="time"/> seconds into the state, calls methodName (with arg if given) on the Animator's GameObject.</summary>
         public AnimatorState AddEvent(float time, string methodName, object arg = null)
@@ -29,6 +37,12 @@ namespace UnityEngine
         public float time;
         public string methodName;
         public object arg;
+    }
+
+    class AnimatorCurve
+    {
+        public string field;
+        public float start, end;
     }
 
     class AnimatorTransition
@@ -130,6 +144,13 @@ namespace UnityEngine
             AnimatorState s = Find(m_Current);
             string current = m_Current;
             m_Time += (updateMode == AnimatorUpdateMode.UnscaledTime ? Time.unscaledDeltaTime : Time.deltaTime) * speed;
+            if (s != null)
+                foreach (AnimatorCurve c in s.curves)
+                    foreach (Behaviour b in GetComponents<Behaviour>())
+                    {
+                        var f = b.GetType().GetField(c.field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
+                        if (f != null && f.FieldType == typeof(float)) f.SetValue(b, Mathf.Lerp(c.start, c.end, s.length > 0f ? m_Time / s.length : 1f));
+                    }
             if (s != null)
                 while (m_NextEvent < s.events.Count && s.events[m_NextEvent].time <= m_Time && m_Current == current && isActiveAndEnabled)
                 {

@@ -58,12 +58,12 @@ namespace UnityEngine
             finally { s_AssetDepth--; }
         }
 
-        /// <summary>Destroys every object, coroutine and pending call: a fresh engine, for tests.</summary>
+        /// <summary>Destroys every scene object, coroutine and pending call (prefabs stay, as assets do): a fresh engine, for tests.</summary>
         public static void Reset()
         {
-            foreach (GameObject go in s_Objects.ToArray()) if (!go.m_Destroyed && go.transform.parent == null) DestroyNow(go);
-            s_Objects.Clear(); s_Behaviours.Clear(); s_PendingStart.Clear(); s_Coroutines.Clear();
-            s_DestroyQueue.Clear(); s_DelayedDestroys.Clear(); s_Invokes.Clear(); s_Prefabs.Clear();
+            foreach (GameObject go in s_Objects.ToArray()) if (!go.m_Destroyed && !go.m_IsAsset && go.transform.parent == null) DestroyNow(go);
+            s_Objects.RemoveAll(g => !g.m_IsAsset); s_Behaviours.RemoveAll(b => !b.gameObject.m_IsAsset);
+            s_PendingStart.Clear(); s_Coroutines.Clear(); s_DestroyQueue.Clear(); s_DelayedDestroys.Clear(); s_Invokes.Clear();
             s_PendingScene = null; activeScene = ""; quitRequested = false;
             Time.timeScale = 1f;
         }
@@ -375,7 +375,15 @@ namespace UnityEngine
             {
                 bool engine = engineAll || IsEngineType(t);
                 foreach (FieldInfo f in t.GetFields(BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
-                    if (IsSerializedField(f, engine)) f.SetValue(dst, DeepCopy(f.GetValue(src), map, engine, 0));
+                {
+                    if (!IsSerializedField(f, engine)) continue;
+                    object value = f.GetValue(src), current = f.GetValue(dst);
+                    // A serializable object the constructor already made is filled in place, so references to it stay valid.
+                    if (value != null && current != null && value.GetType() == current.GetType() && !engine && !value.GetType().IsValueType
+                        && !(value is Object) && !(value is IList) && value.GetType().IsSerializable && value.GetType() != typeof(string))
+                        CopyFields(value, current, map, false);
+                    else f.SetValue(dst, DeepCopy(value, map, engine, 0));
+                }
             }
         }
 

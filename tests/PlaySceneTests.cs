@@ -1,0 +1,100 @@
+using System.Linq;
+using UnityEngine;
+using WorldGeneration;
+using Xunit;
+
+namespace Tests
+{
+    public class PlaySceneTests
+    {
+        /// <summary>From the main menu into a new world, then past the controls overlay: the player has stood up.</summary>
+        static GameObject StartStanding()
+        {
+            Game.Start();
+            Game.Click("MainMenu/Lines/SingleGame");
+            Game.Frames(90);
+            Host.Program.Run("press Space");
+            Game.Frames(100);
+            return GameObject.FindGameObjectWithTag("Player");
+        }
+
+        static string[] ShownTiles()
+        {
+            return AdapterWorldManager.GetInstance().activeTiles.Select(t => t.ToString()).OrderBy(t => t).ToArray();
+        }
+
+        [Fact]
+        public void NewWorldPlacesTheStartRegionUnderThePlayerAndSeedsEveryTile()
+        {
+            Game.Start();
+            Game.Click("MainMenu/Lines/SingleGame");
+            Game.Frames(2);
+
+            GameWorld world = AdapterWorldManager.GetInstance().gameWorld;
+            for (int x = 0; x < world.HorizontalCount; x++)
+                for (int y = 0; y < world.VerticialCount; y++)
+                    Assert.NotNull(world[x, y]);
+            Assert.Equal("StartCamp", world[20, 20].Id);
+            Assert.Equal("Bound", world[0, 0].Id);
+            Assert.Equal(new Vector2i(20, 20), AdapterWorldManager.GetInstance().playerCurrPos);
+            Assert.Equal(4, ShownTiles().Length);
+            Assert.True(GUICanvasSoul.Instance.gamePause);
+        }
+
+        [Fact]
+        public void TheControlsOverlayHoldsThePlayerUntilAKeyThenHeStandsUp()
+        {
+            Game.Start();
+            Game.Click("MainMenu/Lines/SingleGame");
+            Game.Frames(90);
+            var control = GameObject.FindGameObjectWithTag("Player").GetComponent<ControlController>();
+            Assert.Equal(0f, Time.timeScale);
+            Assert.False(control.standed);
+
+            Host.Program.Run("press Space");
+            Game.Frames(100);
+
+            Assert.True(control.standed);
+            Assert.True(GUICanvasSoul.Instance.controlsTutorialIsOver);
+            Assert.Null(GameObject.Find("ControlsUI"));
+        }
+
+        [Fact]
+        public void WalkingMovesThePlayerTheCameraFollowsAndTilesStream()
+        {
+            GameObject player = StartStanding();
+            Vector3 start = player.transform.position;
+            string[] tilesBefore = ShownTiles();
+
+            Host.Program.Run("hold D 400");
+
+            Assert.True(player.transform.position.x > start.x + 50f);
+            Assert.Equal(new Vector2i(21, 20), AdapterWorldManager.GetInstance().playerCurrPos);
+            Assert.NotEqual(tilesBefore, ShownTiles());
+            Assert.InRange(Camera.main.transform.position.x - player.transform.position.x, -2f, 2f);
+
+            Host.Program.Run("press Q");
+            Game.Frames(60);
+            Assert.Equal(90f, Camera.main.transform.eulerAngles.y, 1);
+        }
+
+        [Fact]
+        public void EscapePausesAndThePauseMenuContinuesOrQuitsToTheMainMenu()
+        {
+            StartStanding();
+
+            Host.Program.Run("press Escape");
+            Assert.Equal(0f, Time.timeScale);
+            Game.Click("Canvas/PauseMenu/Continue");
+            Assert.Equal(1f, Time.timeScale);
+            Assert.Null(GameObject.Find("PauseMenu(Clone)"));
+
+            Host.Program.Run("press Escape");
+            Game.Click("Canvas/PauseMenu/Quit");
+            Game.Click("Canvas/PauseMenu/QuitYes");
+            Game.Frames(2);
+            Assert.Equal("MainMenu", Engine.activeScene);
+            Assert.False(Singleton<InitializeScene>.IsInstance());
+        }
+    }
+}
