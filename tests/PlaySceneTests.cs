@@ -79,6 +79,25 @@ namespace Tests
         }
 
         [Fact]
+        public void ATileWithEffectsAppliesThemWhileThePlayerIsOnIt()
+        {
+            GameObject player = StartStanding();
+            GameWorld world = AdapterWorldManager.GetInstance().gameWorld;
+            TileSeed rocks = Enumerable.Range(4, 30).Select(x => world[x, 3]).First(t => t.effectList.Count > 0 && world[t.Pos.x, 4].effectList.Count == 0);
+            EffectsController effects = player.GetComponent<PlayerStats>().effectsController;
+
+            player.transform.position = new Vector3(rocks.Pos.x * 50f + 25f, 0f, rocks.Pos.y * 50f + 55f);
+            Game.Frames(40);
+            player.transform.position = new Vector3(rocks.Pos.x * 50f + 25f, 0f, rocks.Pos.y * 50f + 45f);
+            Game.Frames(20);
+            Assert.True(effects.ActiveEffects.ContainsKey(rocks.effectList[0]));
+
+            player.transform.position = new Vector3(rocks.Pos.x * 50f + 25f, 0f, rocks.Pos.y * 50f + 55f);
+            Game.Frames(20);
+            Assert.False(effects.ActiveEffects.ContainsKey(rocks.effectList[0]) && effects.ActiveEffects[rocks.effectList[0]].Count > 0);
+        }
+
+        [Fact]
         public void EscapePausesAndThePauseMenuContinuesOrQuitsToTheMainMenu()
         {
             StartStanding();
