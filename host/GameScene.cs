@@ -184,6 +184,7 @@ namespace Host
             Set(soul, "inventoryUI", inventory);
             Set(soul, "pauseMenu", Engine.Prefab("Prefabs/UI/PauseMenu"));
             HudWindows.Build(soul, hud, gameInterface, iconsController);
+            HudPanels.Build(soul, hud, gameInterface, iconsController);
             return canvas;
         }
 
