@@ -1,6 +1,7 @@
 // Starts the game as the host does, in a scratch home folder, and drives it frame by frame.
 using System;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using Xunit;
@@ -15,11 +16,18 @@ namespace Tests
         public static string Start(bool withSave = false)
         {
             string home = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(home);
+            Directory.CreateDirectory(Path.Combine(home, "Documents"));
             Environment.SetEnvironmentVariable("HOME", home);
             Environment.SetEnvironmentVariable("XDG_DOCUMENTS_DIR", Path.Combine(home, "Documents"));
-            if (withSave) Directory.CreateDirectory(Path.Combine(home, "Documents", "welnoDex", "Wild8", "Saves", "Save1"));
             Singleton<GameSaveSystem.SaveSystem>.ShutDown();
+            if (withSave)
+            {
+                // the saves folder is the one the game itself makes under the documents folder
+                object saves = typeof(GameSaveSystem.SaveSystem).GetField("m_SaveFileDirectoryPath", BindingFlags.Instance | BindingFlags.NonPublic)
+                    .GetValue(Singleton<GameSaveSystem.SaveSystem>.GetInstance());
+                Directory.CreateDirectory(Path.Combine((string)saves, "Save1"));
+                Singleton<GameSaveSystem.SaveSystem>.ShutDown();
+            }
             Engine.Reset();
             Host.Program.Start();
             Frames(2);
