@@ -13,14 +13,17 @@ namespace Host
     {
         public static void Register()
         {
-            Engine.RegisterScene(Scenes.GameScene, Build);
+            Engine.RegisterScene(Scenes.GameScene, () => Build(false));
+            Engine.RegisterScene(Scenes.MultiplayerGameScene, () => Build(true));
             WorldPrefabs.Register();
             Engine.RegisterPrefab("Prefabs/UI/PauseMenu", PauseMenu);
         }
 
         // ------------------------------------------------------------ the scene
 
-        static void Build()
+        /// <summary>The play scene; the multiplayer one holds its network objects, and its own player stays inactive (the players
+        /// are the lobby's game players).</summary>
+        static void Build(bool multiplayer)
         {
             GameObject canvas = Hud();
             var player = Object.Instantiate(Engine.Asset(WorldPrefabs.Player));
@@ -57,7 +60,7 @@ namespace Host
 
             Camera(player.transform);
             DayNight();
-            MultiplayerScene.PlayScene(player);
+            if (multiplayer) MultiplayerScene.PlayScene(player);
             new GameObject("Weather").AddComponent<WeatherController>();
             var sound = new GameObject("BackgroundSound");
             sound.AddComponent<AudioSource>();
@@ -208,8 +211,8 @@ namespace Host
             var text = line.AddComponent<Text>();
             var animator = line.AddComponent<Animator>();
             animator.AddState("Hidden");
-            animator.AddState("Appear", 0.5f).AddEvent(0.5f, "set_appearEnd", true);
-            animator.AddState("Disappear", 0.5f).AddEvent(0.5f, "set_disappearEnd", true);
+            animator.AddState("Appear", 0.5f).AddCurve("appearEnd", 0f, 1f);
+            animator.AddState("Disappear", 0.5f).AddCurve("disappearEnd", 0f, 1f);
             animator.AddTransition(null, "Appear", null, null, true, "State", 1);
             animator.AddTransition(null, "Disappear", null, null, true, "State", 2);
             animator.defaultState = "Hidden";
@@ -220,7 +223,7 @@ namespace Host
             return line;
         }
 
-        static GameObject InventorySlot()
+        internal static GameObject InventorySlot()
         {
             GameObject slot = Ui("Slot", null);
             slot.tag = "UI_Slot";
@@ -231,7 +234,7 @@ namespace Host
             GameObject item = Ui("Item", slot.transform);
             var itemImage = item.AddComponent<Image>();
             item.AddComponent<CanvasGroup>();
-            item.AddComponent<PopUpController>();
+            Set(item.AddComponent<PopUpController>(), "CurrentPopUpType", HudPanels.PopUpType("Inventory"));
             GameObject count = Ui("Count", item.transform);
             var inventoryItem = item.AddComponent<InventoryItem>();
             Set(inventoryItem, "thisImage", itemImage);

@@ -58,6 +58,7 @@ namespace Host
                 case "click": PointerDriver.Click(Find(words[1])); Frames(1); break;
                 case "drag": PointerDriver.Drag(Find(words[1]), Find(words[2])); Frames(1); break;
                 case "mouse": Input.mousePosition = new Vector3(float.Parse(words[1]), float.Parse(words[2]), 0f); Frames(1); break;
+                case "hover": PointerDriver.Hover(words.Length > 1 ? Find(words[1]) : null); Frames(1); break;
                 case "scroll": Input.SetScroll(float.Parse(words[1])); Frames(1); break;
                 case "type": PointerDriver.Type(Find(words[1]), string.Join(" ", words.Skip(2))); Frames(1); break;
                 case "screen": Console.Write(TextScreen.Render()); break;
@@ -77,15 +78,25 @@ namespace Host
             Frames(1);
         }
 
-        /// <summary>The active object at a hierarchy path such as Canvas/Menu/Line ("(Clone)" may be left out).</summary>
+        /// <summary>The active object at a hierarchy path such as Canvas/Menu/Line ("(Clone)" may be left out;
+        /// Line[2] is the third active child named Line).</summary>
         public static GameObject Find(string path)
         {
             string[] parts = path.Split('/');
             GameObject found = UnityEngine.Object.FindObjectsOfType<GameObject>()
                 .FirstOrDefault(g => g.transform.parent == null && Matches(g, parts[0]));
             for (int i = 1; found != null && i < parts.Length; i++)
+            {
+                string name = parts[i];
+                int index = 0, bracket = name.IndexOf('[');
+                if (bracket > 0 && name.EndsWith("]"))
+                {
+                    index = int.Parse(name.Substring(bracket + 1, name.Length - bracket - 2));
+                    name = name.Substring(0, bracket);
+                }
                 found = found.transform.Cast<Transform>().Select(t => t.gameObject)
-                    .FirstOrDefault(g => g.activeInHierarchy && Matches(g, parts[i]));
+                    .Where(g => g.activeInHierarchy && Matches(g, name)).ElementAtOrDefault(index);
+            }
             if (found == null) throw new ArgumentException("nothing active at " + path);
             return found;
         }

@@ -83,6 +83,7 @@ public class ConsoleWindow : MonoBehaviour {
                     MindClasses.MindSystem.GetInstance().ShowMind("MindTest", false, 100, 4);
                     break;
                 case "SaveWorld":
+                    GameSaveSystem.SaveManager.GetInstance().Saving();
                     break;
                 case "item":
                     string itemID = "Item:" + message[1];

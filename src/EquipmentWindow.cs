@@ -70,7 +70,7 @@ public class EquipmentWindow : MonoBehaviour, IBeginDragHandler, IDragHandler , 
 
 	public void RefreshItems()
 	{
-		for(ItemSystem.ItemType i = ItemSystem.ItemType.Head; i < ItemSystem.ItemType.NONE; i++)
+		for(ItemSystem.ItemType i = ItemSystem.ItemType.Head; i < ItemSystem.ItemType.EndEquipmentItems; i++)
 		{
 			int j = (int)i - (int)ItemSystem.ItemType.Head; // integer for equipment index
 

@@ -95,10 +95,13 @@ public class GUICanvasSoul : MonoBehaviour
 		//the play scene's databases come first: the HUD is the scene's first object
 		InitializeScene.GetInstance();
 
-		//single player: the player is in the scene; in multiplayer PlayerPicker calls Init for the local player
+		//single player: the player is in the scene; in multiplayer PlayerPicker calls Init for the local player,
+		//and until then the HUD content (child 0), which reads the player as it starts, waits inactive
 		GameObject player = GameObject.FindGameObjectWithTag("Player");
 		if (player != null)
 			Init(player);
+		else
+			transform.GetChild(0).gameObject.SetActive(false);
 	}
 
 	/// <summary>
@@ -113,14 +116,20 @@ public class GUICanvasSoul : MonoBehaviour
 		GUICanvasControlController = GUICanvasPlayerLogic.Control;
 
 		GUICanvasPlayerLogic.PlayerDeathEvent += PlayerDeath;
+		GUICanvasPlayerLogic.OnShuteye += PlayerShuteye;
 		GUICanvasPlayerLogic.AddingDelegate(EnterShelter);
 		GUICanvasPlayerStats.UICommandEvent += UICommand;
+		transform.GetChild(0).gameObject.SetActive(true);
 	}
 
 	private void Update()
 	{
 		if (GUICanvasPlayerLogic == null)
 			return;
+
+		//the shuteye window lasts while the player sleeps: waking up or dying closes it
+		if (m_ShuteyeWindow != null && !PlayerObject.CompareTag("ShuteyePlayer"))
+			ShowShuteyeWindow(false);
 
 		bool inRadius = false;
 		BuildObject workshop;
@@ -249,6 +258,8 @@ public class GUICanvasSoul : MonoBehaviour
 	private IEnumerator LoadSceneAfter(string sceneName, float delay)
 	{
 		yield return new WaitForSeconds(delay);
+		//a pause (e.g. the pause menu opened by the Escape that leaves the end screen) does not outlive the scene
+		Time.timeScale = 1f;
 		SceneManager.LoadScene(sceneName);
 	}
 
@@ -259,6 +270,12 @@ public class GUICanvasSoul : MonoBehaviour
 		playerIsDead = true;
 		GameObject death = Instantiate(deathMessage) as GameObject;
 		death.transform.SetParent(transform, false);
+	}
+
+	private void PlayerShuteye()
+	{
+		if (m_ShuteyeWindow == null)
+			ShowShuteyeWindow(true);
 	}
 
 	private void EnterShelter(string buildId, bool enter)

@@ -371,7 +371,7 @@ public class SkillTreeBuilder : MonoBehaviour
 			}
 		}
 		currentSkillOnLevel++;
-		if(availableSkill != null && currentSkillOnLevel == maxSkillsInLevel[availableSkill.ReqShelterLevel - 1])
+		if(availableSkill != null && currentSkillOnLevel == maxSkillsInLevel[currentGeneratingLevel - 1])
 		{
 			currentGeneratingLevel++;
 			currentSkillOnLevel = 0;

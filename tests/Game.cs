@@ -20,6 +20,7 @@ namespace Tests
             Environment.SetEnvironmentVariable("HOME", home);
             Environment.SetEnvironmentVariable("XDG_DOCUMENTS_DIR", Path.Combine(home, "Documents"));
             Singleton<GameSaveSystem.SaveSystem>.ShutDown();
+            Singleton<InitializeScene>.ShutDown(); // a play scene left without quitting: its databases (tutorial, minds...) start over
             if (withSave)
             {
                 // the saves folder is the one the game itself makes under the documents folder

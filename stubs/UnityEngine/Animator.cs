@@ -16,7 +16,8 @@ namespace UnityEngine
         internal List<AnimatorEvent> events = new List<AnimatorEvent>();
         internal List<AnimatorCurve> curves = new List<AnimatorCurve>();
 
-        /// <summary>Animates a float field of the behaviours on the Animator's GameObject from start to end over the state's length.</summary>
+        /// <summary>Animates a float field of the behaviours on the Animator's GameObject from start to end over the state's length
+        /// (a bool field steps: start != 0 until the state's end, then end != 0).</summary>
         public AnimatorState AddCurve(string field, float start, float end)
         {
             curves.Add(new AnimatorCurve { field = field, start = start, end = end });
@@ -150,6 +151,7 @@ namespace UnityEngine
                     {
                         var f = b.GetType().GetField(c.field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
                         if (f != null && f.FieldType == typeof(float)) f.SetValue(b, Mathf.Lerp(c.start, c.end, s.length > 0f ? m_Time / s.length : 1f));
+                        if (f != null && f.FieldType == typeof(bool)) f.SetValue(b, (m_Time >= s.length ? c.end : c.start) != 0f);
                     }
             if (s != null)
                 while (m_NextEvent < s.events.Count && s.events[m_NextEvent].time <= m_Time && m_Current == current && isActiveAndEnabled)

@@ -64,7 +64,7 @@ namespace UnityEngine
             foreach (GameObject go in s_Objects.ToArray()) if (!go.m_Destroyed && !go.m_IsAsset && go.transform.parent == null) DestroyNow(go);
             s_Objects.RemoveAll(g => !g.m_IsAsset); s_Behaviours.RemoveAll(b => !b.gameObject.m_IsAsset);
             s_PendingStart.Clear(); s_Coroutines.Clear(); s_DestroyQueue.Clear(); s_DelayedDestroys.Clear(); s_Invokes.Clear();
-            s_PendingScene = null; activeScene = ""; quitRequested = false;
+            s_PendingScene = null; activeScene = ""; quitRequested = false; errorCount = 0;
             Time.timeScale = 1f;
         }
 
@@ -311,6 +311,8 @@ namespace UnityEngine
                 clone = CloneTree(source, map);
                 foreach (var pair in map.ToList())
                     if (pair.Key is Component c && !(c is Transform)) CopyFields(c, (Component)pair.Value, map, false);
+                foreach (var pair in map.ToList())
+                    if (pair.Key is Behaviour b) ((Behaviour)pair.Value).enabled = b.enabled;
                 clone.name = source.name + "(Clone)";
                 if (parent != null) clone.transform.SetParent(parent, false);
                 if (position.HasValue) clone.transform.position = position.Value;
@@ -536,22 +538,17 @@ namespace UnityEngine
 
         static partial void StepPhysics();
 
-        /// <summary>Runs one frame: Start, Update, coroutines, LateUpdate, physics, end of frame, Invoke, Destroy, scene change.</summary>
+        /// <summary>Runs one frame: Start, Update, coroutines, LateUpdate, FixedUpdate and physics, end of frame, Invoke, Destroy, scene change.</summary>
         public static void Frame()
         {
             frame++;
             Time.Advance(FrameTime);
-            foreach (Behaviour b in s_PendingStart.ToArray())
-            {
-                if (b.m_Destroyed || b.m_Started) { s_PendingStart.Remove(b); continue; }
-                if (!b.enabled || !b.gameObject.IsLive) continue;
-                s_PendingStart.Remove(b);
-                b.m_Started = true;
-                Send(b, "Start");
-            }
+            RunStarts();
             Broadcast("Update");
             RunCoroutines(false);
             Broadcast("LateUpdate");
+            Broadcast("FixedUpdate");
+            RunStarts();
             StepPhysics();
             RunCoroutines(true);
             foreach (var call in s_Invokes.Where(i => Time.time >= i.Item3).ToList())
@@ -566,6 +563,19 @@ namespace UnityEngine
                 string scene = s_PendingScene;
                 s_PendingScene = null;
                 LoadScene(scene);
+            }
+        }
+
+        /// <summary>Start for behaviours added since, before their first Update or physics message.</summary>
+        static void RunStarts()
+        {
+            foreach (Behaviour b in s_PendingStart.ToArray())
+            {
+                if (b.m_Destroyed || b.m_Started) { s_PendingStart.Remove(b); continue; }
+                if (!b.enabled || !b.gameObject.IsLive) continue;
+                s_PendingStart.Remove(b);
+                b.m_Started = true;
+                Send(b, "Start");
             }
         }
 

@@ -129,6 +129,16 @@ namespace UnityEngine.EventSystems
             return data;
         }
 
+        static PointerEventData s_Hover;
+
+        /// <summary>Moves the pointer over target (null: over nothing): exit and enter events as the EventSystem sends them.</summary>
+        public static void Hover(GameObject target)
+        {
+            if (s_Hover == null) s_Hover = new PointerEventData(EventSystem.current);
+            if (target != null) Input.mousePosition = s_Hover.position = ScreenPoint(target);
+            Hover(s_Hover, target);
+        }
+
         public static void Click(GameObject target)
         {
             PointerEventData data = Press(target);

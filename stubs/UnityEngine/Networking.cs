@@ -13,6 +13,9 @@ namespace UnityEngine
     {
         /// <summary>A scene load is requested and runs at the end of the current (or next) frame.</summary>
         internal static bool sceneLoadPending { get { return s_PendingScene != null; } }
+
+        /// <summary>The scene's objects, inactive ones included.</summary>
+        internal static List<GameObject> SceneObjects() { return s_Objects.Where(g => !g.m_IsAsset && !g.m_Destroyed).ToList(); }
     }
 }
 
@@ -145,6 +148,16 @@ namespace UnityEngine.Networking
         }
 
         public static void Destroy(GameObject obj) { Object.Destroy(obj); }
+
+        /// <summary>The scene's network objects not spawned yet (they may wait inactive in the scene) are activated and spawned.</summary>
+        public static bool SpawnObjects()
+        {
+            if (!active) return false;
+            List<NetworkIdentity> ids = Engine.SceneObjects().Select(g => g.GetComponent<NetworkIdentity>()).Where(id => id != null && !id.m_Spawned).ToList();
+            foreach (NetworkIdentity id in ids) id.gameObject.SetActive(true);
+            foreach (NetworkIdentity id in ids) id.Spawn(false);
+            return true;
+        }
 
         public static bool AddPlayerForConnection(NetworkConnection conn, GameObject player, short playerControllerId)
         {
@@ -369,7 +382,11 @@ namespace UnityEngine.Networking
 
         internal virtual void OnSceneLoaded(string sceneName)
         {
-            if (NetworkServer.active) OnServerSceneChanged(sceneName);
+            if (NetworkServer.active)
+            {
+                NetworkServer.SpawnObjects();
+                OnServerSceneChanged(sceneName);
+            }
             if (client != null) OnClientSceneChanged(client.connection);
         }
 

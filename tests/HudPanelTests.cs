@@ -1,0 +1,210 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.Networking;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Tests
+{
+    public class HudPanelTests
+    {
+        const string Hud = "Canvas/HUD/GameInterface/";
+        const string Console = Hud + "Console/";
+
+        static PlayerLogic StartStanding()
+        {
+            Game.Start();
+            Game.Click("MainMenu/Lines/SingleGame");
+            Game.Frames(90);
+            Host.Program.Run("press Space");
+            Game.Frames(100);
+            return GUICanvasSoul.Instance.GUICanvasPlayerLogic;
+        }
+
+        static void Command(string text)
+        {
+            if (!GUICanvasSoul.Instance.consoleOpen) Game.Click(Console + "Button");
+            Host.Program.Run("type " + Console + "ConsoleWindow/Input " + text);
+        }
+
+        static string[] Texts(string path)
+        {
+            return Game.Find(path).GetComponentsInChildren<Text>().Select(t => t.text).ToArray();
+        }
+
+        [Fact]
+        public void TheConsoleRunsCommandsRejectsUnknownOnesAndKeepsItsHistory()
+        {
+            PlayerLogic player = StartStanding();
+            Command("item_Wood_5_add");
+            Command("teleport_home");
+            Assert.True(GUICanvasSoul.Instance.consoleOpen);
+            Assert.Equal(5, player.Inventory.GetItemCount("Item:Wood"));
+            Assert.Equal(new[] { "item_Wood_5_add", "Error: command is not correct" }, Texts(Console + "ConsoleWindow/Log"));
+
+            Game.Click(Console + "ConsoleWindow/Close");
+            Assert.False(GUICanvasSoul.Instance.consoleOpen);
+            Assert.Null(GameObject.Find("ConsoleWindow(Clone)"));
+            Game.Click(Console + "Button");
+            Assert.Equal(2, Texts(Console + "ConsoleWindow/Log").Length);
+        }
+
+        [Fact]
+        public void SaveWorldFromTheConsoleIsWhatContinueLoads()
+        {
+            PlayerLogic player = StartStanding();
+            Host.Program.Run("hold D 100");
+            Vector3 saved = player.transform.position;
+            Command("item_Wood_5_add");
+            Command("stats_Hunger_50");
+            Command("SaveWorld");
+            Game.Click(Console + "ConsoleWindow/Close");
+            Host.Program.Run("press Escape");
+            Game.Click("Canvas/PauseMenu/Quit");
+            Game.Click("Canvas/PauseMenu/QuitYes");
+            Game.Frames(2);
+
+            Game.Click("MainMenu/Lines/Continue");
+            Game.Frames(2);
+            player = GUICanvasSoul.Instance.GUICanvasPlayerLogic;
+            Assert.Equal(5, player.Inventory.GetItemCount("Item:Wood"));
+            Assert.InRange(player.Stat.GetStat("Hunger").Value, 49f, 50.5f);
+            Assert.InRange(Vector3.Distance(saved, player.transform.position), 0f, 0.5f);
+        }
+
+        [Fact]
+        public void TheTabButtonOpensTheTabWindowAndEscapeClosesIt()
+        {
+            StartStanding();
+            Game.Click(Hud + "Tab/Button");
+            Assert.True(GUICanvasSoul.Instance.tabOpen);
+            Assert.True(Game.Find(Hud + "Tab/TabWindow").activeInHierarchy);
+
+            Host.Program.Run("press Escape");
+            Assert.False(GUICanvasSoul.Instance.tabOpen);
+            Assert.Null(GameObject.Find("TabWindow"));
+        }
+
+        [Fact]
+        public void TheMapOpensOnMAndTheCompassAndClosesOnItsButtonAndEscape()
+        {
+            StartStanding();
+            Host.Program.Run("press M");
+            var map = Game.Find(Hud + "map").GetComponent<Map.MapWindow>();
+            Assert.NotNull(Game.Find(Hud + "map/MapScrollView/Content/Holder/20 - 20").GetComponent<Image>().sprite);
+            Assert.NotNull(map.GetComponentsInChildren<Map.MapIcon>().SingleOrDefault(i => i.id == "player"));
+            Assert.False(GUICanvasSoul.Instance.CanOpenWindow("map", 1));
+
+            Game.Click(Hud + "map/SimpleButton");
+            Assert.True(GUICanvasSoul.Instance.IsNoOpenWindows());
+            Game.Click(Hud + "Compass");
+            Assert.NotNull(GameObject.Find("map"));
+            Host.Program.Run("press Escape");
+            Assert.Null(GameObject.Find("map"));
+            Assert.False(GUICanvasSoul.Instance.gamePause);
+        }
+
+        [Fact]
+        public void FellingATreeShowsTheFirstWoodThoughtForFourSeconds()
+        {
+            StartStanding();
+            MiningLogic tree = Object.FindObjectsOfType<MiningLogic>().First(m => m.ActorID == "Tree");
+            tree.Stat.GetStat("Health").Value = 0;
+            Game.Frames(1);
+            Assert.Equal("WOOD. I CAN BUILD SOMETHING WITH THIS.", Game.Find(Hud + "MindWindow/Text").GetComponent<Text>().text);
+            Game.Frames(125);
+            Assert.Null(GameObject.Find("MindWindow(Clone)"));
+        }
+
+        [Fact]
+        public void MessageLinesAndEffectIconsComeAndGo()
+        {
+            StartStanding();
+            Host.Program.Run("press W");
+            Command("effect_Poison_add");
+            Game.Frames(20);
+            Assert.Equal(new[] { "Move with W, A, S, D; the mouse turns you." }, Texts(Hud + "Messages"));
+            Assert.Equal("Poison", Game.Find(Hud + "Effects/EffectIcon").GetComponent<Image>().sprite.name);
+
+            Game.Frames(320);
+            Assert.DoesNotContain("Move with W, A, S, D; the mouse turns you.", Texts(Hud + "Messages"));
+            Assert.Null(GameObject.Find("EffectIcon(Clone)"));
+        }
+
+        [Fact]
+        public void PointingAtAnInventoryItemShowsItsTooltip()
+        {
+            StartStanding();
+            Host.Program.Run("hover " + Hud + "Hotbar/Slot/Item");
+            Assert.Equal(new[] { "STICK", "A DRY STICK. HOLD IT TO A FIRE TO MAKE A TORCH." }, Texts(Hud + "PopUpWindow"));
+
+            Host.Program.Run("hover");
+            Assert.Null(GameObject.Find("PopUpWindow(Clone)"));
+        }
+
+        [Fact]
+        public void DeathShowsTheDeathScreenWhoseButtonsRestartOrQuit()
+        {
+            StartStanding();
+            Command("stats_Health_0");
+            Assert.True(GUICanvasSoul.Instance.playerIsDead);
+            Assert.Equal(new[] { "YOU DIED", "DAYS SURVIVED: 1", "RESTART", "QUIT" }, Texts("Canvas/DeathMessage"));
+
+            GUICanvasSoul dead = GUICanvasSoul.Instance;
+            Game.Click("Canvas/DeathMessage/Restart");
+            Game.Frames(40);
+            Assert.NotEqual(dead, GUICanvasSoul.Instance);
+            Assert.False(GUICanvasSoul.Instance.playerIsDead);
+            Assert.Equal("Game", Engine.activeScene);
+
+            Game.Frames(90);
+            Host.Program.Run("press Space");
+            Game.Frames(100);
+            Command("stats_Health_0");
+            Game.Click("Canvas/DeathMessage/Quit");
+            Game.Frames(40);
+            Assert.Equal("MainMenu", Engine.activeScene);
+        }
+
+        [Fact]
+        public void ShuteyeShowsItsWindowUntilThePlayerWakesUpAndOfflineItKills()
+        {
+            PlayerLogic player = StartStanding();
+            var network = new GameObject("NetworkManager").AddComponent<NetworkManager>();
+            player.Stat.GetStat("Cold").Value = 0;
+            Object.DestroyImmediate(network.gameObject);
+            Game.Frames(2);
+            Assert.Equal("ShuteyePlayer", player.tag);
+            Assert.Equal("29", Game.Find(Hud + "ShuteyeWindow/Timer").GetComponent<Text>().text);
+
+            player.Stat.GetStat("Cold").Value = 50;
+            player.WakeUp();
+            Game.Frames(2);
+            Assert.Equal("Player", player.tag);
+            Assert.Null(GameObject.Find("ShuteyeWindow(Clone)"));
+
+            player.Stat.GetStat("Cold").Value = 0;
+            Game.Frames(2);
+            Assert.True(player.IsDead);
+            Assert.Null(GameObject.Find("ShuteyeWindow(Clone)"));
+            Assert.NotNull(GameObject.Find("DeathMessage(Clone)"));
+        }
+
+        [Fact]
+        public void TheEndScreenFadesInAndEscapeReturnsToTheMainMenu()
+        {
+            StartStanding();
+            Command("endScreen");
+            var screen = Game.Find("Canvas/EndScreen").GetComponent<CanvasGroup>();
+            Assert.InRange(screen.alpha, 0f, 0.9f);
+            Game.Frames(60);
+            Assert.Equal(1f, screen.alpha);
+
+            Host.Program.Run("press Escape");
+            Game.Frames(2);
+            Assert.Equal("MainMenu", Engine.activeScene);
+            Assert.Equal(1f, Time.timeScale);
+        }
+    }
+}

@@ -1,0 +1,208 @@
+using System.Globalization;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Tests
+{
+    public class HudWindowTests
+    {
+        const string Hud = "Canvas/HUD/GameInterface/";
+
+        static PlayerInventory Inventory { get { return GUICanvasSoul.Instance.GUICanvasPlayerInventory; } }
+
+        /// <summary>A new world, past the controls overlay: the player has stood up.</summary>
+        static void StartStanding()
+        {
+            Game.Start();
+            Game.Click("MainMenu/Lines/SingleGame");
+            Game.Frames(90);
+            Host.Program.Run("press Space");
+            Game.Frames(100);
+        }
+
+        static void Press(string key) { Host.Program.Run("press " + key); }
+
+        static void Drag(string from, string to) { Host.Program.Run("drag " + Hud + from + " " + Hud + to); }
+
+        static string Text(string path) { return Game.Find(Hud + path).GetComponent<Text>().text; }
+
+        static string Sprite(string path) { return Game.Find(Hud + path).GetComponent<Image>().sprite.name; }
+
+        [Fact]
+        public void HotkeysSelectASlotFEatsItsFoodAndDraggingMovesOrSwapsStacks()
+        {
+            StartStanding();
+            Assert.Equal("Item:Stick", Inventory.GetPeekItem(0).Id);
+
+            Press("Alpha2");
+            Assert.Equal(1, Inventory.ActiveSlot);
+            Assert.Equal("slot_selected", Sprite("Hotbar/Slot[1]"));
+            Assert.Equal("slot", Sprite("Hotbar/Slot[0]"));
+
+            Press("F");
+            Assert.Equal(2, Inventory.GetItemCount("Item:Berries"));
+            Assert.Equal("2", Text("Hotbar/Slot[1]/Item/Count"));
+
+            Drag("Hotbar/Slot[0]/Item", "Hotbar/Slot[3]");
+            Assert.Null(Inventory.GetPeekItem(0));
+            Assert.Equal("Stick", Sprite("Hotbar/Slot[3]/Item"));
+
+            Drag("Hotbar/Slot[1]/Item", "Hotbar/Slot[3]/Item");
+            Assert.Equal("Item:Berries", Inventory.GetPeekItem(3).Id);
+            Assert.Equal("Item:Stick", Inventory.GetPeekItem(1).Id);
+            Assert.Equal(2, Inventory.items[3].Count);
+        }
+
+        [Fact]
+        public void TheCraftWindowOpensOnceTheWorkshopIsLearnedAndCraftsAnUnlockedRecipeFromResources()
+        {
+            StartStanding();
+            PlayerStats stats = GUICanvasSoul.Instance.GUICanvasPlayerStats;
+            Press("C");
+            Assert.Null(GameObject.Find("CraftWindow(Clone)"));
+
+            stats.AddSkill("shelterLevel1");
+            stats.AddSkill("toolsBasic");
+            stats.AddSkill("workshopLevel1");
+            Assert.True(Game.Find(Hud + "WindowIcons/CraftIcon").GetComponent<Button>().interactable);
+            Press("C");
+            Game.Frames(1);
+
+            string[] lines = Enumerable.Range(0, 3).Select(i => Text("CraftWindow/List/CraftListLine[" + i + "]/Name")).ToArray();
+            Assert.Equal(new[] { "STONE AXE", "CLUB", "SPEAR" }, lines);
+            Assert.Equal("0 / 3", Text("CraftWindow/Receipt/Ingredients/Ingredient1/Count"));
+            Assert.False(GUICanvasSoul.Instance.GUICanvasCraftWindow.isEnoughIngredients);
+
+            Game.Click(Hud + "CraftWindow/List/CraftListLine[2]");
+            Assert.NotNull(Game.Find(Hud + "CraftWindow/CraftButton/TooFar"));
+
+            Inventory.AddItem("Item:Wood", 5);
+            Game.Click(Hud + "CraftWindow/List/CraftListLine[1]");
+            Assert.Equal("5 / 4", Text("CraftWindow/Receipt/Ingredients/Ingredient1/Count"));
+            Assert.False(Game.Find(Hud + "CraftWindow/Receipt/Ingredients").transform.GetChild(1).gameObject.activeSelf);
+            Game.Click(Hud + "CraftWindow/CraftButton");
+            Game.Frames(20);
+            Assert.Equal(1, Inventory.GetItemCount("Item:Club"));
+            Assert.Equal(1, Inventory.GetItemCount("Item:Wood"));
+            Assert.Equal("1 / 4", Text("CraftWindow/Receipt/Ingredients/Ingredient1/Count"));
+
+            Game.Click(Hud + "CraftWindow/Types/Goods");
+            Assert.Equal("STICK", Text("CraftWindow/List/CraftListLine[0]/Name"));
+
+            Press("Escape");
+            Assert.Null(GameObject.Find("CraftWindow(Clone)"));
+            Assert.False(GUICanvasSoul.Instance.gamePause);
+        }
+    
+        [Fact]
+        public void AWeaponDraggedFromTheHotbarIsEquippedAndDraggedBackIsTakenOff()
+        {
+            StartStanding();
+            MainEquipment equipment = GUICanvasSoul.Instance.GUICanvasPlayerLogic.GetEquipment;
+            Inventory.AddItem("Item:Club", 1);
+            Press("V");
+            Game.Frames(1);
+            Assert.Equal("empty_weapon", Sprite("EquipmentWindow/Weapon/Item"));
+
+            Drag("Hotbar/Slot[1]/Item", "EquipmentWindow/Weapon");
+            Assert.Equal(3, Inventory.GetItemCount("Item:Berries"));
+            Assert.Null(equipment.GetItemObject(ItemSystem.ItemType.Weapon));
+
+            Drag("Hotbar/Slot[2]/Item", "EquipmentWindow/Weapon");
+            Assert.Equal("Item:Club", equipment.GetItemObject(ItemSystem.ItemType.Weapon).Id);
+            Assert.Null(Inventory.GetPeekItem(2));
+            Assert.Equal("Club", Sprite("EquipmentWindow/Weapon/Item"));
+
+            Drag("EquipmentWindow/Weapon/Item", "Hotbar/Slot[5]");
+            Assert.Null(equipment.GetItemObject(ItemSystem.ItemType.Weapon));
+            Assert.Equal("Item:Club", Inventory.GetPeekItem(5).Id);
+            Assert.Equal("empty_weapon", Sprite("EquipmentWindow/Weapon/Item"));
+
+            Game.Click(Hud + "EquipmentWindow/Close");
+            Game.Frames(1);
+            Assert.Null(GameObject.Find("EquipmentWindow(Clone)"));
+            Assert.True(GUICanvasSoul.Instance.IsNoOpenWindows());
+        }
+    
+        [Fact]
+        public void TheBuildWindowPlacesAnAffordableShelterWhoseWindowResearchesTheCampfireBuiltNext()
+        {
+            StartStanding();
+            PlayerStats stats = GUICanvasSoul.Instance.GUICanvasPlayerStats;
+            BuildConstruct builds = GUICanvasSoul.Instance.GUICanvasPlayerLogic.buildConstruct;
+            Press("B");
+            Game.Frames(1);
+            Assert.Equal(1, Game.Find(Hud + "BuildWindow/List").transform.childCount);
+            Assert.False(Game.Find(Hud + "BuildWindow/List/BuildingIcon").GetComponent<Button>().interactable);
+
+            Inventory.AddItem("Item:Wood", 18);
+            Inventory.AddItem("Item:Stone", 7);
+            Game.Click(Hud + "BuildWindow/List/BuildingIcon");
+            Game.Frames(1);
+            Assert.Null(GameObject.Find("BuildWindow(Clone)"));
+            Assert.Equal(3, Inventory.GetItemCount("Item:Wood"));
+            Assert.True(stats.AchievedSkills.ContainsKey("shelterLevel1"));
+
+            UseInTheWorld(builds.BuildedBuilds["shelter"].transform.position);
+            Assert.Equal("SHELTER", Text("ShelterWindow/Shelter/Name"));
+            Assert.Equal("campfire", Sprite("ShelterWindow/Shelter/SkillTree/Category1/SkillIcon/Icon"));
+            Game.Click(Hud + "ShelterWindow/Shelter/SkillTree/Category1/SkillIcon");
+            Game.Click(Hud + "ShelterWindow/Shelter/SkillTree/Category1/SkillIcon/Buttons/Yes");
+            Game.Frames(40);
+            Assert.True(stats.AchievedSkills.ContainsKey("campfire"));
+            Assert.Equal(0, Inventory.GetItemCount("Item:Wood") + Inventory.GetItemCount("Item:Stone"));
+            Assert.Equal("evasion", Sprite("ShelterWindow/Shelter/SkillTree/Category1/SkillIcon[1]/Icon"));
+
+            Press("Escape");
+            Assert.Null(GameObject.Find("ShelterWindow(Clone)"));
+            Inventory.AddItem("Item:Wood", 5);
+            Inventory.AddItem("Item:Stone", 3);
+            Press("B");
+            Game.Frames(1);
+            Assert.False(Game.Find(Hud + "BuildWindow/List/BuildingIcon[0]").GetComponent<Button>().interactable);
+            Game.Click(Hud + "BuildWindow/List/BuildingIcon[1]");
+            Assert.True(builds.BuildedBuilds.ContainsKey("campfire"));
+        }
+
+        [Fact]
+        public void ThreeShelterSkillsOfferTheUpgradeWhichRaisesTheShelterAndOpensItsStorage()
+        {
+            StartStanding();
+            PlayerLogic player = GUICanvasSoul.Instance.GUICanvasPlayerLogic;
+            player.buildConstruct.BuildObject("shelter", 1, player, null, null);
+            BuildObject shelter = player.buildConstruct.BuildedBuilds["shelter"];
+            foreach (string skill in new[] { "campfire", "evasion", "toolsBasic" }) player.Stat.AddSkill(skill);
+            Inventory.AddItem("Item:Wood", 20);
+            Inventory.AddItem("Item:Stone", 10);
+            Inventory.AddItem("Item:Leather", 2);
+
+            UseInTheWorld(shelter.transform.position);
+            Assert.Equal(0, Game.Find(Hud + "ShelterWindow/Storage").transform.childCount);
+            Game.Click(Hud + "ShelterWindow/Shelter/UpgradeMask/Upgrade");
+            Game.Frames(40);
+
+            Assert.True(player.Stat.AchievedSkills.ContainsKey("shelterLevel2"));
+            Assert.Equal(2, shelter.BuildLevel);
+            Assert.Equal(2, Singleton<SkillController>.GetInstance().ShelterLevel);
+            Assert.Equal("level_2", Sprite("ShelterWindow/Shelter/Level"));
+            Assert.Equal(0, Inventory.GetItemCount("Item:Wood"));
+            Assert.Equal(2, Game.Find(Hud + "ShelterWindow/Storage").transform.childCount);
+
+            Drag("Hotbar/Slot[1]/Item", "ShelterWindow/Storage/Slot[1]");
+            Assert.Equal(3, shelter.GetComponent<ShelterInventory>().GetItemCount("Item:Berries"));
+            Assert.Equal("Berries", Sprite("ShelterWindow/Storage/Slot[1]/Item"));
+            Assert.Equal(0, Inventory.GetItemCount("Item:Berries"));
+        }
+
+        /// <summary>The pointer over the point of the world, and a left click there.</summary>
+        static void UseInTheWorld(Vector3 point)
+        {
+            Vector3 screen = Camera.main.WorldToScreenPoint(point);
+            Host.Program.Run(string.Format(CultureInfo.InvariantCulture, "mouse {0:0} {1:0}", screen.x, screen.y));
+            Press("Mouse0");
+            Game.Frames(1);
+        }
+    }
+}

@@ -1,0 +1,150 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.Networking;
+using UnityEngine.Networking.Match;
+using UnityEngine.UI;
+using WorldGeneration;
+using Xunit;
+
+namespace Tests
+{
+    public class MultiplayerTests : IDisposable
+    {
+        const string Window = "MainMenu/MultiplayerWindow";
+
+        /// <summary>The session and the in-process matchmaker's list outlive a test: both are ended after each.</summary>
+        public void Dispose()
+        {
+            NetworkManager manager = NetworkManager.singleton;
+            if (!ReferenceEquals(manager, null)) manager.StopHost();
+            var matchmaker = new GameObject("Matchmaker").AddComponent<NetworkMatch>();
+            matchmaker.ListMatches(0, 100, "", list => list.matches.ForEach(m => matchmaker.DestroyMatch(m.networkId, r => { })));
+        }
+
+        static MultiplayerWindow OpenWindow()
+        {
+            Game.Start();
+            Game.Click("MainMenu/Lines/Multiplayer");
+            Game.Frames(1);
+            return MultiplayerWindow.instance;
+        }
+
+        static string Text(string path) { return Game.Find(path).GetComponent<Text>().text; }
+
+        static MultiplayerWindow HostGame(string serverName)
+        {
+            MultiplayerWindow window = OpenWindow();
+            Game.Click(Window + "/Header/HostGame");
+            Host.Program.Run("type " + Window + "/CreateGame/ServerName " + serverName);
+            Game.Click(Window + "/CreateGame/Create");
+            return window;
+        }
+
+        [Fact]
+        public void TheMultiplayerLineOpensTheWindowAndEscapeOrCloseBringTheMenuBack()
+        {
+            Game.Start();
+            Assert.Equal("MULTIPLAYER", Text("MainMenu/Lines/Multiplayer"));
+
+            Game.Click("MainMenu/Lines/Multiplayer");
+            Game.Frames(1);
+            Assert.False(GameObject.Find("MainMenu").transform.Find("Lines").gameObject.activeSelf);
+            Assert.NotNull(Game.Find(Window + "/ServerBrowser/List"));
+            Assert.Same(NetworkManager.singleton, MultiplayerWindow.instance);
+
+            Host.Program.Run("press Escape");
+            Assert.Empty(UnityEngine.Object.FindObjectsOfType<MultiplayerWindow>());
+            Assert.True(MainMenuLine.clickable);
+
+            Game.Click("MainMenu/Lines/Multiplayer");
+            Game.Frames(1);
+            Game.Click(Window + "/Header/Close");
+            Assert.Empty(UnityEngine.Object.FindObjectsOfType<MultiplayerWindow>());
+            Assert.NotNull(Game.Find("MainMenu/Lines/SingleGame"));
+        }
+
+        [Fact]
+        public void CreatingAGameAnnouncesTheMatchAndOpensTheLobbyWithTheHostsLine()
+        {
+            MultiplayerWindow window = HostGame("Wolves");
+
+            string[] names = null;
+            window.matchMaker.ListMatches(0, 10, "", list => names = list.matches.Select(m => m.name).ToArray());
+            Assert.Equal(new[] { "Wolves!0!0!localhost" }, names);
+            Assert.True(NetworkServer.active);
+            Assert.Equal("Player_One", Text(Window + "/Lobby/Player1/Nickname"));
+            Assert.Equal("", Text(Window + "/Lobby/Player2/Nickname"));
+            Assert.False(Game.Find(Window + "/Lobby/Start").GetComponent<Button>().interactable);
+            Assert.False(Game.Find(Window + "/Header/ServerBrowser").GetComponent<Button>().interactable);
+
+            Game.Click(Window + "/Lobby/Ready");
+            Assert.NotNull(Game.Find(Window + "/Lobby/Player1/Ready"));
+            Assert.True(Game.Find(Window + "/Lobby/Start").GetComponent<Button>().interactable);
+        }
+
+        [Fact]
+        public void StartingTheGameLoadsThePlaySceneWithTheLocalGamePlayerWhoStandsUpAndWalks()
+        {
+            HostGame("Wolves");
+            int errors = Engine.errorCount;
+            Game.Click(Window + "/Lobby/Ready");
+            Game.Click(Window + "/Lobby/Start");
+            Assert.NotNull(Game.Find("LoadingScreen"));
+            Game.Frames(5);
+
+            Assert.Equal(Host.Scenes.MultiplayerGameScene, Engine.activeScene);
+            GameObject player = GameObject.FindGameObjectWithTag("Player");
+            Assert.Equal("LocalPlayer", player.name);
+            Assert.Same(player, MultiplayerWindow.instance.LocalGamePlayer.gameObject);
+            Assert.True(player.GetComponent<NetworkIdentity>().isLocalPlayer);
+            Assert.Same(player, GUICanvasSoul.Instance.PlayerObject);
+            Assert.True(player.GetComponent<KeyboardNavigation>().enabled);
+            Assert.Null(GameObject.Find("MainMenu"));
+            Assert.Null(GameObject.Find("LoadingScreen(Clone)"));
+            Assert.Equal("StartCamp", AdapterWorldManager.GetInstance().gameWorld[20, 20].Id);
+            Assert.Equal(new Vector2i(20, 20), AdapterWorldManager.GetInstance().playerCurrPos);
+            Assert.Single(WorldBridge.instance.playersFinished);
+
+            Game.Frames(85);
+            Host.Program.Run("press Space");
+            Game.Frames(100);
+            Assert.True(player.GetComponent<ControlController>().standed);
+            Vector3 start = player.transform.position;
+            Host.Program.Run("hold D 100");
+            Assert.True(player.transform.position.x > start.x + 10f);
+            Assert.Equal(errors, Engine.errorCount);
+        }
+
+        [Fact]
+        public void AListedMatchIsJoinedAsFarAsOneProcessAllows()
+        {
+            var otherHost = new GameObject("OtherHost").AddComponent<NetworkMatch>();
+            otherHost.CreateMatch("Bears!1!1!10.0.0.7", 4, true, "secret", r => { });
+            MultiplayerWindow window = OpenWindow();
+
+            Game.Frames(10);
+            string line = Window + "/ServerBrowser/List/ServerLine";
+            Assert.Equal("Bears", Text(line + "/Name"));
+            Assert.Equal("10.0.0.7", Text(line + "/Address"));
+            Assert.Equal("1/4", Text(line + "/Players"));
+            Assert.Equal("YES", Text(line + "/PvP"));
+            Assert.True(Game.Find(line + "/Password").GetComponent<Image>().enabled);
+
+            Game.Click(line);
+            Assert.Null(window.client);
+            Game.Click(line);
+
+            Assert.True(window.client.isConnected);
+            Assert.False(NetworkServer.active);
+            Assert.Equal("JOIN GAME", Text(Window + "/Header/HostGame/Text"));
+            Assert.NotNull(Game.Find(Window + "/Lobby"));
+            Assert.Null(GameObject.Find("Start"));
+
+            Host.Program.Run("press Escape");
+            Assert.Null(window.client);
+            Assert.Equal("HOST GAME", Text(Window + "/Header/HostGame/Text"));
+            Assert.Equal("Bears", Text(line + "/Name"));
+        }
+    }
+}
