@@ -104,6 +104,7 @@ public class ThrowItemController : UnityPoolObject
 	public override void OnPush()
 	{
 		base.OnPush();
+		tileSeed = null;
 		m_Item = null;
 		count = 0;
 		m_ForceCoeff = m_DefaultForceCoeff;

@@ -86,7 +86,6 @@ public class UnityPoolObject : MonoBehaviour, IPoolObject<string>
 		UnityPoolManager.GetInstance().Push(ID, this);
 		myTransform.SetParent(parentTransform);
 		OnPush();
-		m_TileSeed = null;
 		m_StartTileSet = false;
 	}
 
