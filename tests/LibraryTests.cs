@@ -1,9 +1,9 @@
 // The outside libraries as the game uses them: JSON balance, BSON saves and A* paths.
-using System;
 using System.Globalization;
+using System.Linq;
 using Bson;
-using Pathfinding;
 using UnityEngine;
+using WorldGeneration;
 using Xunit;
 
 namespace Tests
@@ -52,30 +52,36 @@ namespace Tests
         }
 
         [Fact]
-        public void SeekerFindsAPathAroundAWallAndFailsOutsideTheGrid()
+        public void AWolfFindsItsWayAroundAWallToThePlayer()
         {
-            Engine.Reset();
-            GridGraph graph = new GameObject("A*").AddComponent<AstarPath>().astarData.gridGraph;
-            Assert.Same(graph, AstarPath.active.astarData.gridGraph);
-            graph.center = Vector3.zero;
-            graph.Width = graph.Depth = 20;
+            Random.InitState(7);
+            Game.Start();
+            Game.Click("MainMenu/Lines/SingleGame");
+            Game.Frames(90);
+            Host.Program.Run("press Space");
+            Game.Frames(100);
+            GameObject player = GameObject.FindGameObjectWithTag("Player");
+            GameWorld world = AdapterWorldManager.GetInstance().gameWorld;
+            TileSeed den = Enumerable.Range(0, world.HorizontalCount * world.VerticialCount)
+                .Select(i => world[i % world.HorizontalCount, i / world.HorizontalCount]).First(t => t.Id == "WolfDen");
+            player.transform.position = new Vector3(den.Pos.x * 50f + 25f, 0f, den.Pos.y * 50f + 25f);
+            Game.Frames(60);
+            WolfLogic wolf = Object.FindObjectsOfType<WolfLogic>().OrderBy(w => Vector3.Distance(w.transform.position, player.transform.position)).First();
             var wall = new GameObject("Wall");
-            wall.transform.position = new Vector3(0f, 1f, 0f);
-            wall.AddComponent<BoxCollider>().size = new Vector3(1f, 2f, 10f);
-            var creature = new GameObject("Wolf").AddComponent<Seeker>();
-            Vector3 start = new Vector3(-5f, 0f, 0f), end = new Vector3(5f, 0f, 0f);
-            Path found = null;
+            wall.transform.position = wolf.transform.position + new Vector3(3f, 1f, 0f);
+            Bounds blocked = new Bounds(wall.transform.position, new Vector3(1f, 2f, 8f));
+            wall.AddComponent<BoxCollider>().size = blocked.size;
+            player.transform.position = wolf.transform.position + new Vector3(6f, 0f, 0f);
 
-            creature.StartPath(start, end, p => found = p);
+            bool crossed = false;
+            for (int i = 0; i < 150 && Vector3.Distance(wolf.transform.position, player.transform.position) > 2.5f; i++)
+            {
+                Game.Frames(1);
+                crossed |= blocked.Contains(new Vector3(wolf.transform.position.x, blocked.center.y, wolf.transform.position.z));
+            }
 
-            Assert.False(found.error);
-            Assert.Equal(start, found.vectorPath[0]);
-            Assert.Equal(end, found.vectorPath[found.vectorPath.Count - 1]);
-            Assert.DoesNotContain(found.vectorPath, v => Math.Abs(v.x) <= 0.5f && Math.Abs(v.z) <= 5f);
-            Assert.Contains(found.vectorPath, v => Math.Abs(v.z) > 5f);
-
-            Assert.True(creature.StartPath(start, new Vector3(50f, 0f, 0f), p => found = p).error);
-            Assert.True(found.error);
+            Assert.True(Vector3.Distance(wolf.transform.position, player.transform.position) <= 2.5f);
+            Assert.False(crossed);
         }
     }
 }

@@ -24,7 +24,7 @@ namespace GameSaveSystem
     /// Maps a save name, the folder's last path part, to the folder's full path.
     /// </summary>
     private Dictionary<string, string> m_SaveList = new Dictionary<string, string>();
-    private string m_SaveFileDirectoryPath = Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments) + "/welnoDex/Wild8/Saves";
+    private string m_SaveFileDirectoryPath = Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments, Environment.SpecialFolderOption.DoNotVerify) + "/welnoDex/Wild8/Saves";
 
     public bool isHaveSave
     {
