@@ -279,6 +279,7 @@ public class MultiplayerWindow : NetworkLobbyManager
     public override void OnStartHost ()
     {
         base.OnStartHost();
+        gameCreated = true;
 
         CloseCreateGame();
         OpenLobby(false);

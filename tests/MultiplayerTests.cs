@@ -81,6 +81,14 @@ namespace Tests
             Game.Click(Window + "/Lobby/Ready");
             Assert.NotNull(Game.Find(Window + "/Lobby/Player1/Ready"));
             Assert.True(Game.Find(Window + "/Lobby/Start").GetComponent<Button>().interactable);
+
+            // Escape in the host's lobby cancels the game: the match and the host are stopped and the create page is back
+            UnityEngine.Networking.Match.NetworkMatch matchMaker = window.matchMaker;
+            Host.Program.Run("press Escape");
+            matchMaker.ListMatches(0, 10, "", list => names = list.matches.Select(m => m.name).ToArray());
+            Assert.Empty(names);
+            Assert.False(NetworkServer.active);
+            Assert.NotNull(Game.Find(Window + "/CreateGame"));
         }
 
         [Fact]
