@@ -35,6 +35,17 @@ namespace Tests
             return home;
         }
 
+        /// <summary>A new world from the main menu, past the controls overlay: the player has stood up.</summary>
+        public static GameObject StartStanding()
+        {
+            Start();
+            Click("MainMenu/Lines/SingleGame");
+            Frames(90);
+            Host.Program.Run("press Space");
+            Frames(100);
+            return GameObject.FindGameObjectWithTag("Player");
+        }
+
         public static void Frames(int count) { Host.Program.Frames(count); }
 
         public static GameObject Find(string path) { return Host.Program.Find(path); }

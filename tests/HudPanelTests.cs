@@ -12,16 +12,6 @@ namespace Tests
         const string Hud = "Canvas/HUD/GameInterface/";
         const string Console = Hud + "Console/";
 
-        static PlayerLogic StartStanding()
-        {
-            Game.Start();
-            Game.Click("MainMenu/Lines/SingleGame");
-            Game.Frames(90);
-            Host.Program.Run("press Space");
-            Game.Frames(100);
-            return GUICanvasSoul.Instance.GUICanvasPlayerLogic;
-        }
-
         static void Command(string text)
         {
             if (!GUICanvasSoul.Instance.consoleOpen) Game.Click(Console + "Button");
@@ -36,7 +26,7 @@ namespace Tests
         [Fact]
         public void TheConsoleRunsCommandsRejectsUnknownOnesAndKeepsItsHistory()
         {
-            PlayerLogic player = StartStanding();
+            PlayerLogic player = Game.StartStanding().GetComponent<PlayerLogic>();
             Command("item_Wood_5_add");
             Command("teleport_home");
             Assert.True(GUICanvasSoul.Instance.consoleOpen);
@@ -53,7 +43,7 @@ namespace Tests
         [Fact]
         public void SaveWorldFromTheConsoleIsWhatContinueLoads()
         {
-            PlayerLogic player = StartStanding();
+            PlayerLogic player = Game.StartStanding().GetComponent<PlayerLogic>();
             Host.Program.Run("hold D 100");
             Vector3 saved = player.transform.position;
             Command("item_Wood_5_add");
@@ -76,7 +66,7 @@ namespace Tests
         [Fact]
         public void TheTabButtonOpensTheTabWindowAndEscapeClosesIt()
         {
-            StartStanding();
+            Game.StartStanding();
             Game.Click(Hud + "Tab/Button");
             Assert.True(GUICanvasSoul.Instance.tabOpen);
             Assert.True(Game.Find(Hud + "Tab/TabWindow").activeInHierarchy);
@@ -89,7 +79,7 @@ namespace Tests
         [Fact]
         public void TheMapOpensOnMAndTheCompassAndClosesOnItsButtonAndEscape()
         {
-            StartStanding();
+            Game.StartStanding();
             Host.Program.Run("press M");
             var map = Game.Find(Hud + "map").GetComponent<Map.MapWindow>();
             Assert.NotNull(Game.Find(Hud + "map/MapScrollView/Content/Holder/20 - 20").GetComponent<Image>().sprite);
@@ -108,7 +98,7 @@ namespace Tests
         [Fact]
         public void FellingATreeShowsTheFirstWoodThoughtForFourSeconds()
         {
-            StartStanding();
+            Game.StartStanding();
             MiningLogic tree = Object.FindObjectsOfType<MiningLogic>().First(m => m.ActorID == "Tree");
             tree.Stat.GetStat("Health").Value = 0;
             Game.Frames(1);
@@ -120,7 +110,7 @@ namespace Tests
         [Fact]
         public void MessageLinesAndEffectIconsComeAndGo()
         {
-            StartStanding();
+            Game.StartStanding();
             Host.Program.Run("press W");
             Command("effect_Poison_add");
             Game.Frames(20);
@@ -135,7 +125,7 @@ namespace Tests
         [Fact]
         public void PointingAtAnInventoryItemShowsItsTooltip()
         {
-            StartStanding();
+            Game.StartStanding();
             Host.Program.Run("hover " + Hud + "Hotbar/Slot/Item");
             Assert.Equal(new[] { "STICK", "A DRY STICK. HOLD IT TO A FIRE TO MAKE A TORCH." }, Texts(Hud + "PopUpWindow"));
 
@@ -146,7 +136,7 @@ namespace Tests
         [Fact]
         public void DeathShowsTheDeathScreenWhoseButtonsRestartOrQuit()
         {
-            StartStanding();
+            Game.StartStanding();
             Command("stats_Health_0");
             Assert.True(GUICanvasSoul.Instance.playerIsDead);
             Assert.Equal(new[] { "YOU DIED", "DAYS SURVIVED: 1", "RESTART", "QUIT" }, Texts("Canvas/DeathMessage"));
@@ -170,7 +160,7 @@ namespace Tests
         [Fact]
         public void ShuteyeShowsItsWindowUntilThePlayerWakesUpAndOfflineItKills()
         {
-            PlayerLogic player = StartStanding();
+            PlayerLogic player = Game.StartStanding().GetComponent<PlayerLogic>();
             var network = new GameObject("NetworkManager").AddComponent<NetworkManager>();
             player.Stat.GetStat("Cold").Value = 0;
             Object.DestroyImmediate(network.gameObject);
@@ -194,7 +184,7 @@ namespace Tests
         [Fact]
         public void TheEndScreenFadesInAndEscapeReturnsToTheMainMenu()
         {
-            StartStanding();
+            Game.StartStanding();
             Command("endScreen");
             var screen = Game.Find("Canvas/EndScreen").GetComponent<CanvasGroup>();
             Assert.InRange(screen.alpha, 0f, 0.9f);

@@ -12,16 +12,6 @@ namespace Tests
 
         static PlayerInventory Inventory { get { return GUICanvasSoul.Instance.GUICanvasPlayerInventory; } }
 
-        /// <summary>A new world, past the controls overlay: the player has stood up.</summary>
-        static void StartStanding()
-        {
-            Game.Start();
-            Game.Click("MainMenu/Lines/SingleGame");
-            Game.Frames(90);
-            Host.Program.Run("press Space");
-            Game.Frames(100);
-        }
-
         static void Press(string key) { Host.Program.Run("press " + key); }
 
         static void Drag(string from, string to) { Host.Program.Run("drag " + Hud + from + " " + Hud + to); }
@@ -33,7 +23,7 @@ namespace Tests
         [Fact]
         public void HotkeysSelectASlotFEatsItsFoodAndDraggingMovesOrSwapsStacks()
         {
-            StartStanding();
+            Game.StartStanding();
             Assert.Equal("Item:Stick", Inventory.GetPeekItem(0).Id);
 
             Press("Alpha2");
@@ -58,7 +48,7 @@ namespace Tests
         [Fact]
         public void TheCraftWindowOpensOnceTheWorkshopIsLearnedAndCraftsAnUnlockedRecipeFromResources()
         {
-            StartStanding();
+            Game.StartStanding();
             PlayerStats stats = GUICanvasSoul.Instance.GUICanvasPlayerStats;
             Press("C");
             Assert.Null(GameObject.Find("CraftWindow(Clone)"));
@@ -99,7 +89,7 @@ namespace Tests
         [Fact]
         public void AWeaponDraggedFromTheHotbarIsEquippedAndDraggedBackIsTakenOff()
         {
-            StartStanding();
+            Game.StartStanding();
             MainEquipment equipment = GUICanvasSoul.Instance.GUICanvasPlayerLogic.GetEquipment;
             Inventory.AddItem("Item:Club", 1);
             Press("V");
@@ -129,7 +119,7 @@ namespace Tests
         [Fact]
         public void TheBuildWindowPlacesAnAffordableShelterWhoseWindowResearchesTheCampfireBuiltNext()
         {
-            StartStanding();
+            Game.StartStanding();
             PlayerStats stats = GUICanvasSoul.Instance.GUICanvasPlayerStats;
             BuildConstruct builds = GUICanvasSoul.Instance.GUICanvasPlayerLogic.buildConstruct;
             Press("B");
@@ -169,7 +159,7 @@ namespace Tests
         [Fact]
         public void ThreeShelterSkillsOfferTheUpgradeWhichRaisesTheShelterAndOpensItsStorage()
         {
-            StartStanding();
+            Game.StartStanding();
             PlayerLogic player = GUICanvasSoul.Instance.GUICanvasPlayerLogic;
             player.buildConstruct.BuildObject("shelter", 1, player, null, null);
             BuildObject shelter = player.buildConstruct.BuildedBuilds["shelter"];

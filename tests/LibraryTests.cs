@@ -55,12 +55,7 @@ namespace Tests
         public void AWolfFindsItsWayAroundAWallToThePlayer()
         {
             Random.InitState(7);
-            Game.Start();
-            Game.Click("MainMenu/Lines/SingleGame");
-            Game.Frames(90);
-            Host.Program.Run("press Space");
-            Game.Frames(100);
-            GameObject player = GameObject.FindGameObjectWithTag("Player");
+            GameObject player = Game.StartStanding();
             GameWorld world = AdapterWorldManager.GetInstance().gameWorld;
             TileSeed den = Enumerable.Range(0, world.HorizontalCount * world.VerticialCount)
                 .Select(i => world[i % world.HorizontalCount, i / world.HorizontalCount]).First(t => t.Id == "WolfDen");

@@ -7,17 +7,6 @@ namespace Tests
 {
     public class PlaySceneTests
     {
-        /// <summary>From the main menu into a new world, then past the controls overlay: the player has stood up.</summary>
-        static GameObject StartStanding()
-        {
-            Game.Start();
-            Game.Click("MainMenu/Lines/SingleGame");
-            Game.Frames(90);
-            Host.Program.Run("press Space");
-            Game.Frames(100);
-            return GameObject.FindGameObjectWithTag("Player");
-        }
-
         static string[] ShownTiles()
         {
             return AdapterWorldManager.GetInstance().activeTiles.Select(t => t.ToString()).OrderBy(t => t).ToArray();
@@ -62,7 +51,7 @@ namespace Tests
         [Fact]
         public void WalkingMovesThePlayerTheCameraFollowsAndTilesStream()
         {
-            GameObject player = StartStanding();
+            GameObject player = Game.StartStanding();
             Vector3 start = player.transform.position;
             string[] tilesBefore = ShownTiles();
 
@@ -81,7 +70,7 @@ namespace Tests
         [Fact]
         public void ATileWithEffectsAppliesThemWhileThePlayerIsOnIt()
         {
-            GameObject player = StartStanding();
+            GameObject player = Game.StartStanding();
             GameWorld world = AdapterWorldManager.GetInstance().gameWorld;
             TileSeed rocks = Enumerable.Range(4, 30).Select(x => world[x, 3]).First(t => t.effectList.Count > 0 && world[t.Pos.x, 4].effectList.Count == 0);
             EffectsController effects = player.GetComponent<PlayerStats>().effectsController;
@@ -100,7 +89,7 @@ namespace Tests
         [Fact]
         public void EscapePausesAndThePauseMenuContinuesOrQuitsToTheMainMenu()
         {
-            StartStanding();
+            Game.StartStanding();
 
             Host.Program.Run("press Escape");
             Assert.Equal(0f, Time.timeScale);

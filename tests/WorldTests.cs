@@ -14,13 +14,9 @@ namespace Tests
         static GameObject StartStanding()
         {
             Random.InitState(7);
-            Game.Start();
-            Game.Click("MainMenu/Lines/SingleGame");
-            Game.Frames(90);
-            Host.Program.Run("press Space");
-            Game.Frames(100);
+            GameObject player = Game.StartStanding();
             s_Errors = Engine.errorCount;
-            return GameObject.FindGameObjectWithTag("Player");
+            return player;
         }
 
         /// <summary>Points the mouse at a world point, as the player would.</summary>
