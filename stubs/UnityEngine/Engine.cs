@@ -20,7 +20,7 @@ namespace UnityEngine
         static readonly Dictionary<string, Action> s_Scenes = new Dictionary<string, Action>();
         static readonly Dictionary<string, Func<GameObject>> s_PrefabBuilders = new Dictionary<string, Func<GameObject>>();
         static readonly Dictionary<string, GameObject> s_Prefabs = new Dictionary<string, GameObject>();
-        static readonly Dictionary<string, MethodInfo> s_Methods = new Dictionary<string, MethodInfo>();
+        static readonly Dictionary<(Type, string, int), MethodInfo> s_Methods = new Dictionary<(Type, string, int), MethodInfo>();
         static int s_LoadDepth, s_AssetDepth;
         static string s_PendingScene;
 
@@ -188,7 +188,7 @@ namespace UnityEngine
 
         internal static MethodInfo FindMethod(Type type, string name, int argc)
         {
-            string key = type.FullName + ":" + name + ":" + argc;
+            var key = (type, name, argc);
             MethodInfo found;
             if (s_Methods.TryGetValue(key, out found)) return found;
             for (Type t = type; t != null && found == null; t = t.BaseType)
