@@ -34,7 +34,6 @@ namespace UnityEngine
 
         public static void RegisterScene(string name, Action build) { s_Scenes[name] = build; }
         public static void RegisterPrefab(string path, Func<GameObject> build) { s_PrefabBuilders[path] = build; }
-        public static bool HasScene(string name) { return s_Scenes.ContainsKey(name); }
 
         /// <summary>The prefab registered under a Resources path: an inactive template built once, or null.</summary>
         public static GameObject Prefab(string path)
@@ -203,7 +202,7 @@ namespace UnityEngine
         }
 
         /// <summary>Calls a message method by name on a component; exceptions are logged. Returns whether it exists.</summary>
-        internal static bool Send(Component c, string name, object[] args = null, bool any = false)
+        internal static bool Send(Component c, string name, object[] args = null)
         {
             args = args ?? new object[0];
             MethodInfo m = FindMethod(c.GetType(), name, args.Length);

@@ -142,7 +142,7 @@ namespace UnityEngine
             bool received = false;
             foreach (Component c in m_Components.ToArray())
                 if (c is Behaviour && !c.m_Destroyed)
-                    received |= Engine.Send(c, methodName, value == null ? new object[0] : new[] { value }, true);
+                    received |= Engine.Send(c, methodName, value == null ? new object[0] : new[] { value });
             if (!received && options == SendMessageOptions.RequireReceiver)
                 Debug.LogError("SendMessage " + methodName + " has no receiver!");
         }
@@ -150,10 +150,6 @@ namespace UnityEngine
         public static GameObject FindGameObjectWithTag(string tag)
         {
             return Engine.LiveObjects().FirstOrDefault(g => g.tag == tag && g.activeInHierarchy);
-        }
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-        {
-            return Engine.LiveObjects().Where(g => g.tag == tag && g.activeInHierarchy).ToArray();
         }
         public static GameObject Find(string name)
         {
@@ -222,7 +218,6 @@ namespace UnityEngine
         public void Invoke(string methodName, float time) { Engine.Invoke(this, methodName, time); }
         public void CancelInvoke() { Engine.CancelInvoke(this, null); }
         public void CancelInvoke(string methodName) { Engine.CancelInvoke(this, methodName); }
-        public static void print(object message) { Debug.Log(message); }
     }
 
     public class YieldInstruction { }

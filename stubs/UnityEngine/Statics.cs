@@ -15,7 +15,6 @@ namespace UnityEngine
         public static float unscaledDeltaTime { get; private set; }
         public static float time { get; private set; }
         public static float unscaledTime { get; private set; }
-        public static float realtimeSinceStartup { get { return unscaledTime; } }
         public static int frameCount { get { return Engine.frame; } }
         public static float timeScale { get { return s_TimeScale; } set { s_TimeScale = value; } }
         internal static void Advance(float frameTime)
@@ -38,7 +37,6 @@ namespace UnityEngine
         public static void LogError(object message) { Write(LogType.Error, message); }
         public static void LogError(object message, Object context) { Write(LogType.Error, message); }
         public static void LogException(Exception e) { Write(LogType.Exception, e); }
-        public static void LogFormat(string format, params object[] args) { Write(LogType.Log, string.Format(format, args)); }
         public static void LogWarningFormat(string format, params object[] args) { Write(LogType.Warning, string.Format(format, args)); }
         public static void LogErrorFormat(string format, params object[] args) { Write(LogType.Error, string.Format(format, args)); }
         public static void DrawRay(Vector3 start, Vector3 dir) { }
@@ -63,7 +61,6 @@ namespace UnityEngine
         internal static void RaiseLog(string text, LogType type) { logMessageReceived?.Invoke(text, "", type); }
         public static string loadedLevelName { get { return Engine.activeScene; } }
         public static bool isPlaying { get { return true; } }
-        public static string persistentDataPath { get { return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".headless-game"); } }
         public static void Quit() { Engine.quitRequested = true; }
     }
 
@@ -79,7 +76,6 @@ namespace UnityEngine
     {
         /// <summary>The texture last set as the cursor (kept so the host can show it).</summary>
         public static Texture2D current { get; private set; }
-        public static bool visible { get; set; } = true;
         public static void SetCursor(Texture2D texture, Vector2 hotspot, CursorMode cursorMode) { current = texture; }
     }
 
@@ -88,7 +84,6 @@ namespace UnityEngine
         public static Material skybox { get; set; }
         public static Color ambientLight { get; set; }
         public static Color fogColor { get; set; }
-        public static bool fog { get; set; }
     }
 
     /// <summary>Keyboard and mouse state for the current frame, fed by the host.</summary>
@@ -101,7 +96,6 @@ namespace UnityEngine
         public static Vector3 mousePosition { get; set; }
         public static void SetKey(KeyCode key, bool down) { if (down) s_Held.Add(key); else s_Held.Remove(key); }
         public static void SetScroll(float delta) { s_Scroll = delta; }
-        public static void ReleaseAll() { s_Held.Clear(); }
         internal static void EndFrame()
         {
             s_Previous.Clear();
@@ -213,10 +207,6 @@ namespace UnityEngine
         public static string GetString(string key) { return GetString(key, ""); }
         public static string GetString(string key, string defaultValue) { string v; return Values.TryGetValue(key, out v) ? v : defaultValue; }
         public static void SetString(string key, string value) { Values[key] = value; Save(); }
-        public static int GetInt(string key, int defaultValue = 0) { int v; return int.TryParse(GetString(key, ""), out v) ? v : defaultValue; }
-        public static void SetInt(string key, int value) { SetString(key, value.ToString()); }
-        public static bool HasKey(string key) { return Values.ContainsKey(key); }
-        public static void DeleteKey(string key) { Values.Remove(key); Save(); }
         public static void Save() { File.WriteAllLines(FilePath, Values.Select(p => p.Key + "=" + p.Value)); }
     }
 
