@@ -51,10 +51,8 @@ namespace Host
 
         static Button HudButton(GameObject parent, string name, string sprite, Object target, string method, params object[] args)
         {
-            GameObject go = Ui(name, parent.transform);
-            go.AddComponent<Image>().sprite = Resources.Load<Sprite>(sprite);
-            var button = go.AddComponent<Button>();
-            button.onClick.AddPersistentListener(target, method, args);
+            Button button = Button(parent, name, target, method, args);
+            button.GetComponent<Image>().sprite = Resources.Load<Sprite>(sprite);
             return button;
         }
 

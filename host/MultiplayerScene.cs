@@ -29,11 +29,6 @@ namespace Host
             NetworkObject("CreatureManager").AddComponent<CreatureManager>();
         }
 
-        /// <summary>The player prefab's network components (none are shared: they are on the game player only).</summary>
-        public static void Player(GameObject player)
-        {
-        }
-
         /// <summary>A creature's network parts (CreatureTransform does nothing in single player).</summary>
         public static void Creature(GameObject creature)
         {
@@ -265,11 +260,8 @@ namespace Host
         /// <summary>A button with a plain caption (the window's own texts are not localized: the code writes English into them).</summary>
         static Button TextButton(GameObject parent, string name, string caption, Object target, string method)
         {
-            GameObject go = Ui(name, parent.transform);
-            go.AddComponent<Image>();
-            var button = go.AddComponent<Button>();
-            button.onClick.AddPersistentListener(target, method);
-            Ui("Text", go.transform).AddComponent<Text>().text = caption;
+            Button button = Button(parent, name, target, method);
+            Ui("Text", button.transform).AddComponent<Text>().text = caption;
             return button;
         }
 

@@ -109,7 +109,6 @@ namespace Host
             states.States = new[] { Child(critical, "State1"), Child(critical, "State2"), Child(critical, "State3") };
             var control = go.AddComponent<ControlController>();
             control.currentControlType = ControlController.ControlType.KeyboardNavigation;
-            MultiplayerScene.Player(go);
             return go;
         }
 
