@@ -278,7 +278,8 @@ namespace Host
 
         /// <summary>
         /// The house: a trigger volume (entering starts its quest), stage 0 (the ground floor, with a cupboard to search) and stage 1
-        /// (the attic), and the front door with the volumes just inside and outside it that show and hide the ground floor.
+        /// (the attic), the secret room's console (used, it ends the game), and the front door with the volumes just inside and outside
+        /// it that show and hide the ground floor (the outside one, the house's entrance, also brings the player's thought on it).
         /// </summary>
         static GameObject House()
         {
@@ -301,6 +302,23 @@ namespace Host
             cupboard.transform.SetParent(stages[0].transform, true);
             Set(house, "stages", stages);
 
+            GameObject room = Child(go, "SecretRoom");
+            room.transform.localPosition = new Vector3(-2f, 0f, 2f);
+            GameObject console = Child(room, "Console");
+            console.layer = LayerMask.NameToLayer("Usable");
+            console.AddComponent<BoxCollider>().size = new Vector3(1f, 1.2f, 0.6f);
+            console.AddComponent<Usable>();
+            var blink = console.AddComponent<EmissionMaterialBlink>();
+            var screens = new List<Material> { Resources.Load<Material>("Materials/SecretRoom/Screen1"), Resources.Load<Material>("Materials/SecretRoom/Screen2") };
+            console.AddComponent<MeshRenderer>().sharedMaterials = screens.ToArray();
+            var lamps = new List<Light> { Child(room, "Lamp1").AddComponent<Light>(), Child(room, "Lamp2").AddComponent<Light>() };
+            lamps.ForEach(lamp => lamp.intensity = 0f);
+            Set(blink, "mainMat", Resources.Load<Material>("Materials/SecretRoom/Walls"));
+            Set(blink, "mainColor", Color.white);
+            Set(blink, "Lights", lamps);
+            Set(blink, "Materials", screens);
+            Set(blink, "MatColors", new List<Color> { Color.green, Color.red });
+
             GameObject door = Child(go, "Door");
             door.layer = LayerMask.NameToLayer("Door");
             door.transform.localPosition = new Vector3(0f, 0f, -4f);
@@ -312,7 +330,9 @@ namespace Host
             pivot.AddComponent<MeshRenderer>();
             Set(doorUsable, "m_DoorPivot", pivot.transform);
             Set(doorUsable, "m_EntryCollider", Volume(door, "Entry", 2f));
-            Set(doorUsable, "m_ExitCollider", Volume(door, "Exit", -2f));
+            BoxCollider entrance = Volume(door, "Exit", -2f);
+            Set(entrance.gameObject.AddComponent<Assets.Scripts.MindShowTrigger>(), "m_MindId", "HouseFound");
+            Set(doorUsable, "m_ExitCollider", entrance);
             Set(doorUsable, "viewStage", stages[0]);
             Set(house, "m_Door", doorUsable);
             return go;
@@ -353,13 +373,13 @@ namespace Host
         static GameObject Trap(string id)
         {
             var go = new GameObject(id);
+            go.AddComponent<UnityPoolObject>().ID = id;
             Child(go, "Light").AddComponent<Light>().color = Color.green;
             GameObject trap = Child(go, "Trap");
             var trigger = trap.AddComponent<SphereCollider>();
             trigger.isTrigger = true;
             trigger.radius = 1f;
             var controller = trap.AddComponent<TrapController>();
-            controller.ID = id;
             Set(controller, "AvailvableIds", new List<string> { "Wolf", "Hare", "Deer", "Boar" });
             Set(controller, "coll", trigger);
             Child(trap, "Model").AddComponent<MeshRenderer>();

@@ -216,6 +216,7 @@ namespace Tests
         {
             GameObject player = StartStanding();
             GoTo(player, "HouseTile", new Vector3(0f, 0f, -7.5f));
+            Assert.Equal("A HOUSE! MAYBE THERE IS FOOD INSIDE.", Object.FindObjectOfType<MindClasses.MindWindow>().GetComponentInChildren<UnityEngine.UI.Text>().text);
             var house = Object.FindObjectOfType<House.HouseObject>();
             var door = house.GetComponentInChildren<House.Door>();
 
@@ -232,21 +233,42 @@ namespace Tests
         }
 
         [Fact]
-        public void ATrapArmsWhenThePlayerStepsOnItAndKillsAHareThatComesNear()
+        public void TheSecretRoomsConsoleFlickersTheRoomHidesTheHudAndBringsTheEndScreen()
         {
             GameObject player = StartStanding();
-            var trap = (GameObject)Object.Instantiate(Resources.Load("Prefabs/Traps/SnareTrap"), player.transform.position + new Vector3(0f, 0f, 3f), Quaternion.identity);
+            GoTo(player, "HouseTile", new Vector3(0f, 0f, -7.5f));
+            var console = Object.FindObjectOfType<EmissionMaterialBlink>();
+            Material[] screens = console.GetComponent<Renderer>().sharedMaterials;
+            player.transform.position = console.transform.position - new Vector3(0f, 0f, 2f);
+            Game.Frames(10);
+
+            Swing(console.transform.position);
+            Assert.All(console.transform.parent.GetComponentsInChildren<Light>(), lamp => Assert.Equal(1f, lamp.intensity));
+            Game.Frames(20);
+            Assert.False(GUICanvasSoul.Instance.transform.GetChild(0).gameObject.activeSelf);
+            Assert.Contains(screens, screen => screen.GetColor("_EmissionColor") != Color.black);
+            Game.Frames(30);
+            Assert.NotNull(Game.Find("Canvas/EndScreen"));
+        }
+
+        [Fact]
+        public void ATrapOnTheWolfDenArmsWhenThePlayerStepsOnItAndKillsAWolfThatComesNear()
+        {
+            GameObject player = StartStanding();
+            TileSeed den = GoTo(player, "WolfDen", Vector3.zero);
+            GameObject trap = Object.FindObjectOfType<TrapController>().transform.parent.gameObject;
+            player.transform.position = trap.transform.position - new Vector3(0f, 0f, 3f);
+            Game.Frames(2);
             Aim(trap.transform.position);
             Host.Program.Run("hold W 25");
             Assert.Equal(Color.red, trap.GetComponentInChildren<Light>().color);
 
-            CreatureLogic hare = Object.FindObjectsOfType<CreatureLogic>().First(c => c.ActorID == "Hare");
-            hare.transform.position = trap.transform.position + new Vector3(4f, 0f, 0f);
-            Game.Frames(2);
-            hare.transform.position = trap.transform.position + new Vector3(1f, 0f, 0f);
-            Game.Frames(30);
-            Assert.True(hare.IsDead);
-            Assert.True(trap == null);
+            WolfLogic wolf = Object.FindObjectsOfType<WolfLogic>().First();
+            wolf.transform.position = trap.transform.position;
+            Game.Frames(5);
+            Assert.True(wolf.IsDead);
+            Assert.False(trap.activeSelf);
+            Assert.False(den.objectsData.ContainsKey(trap.name));
         }
 
         [Fact]
