@@ -56,9 +56,11 @@ namespace Host
             var selector = new GameObject("Selector").AddComponent<SelecterController>();
             Ui("Projector", null).transform.SetParent(selector.transform);
             selector.transform.GetChild(0).gameObject.AddComponent<Projector>();
+            foreach (string cursor in new[] { "cursorPickUp", "cursorDefault", "cursorMiningWood", "cursorMiningStone", "cursorAttack", "inHouse" })
+                Set(selector, cursor, Resources.Load<Texture2D>("Textures/Cursors/" + cursor));
             Set(playerLogic, "selector", selector);
 
-            Camera(player.transform);
+            player.GetComponentInChildren<CriticalStateScript>().CameraTransform = Camera(player.transform);
             DayNight();
             if (multiplayer) MultiplayerScene.PlayScene(player);
             new GameObject("Weather").AddComponent<WeatherController>();
@@ -71,13 +73,13 @@ namespace Host
             canvas.transform.SetAsFirstSibling();
         }
 
-        static void Camera(Transform player)
+        static Transform Camera(Transform player)
         {
             var rig = new GameObject("CameraRig");
             rig.transform.position = player.position;
             var go = new GameObject("Main Camera") { tag = "MainCamera" };
             go.transform.SetParent(rig.transform);
-            go.transform.localPosition = new Vector3(0f, 20f, -20f);
+            go.transform.localPosition = new Vector3(0f, 16f, -16f); // 22.6 from the player: clicks reach 30, past the 5-unit use reach
             go.transform.localRotation = Quaternion.Euler(45f, 0f, 0f);
             go.AddComponent<Camera>();
             var animator = go.AddComponent<Animator>();
@@ -90,13 +92,21 @@ namespace Host
             Set(movement, "m_Target", player);
             go.AddComponent<VignetteAndChromaticAberration>();
             go.AddComponent<BlurOptimized>();
+            return go.transform;
         }
 
         static void DayNight()
         {
             var go = new GameObject("DayNight");
             var control = go.AddComponent<DayNightControl>();
-            Invoke(control, "Reset");
+            control.dayCycleLength = 120f;
+            control.hoursPerDay = 24f;
+            control.dawnTimeOffset = 3f;
+            control.fullDark = new Color(0.1254902f, 0.10980392f, 0.18039216f);
+            control.fullLight = new Color(0.99215686f, 0.972549f, 0.8745098f);
+            control.dawnFog = new Color(0.52156866f, 0.4862745f, 0.40000001f);
+            control.dayFog = new Color(0.7058824f, 0.8156863f, 0.81960785f);
+            control.nightFog = new Color(0.047058824f, 0.05882353f, 0.35686275f);
             Set(control, "sunLight", Light(go, "Sun"));
             Set(control, "moonLight", Light(go, "Moon"));
             control.rimLight = Light(go, "Rim");
@@ -170,10 +180,10 @@ namespace Host
             controlsAnimator.updateMode = AnimatorUpdateMode.UnscaledTime;
             controlsAnimator.AddState("Closed");
             controlsAnimator.AddState("Opening", 1f).AddEvent(1f, "OpenStop")
-                .AddCurve("gameUICGfloat", 1f, 0f).AddCurve("introTextCGfloat", 0f, 1f).AddCurve("cameraVignettefloat", 0f, 3.5f)
+                .AddCurve("gameUICGfloat", 1f, 0f).AddCurve("introTextCGfloat", 1f, 0f).AddCurve("cameraVignettefloat", 0f, 3.5f)
                 .AddCurve("cameraBlurDownsamplefloat", 0f, 1f).AddCurve("cameraBlurSizefloat", 0f, 3f).AddCurve("cameraBlurIterationsfloat", 0f, 2f);
             controlsAnimator.AddState("Closing", 1f).AddEvent(1f, "CloseStop")
-                .AddCurve("gameUICGfloat", 0f, 1f).AddCurve("introTextCGfloat", 1f, 0f).AddCurve("cameraVignettefloat", 3.5f, 0f)
+                .AddCurve("gameUICGfloat", 0f, 1f).AddCurve("introTextCGfloat", 0f, 1f).AddCurve("cameraVignettefloat", 3.5f, 0f)
                 .AddCurve("cameraBlurDownsamplefloat", 1f, 0f).AddCurve("cameraBlurSizefloat", 3f, 0f).AddCurve("cameraBlurIterationsfloat", 2f, 0f);
             controlsAnimator.AddTransition(null, "Opening", null, "Open", true);
             controlsAnimator.AddTransition("Opening", "Closing", null, "Open", false);
@@ -262,11 +272,6 @@ namespace Host
             controlsWindow.SetActive(false);
             Set(pause, "m_ControlsWindow", controlsWindow);
             return menu;
-        }
-
-        static void Invoke(object target, string method)
-        {
-            target.GetType().GetMethod(method, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).Invoke(target, null);
         }
     }
 }

@@ -55,6 +55,8 @@ namespace Host
                 case "wait": Frames(int.Parse(words[1])); break;
                 case "press": Hold(Key(words[1]), 1); break;
                 case "hold": Hold(Key(words[1]), int.Parse(words[2])); break;
+                case "down": Input.SetKey(Key(words[1]), true); Frames(1); break;
+                case "up": Input.SetKey(Key(words[1]), false); Frames(1); break;
                 case "click": PointerDriver.Click(Find(words[1])); Frames(1); break;
                 case "drag": PointerDriver.Drag(Find(words[1]), Find(words[2])); Frames(1); break;
                 case "mouse": Input.mousePosition = new Vector3(float.Parse(words[1]), float.Parse(words[2]), 0f); Frames(1); break;

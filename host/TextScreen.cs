@@ -26,6 +26,7 @@ namespace Host
                 var stats = player.GetComponent<PlayerStats>();
                 foreach (string stat in new[] { "Health", "Stamina", "Hunger", "Cold" })
                     sb.Append(", " + stat + " " + stats.GetStat(stat).Value.ToString("0"));
+                if (Cursor.current != null) sb.Append(", cursor " + Cursor.current.name);
                 sb.AppendLine();
             }
             if (Camera.main != null) sb.AppendLine("camera at " + Camera.main.transform.position + " facing " + Camera.main.transform.eulerAngles);

@@ -29,10 +29,10 @@ namespace Host
             Engine.RegisterPrefab("Prefabs/Environment/Rock01", () => Obstacle("Rock01", 2f));
             Engine.RegisterPrefab("Prefabs/Environment/PlaneTail01", PlaneTail);
             Engine.RegisterPrefab("Prefabs/Houses/House01", House);
-            Engine.RegisterPrefab("Prefabs/Creatures/Wolf", () => Creature<WolfLogic, AggressiveType>("Wolf", 6f, 12f));
-            Engine.RegisterPrefab("Prefabs/Creatures/Hare", () => Creature<CreatureLogic, CowardType>("Hare", 0f, 0f));
-            Engine.RegisterPrefab("Prefabs/Creatures/Deer", () => Creature<CreatureLogic, CowardType>("Deer", 0f, 0f));
-            Engine.RegisterPrefab("Prefabs/Creatures/Boar", () => Creature<CreatureLogic, PassiveType>("Boar", 5f, 10f));
+            Engine.RegisterPrefab("Prefabs/Creatures/Wolf", () => Creature<WolfLogic, AggressiveType>("Wolf", 60f, 5f, 6f, 12f));
+            Engine.RegisterPrefab("Prefabs/Creatures/Hare", () => Creature<CreatureLogic, CowardType>("Hare", 20f, 6f, 0f, 0f));
+            Engine.RegisterPrefab("Prefabs/Creatures/Deer", () => Creature<CreatureLogic, CowardType>("Deer", 50f, 6f, 0f, 0f));
+            Engine.RegisterPrefab("Prefabs/Creatures/Boar", () => Creature<CreatureLogic, PassiveType>("Boar", 80f, 4f, 5f, 10f));
             Engine.RegisterPrefab("Prefabs/Items/ThrowItem", ThrowItem);
             foreach (string item in new[] { "CannedFood", "Flask" }) { string id = item; Engine.RegisterPrefab("Prefabs/Items/" + id, () => Model(id)); }
             foreach (string[] w in Weapons) { string[] weapon = w; Engine.RegisterPrefab("Prefabs/Weapons/" + weapon[0], () => Weapon(weapon[0], float.Parse(weapon[1], System.Globalization.CultureInfo.InvariantCulture))); }
@@ -79,7 +79,8 @@ namespace Host
             animator.AddState("Dodge", 0.5f, "DontMove").AddEvent(0f, "OnDodgeStart").AddEvent(0.5f, "OnDodgeEnd").next = "Idle";
             animator.AddState("Stun", 1f, "DontMove").next = "Idle";
             animator.AddState("Eating", 1f).next = "Idle";
-            foreach (string trigger in new[] { "Attack", "Throw", "Dodge", "Stun", "Eating" }) animator.AddTransition(null, trigger, trigger);
+            foreach (string trigger in new[] { "Attack", "Dodge", "Stun" }) animator.AddTransition(null, trigger, trigger);
+            foreach (string trigger in new[] { "Throw", "Eating" }) animator.AddTransition("Idle", trigger, trigger);
             animator.AddTransition(null, "Lying", "Lie");
             animator.AddTransition("Lying", "StandingUp", "StandUp");
             animator.defaultState = "Idle";
@@ -107,6 +108,7 @@ namespace Host
             GameObject critical = Child(go, "CriticalState");
             var states = critical.AddComponent<CriticalStateScript>();
             states.States = new[] { Child(critical, "State1"), Child(critical, "State2"), Child(critical, "State3") };
+            foreach (GameObject state in states.States) state.SetActive(false);
             var control = go.AddComponent<ControlController>();
             control.currentControlType = ControlController.ControlType.KeyboardNavigation;
             return go;
@@ -169,13 +171,16 @@ namespace Host
         }
 
         /// <summary>A creature; its stats hold the balance values, as the prefab's inspector did (tiles copy them into their records).</summary>
-        static GameObject Creature<TLogic, TType>(string id, float minBite, float maxBite) where TLogic : CreatureLogic where TType : AIBase
+        static GameObject Creature<TLogic, TType>(string id, float health, float speed, float minBite, float maxBite) where TLogic : CreatureLogic where TType : AIBase
         {
             var go = new GameObject(id) { tag = "Enemy", layer = LayerMask.NameToLayer("Enemy") };
             go.AddComponent<CreatureInventory>();
             var stats = go.AddComponent<ActorStats>();
-            JSONObject balance = Singleton<SceneObjectSystem>.GetInstance().GetData[id]["Stats"];
-            foreach (string stat in new[] { "Health", "Speed", "AttackSpeed" }) stats.GetStat(stat).Init(balance[stat]);
+            stats.Health.MaxValue = stats.Health.BaseValue = health;
+            stats.Speed.MaxValue = 20f;
+            stats.Speed.BaseValue = speed;
+            stats.AttackSpeed.MaxValue = 3f;
+            stats.AttackSpeed.BaseValue = 1f;
             stats.AttackForce.MinValue = minBite;
             stats.AttackForce.MaxValue = maxBite;
             go.AddComponent<MainEquipment>();
@@ -205,6 +210,7 @@ namespace Host
             mouth.AddComponent<AttackSender>();
 
             GameObject eyes = Child(go, "EnemyDetection");
+            eyes.tag = "Vision";
             eyes.transform.localPosition = new Vector3(0f, 1f, 0.6f);
             var sight = eyes.AddComponent<SphereCollider>();
             sight.isTrigger = true;
@@ -377,6 +383,7 @@ namespace Host
             collider.enabled = false;
             blade.AddComponent<AttackSender>();
             blade.AddComponent<MeshRenderer>();
+            if (id == "Torch") go.AddComponent<DurabilityDecrease>();
             return go;
         }
 
@@ -414,10 +421,11 @@ namespace Host
             var go = new GameObject("Punch");
             var animator = go.AddComponent<Animator>();
             animator.AddState("Idle");
-            animator.AddState("Default", 0.5f).next = "Idle";
-            animator.AddState("Crit", 0.5f).next = "Idle";
+            animator.AddState("Default", 0.5f).AddEvent(0.5f, "Push").next = "Idle";
+            animator.AddState("Crit", 0.5f).AddEvent(0.5f, "Push").next = "Idle";
             animator.AddTransition(null, "Default", "Default");
             animator.AddTransition(null, "Crit", "Crit");
+            animator.defaultState = "Idle";
             go.AddComponent<PunchEffect>().ID = "Punch";
             return go;
         }
@@ -432,6 +440,9 @@ namespace Host
             controller.ID = "PopUpWorldText";
             Set(controller, "textObj", text);
             Set(controller, "imageObj", image);
+            var animator = go.AddComponent<Animator>();
+            animator.AddState("Show", 2f).AddCurve("alpha", 1f, 0f).AddEvent(2f, "Push");
+            animator.defaultState = "Show";
             return go;
         }
 
