@@ -28,6 +28,7 @@ namespace Host
         {
             CultureInfo.DefaultThreadCurrentCulture = CultureInfo.InvariantCulture;
             CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+            Physics.queriesHitTriggers = false; // the project's physics settings: rays pass through trigger volumes such as sight spheres
             Scenes.Register();
             InitializeGame.GetInstance();
             Engine.LoadScene("MainMenu");

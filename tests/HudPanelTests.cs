@@ -123,6 +123,24 @@ namespace Tests
         }
 
         [Fact]
+        public void AWorldTextPopupFadesGoesBackToThePoolAndIsReused()
+        {
+            Game.StartStanding();
+            Command("effect_Poison_add");
+            Game.Frames(10);
+            var popup = Object.FindObjectsOfType<PopUpWorldTextController>().Single();
+            Text text = popup.GetComponentInChildren<Text>();
+            Assert.Equal("Poison", text.text);
+            Assert.InRange(text.color.a, 0.5f, 0.99f);
+
+            Game.Frames(60);
+            Assert.False(popup.gameObject.activeSelf);
+            Command("woodstone");
+            Assert.Same(popup, Object.FindObjectsOfType<PopUpWorldTextController>().Single());
+            Assert.True(popup.gameObject.activeSelf);
+        }
+
+        [Fact]
         public void PointingAtAnInventoryItemShowsItsTooltip()
         {
             Game.StartStanding();

@@ -46,6 +46,20 @@ namespace Tests
             Assert.True(control.standed);
             Assert.True(GUICanvasSoul.Instance.controlsTutorialIsOver);
             Assert.Null(GameObject.Find("ControlsUI"));
+            Assert.Equal(1f, GUICanvasSoul.Instance.introText.GetComponent<CanvasGroup>().alpha);
+        }
+
+        [Fact]
+        public void CriticalStateIconsStartHiddenAndTheLowHealthOneFacesTheCamera()
+        {
+            GameObject player = Game.StartStanding();
+            var critical = player.GetComponentInChildren<CriticalStateScript>();
+            Assert.False(critical.States[0].activeSelf);
+
+            player.GetComponent<PlayerStats>().Health.Value = 20f;
+            Game.Frames(2);
+            Assert.True(critical.States[0].activeSelf);
+            Assert.InRange(Vector3.Distance(Camera.main.transform.forward, critical.transform.forward), 0f, 0.05f);
         }
 
         [Fact]

@@ -33,6 +33,14 @@ namespace Tests
             Game.Frames(20);
         }
 
+        /// <summary>The item into the third hotbar slot, selected and used (worn or held).</summary>
+        static void Equip(GameObject player, string itemId)
+        {
+            player.GetComponent<PlayerInventory>().AddItem(itemId, 1);
+            Host.Program.Run("press Alpha3");
+            Host.Program.Run("press F");
+        }
+
         static int Count(GameObject player, string itemId) { return player.GetComponent<PlayerInventory>().GetItemCount(itemId); }
 
         static string[] Quests(string list)
@@ -72,7 +80,13 @@ namespace Tests
             GameObject player = StartStanding();
             MiningLogic stone = Nearest(player, "Stone");
             TileSeed tile = stone.tileSeed;
-            Mine(player, stone, 1);
+            Mine(player, stone, 0);
+            Aim(stone.transform.position + Vector3.up);
+            Host.Program.Run("press Mouse0");
+            Game.Frames(10);
+            PunchEffect[] punches = Object.FindObjectsOfType<PunchEffect>();
+            Assert.NotEmpty(punches);
+            Game.Frames(10);
             Assert.InRange(stone.Stat.Health.Value, 32f, 36f);
             Assert.InRange(Count(player, "Item:Stone"), 3, 4);
             Mine(player, stone);
@@ -84,6 +98,7 @@ namespace Tests
             for (int i = 0; i < 4 && Count(player, "Item:Wood") < 15; i++) Mine(player, Nearest(player, "Tree"));
             Assert.True(Count(player, "Item:Wood") >= 15);
             Assert.Contains("Quest:Tutorial:Gather", Quests("CompletedQuestList"));
+            Assert.DoesNotContain(punches, p => p.gameObject.activeSelf);
             Assert.Equal(s_Errors, Engine.errorCount);
         }
 
@@ -91,9 +106,7 @@ namespace Tests
         public void AWolfSeesThePlayerChasesAndBitesAndDiesToAnAxeDroppingItsLoot()
         {
             GameObject player = StartStanding();
-            player.GetComponent<PlayerInventory>().AddItem("Item:StoneAxe", 1);
-            Host.Program.Run("press Alpha3");
-            Host.Program.Run("press F");
+            Equip(player, "Item:StoneAxe");
             Assert.Equal("Item:StoneAxe", player.GetComponent<PlayerEquipment>().GetItemObject(ItemSystem.ItemType.Weapon).Id);
             Assert.NotNull(player.GetComponentsInChildren<AttackSender>().FirstOrDefault(s => s.transform.parent.name == "StoneAxe(Clone)"));
 
@@ -125,6 +138,83 @@ namespace Tests
                 && Vector3.Distance(t.transform.position, wolf.transform.position) < 5f).Select(t => t.GetData()["Item"].stringValue).ToArray();
             Assert.Contains("Item:Leather", loot);
             Assert.Contains("Item:RawMeat", loot);
+        }
+
+        [Fact]
+        public void AnArrowShotWithTheRightButtonHeldHitsTheAimedWolfNotTheOneBesideIt()
+        {
+            GameObject player = StartStanding();
+            Equip(player, "Item:Bow");
+            player.GetComponent<PlayerInventory>().AddItem("Item:Arrow", 5);
+            Host.Program.Run("press Alpha3");
+            GoTo(player, "WolfDen", Vector3.zero);
+            WolfLogic[] wolves = Object.FindObjectsOfType<WolfLogic>().OrderBy(w => Vector3.Distance(w.transform.position, player.transform.position)).Take(2).ToArray();
+            wolves[0].transform.position = player.transform.position + new Vector3(0f, 0f, 5f);
+            wolves[1].transform.position = player.transform.position + new Vector3(2f, 0f, 5f);
+            for (int i = 0; i < 60 && Vector3.Distance(wolves[0].transform.position, player.transform.position) > 2.5f; i++) Game.Frames(5);
+
+            Host.Program.Run("down Mouse1");
+            Vector3 wolf = wolves[0].transform.position;
+            Aim(wolf + (wolf - player.transform.position).normalized * 2f); // the arrow falls towards the ground point aimed at
+            Host.Program.Run("press Mouse0");
+            Host.Program.Run("up Mouse1");
+            Game.Frames(30);
+            Assert.Equal(4, Count(player, "Item:Arrow"));
+            Assert.True(wolves[0].Stat.Health.Value < 60f);
+            Assert.Equal(60f, wolves[1].Stat.Health.Value);
+        }
+
+        [Fact]
+        public void TheCursorNamesWhatThePointerIsOver()
+        {
+            GameObject player = StartStanding();
+            GoTo(player, "WolfDen", Vector3.zero);
+            MiningLogic stone = Nearest(player, "Stone"), tree = Nearest(player, "Tree");
+            CreatureLogic wolf = Object.FindObjectsOfType<WolfLogic>().First();
+            player.transform.position = stone.transform.position - new Vector3(0f, 0f, 3f);
+            wolf.transform.position = player.transform.position + new Vector3(-3f, 0f, 0f);
+            tree.transform.position = player.transform.position + new Vector3(3f, 0f, 0f);
+            Game.Frames(35);
+            var names = new System.Collections.Generic.List<string>();
+            foreach (Vector3 at in new[] { stone.transform.position, tree.transform.position, wolf.transform.position, player.transform.position })
+            {
+                Aim(at + Vector3.up * 0.5f);
+                Game.Frames(10);
+                names.Add(Cursor.current.name);
+            }
+            Assert.Equal(new[] { "cursorMiningStone", "cursorMiningWood", "cursorAttack", "cursorDefault" }, names);
+        }
+
+        [Fact]
+        public void AHeldTorchWearsOutAndBreaks()
+        {
+            GameObject player = StartStanding();
+            var equipment = player.GetComponent<PlayerEquipment>();
+            Equip(player, "Item:Torch");
+            ItemObject torch = equipment.GetItemObject(ItemSystem.ItemType.Weapon);
+            float start = torch.Durability;
+            Game.Frames(65);
+            Assert.Equal(start - 2, torch.Durability);
+
+            torch.Durability = 2;
+            Game.Frames(65);
+            Assert.Null(equipment.GetItemObject(ItemSystem.ItemType.Weapon));
+            Assert.Contains(Object.FindObjectsOfType<PopUpWorldTextController>(), p => p.GetComponentInChildren<UnityEngine.UI.Text>().text.StartsWith("TORCH"));
+        }
+
+        [Fact]
+        public void EatingDuringARollWaitsForTheRollsEnd()
+        {
+            GameObject player = StartStanding();
+            player.GetComponent<ControlController>().canDodge = true;
+            Host.Program.Run("press Alpha2");
+            Host.Program.Run("press Space");
+            Host.Program.Run("press F");
+            Game.Frames(30);
+            Assert.Equal(2, Count(player, "Item:Berries"));
+            Vector3 after = player.transform.position;
+            Game.Frames(30);
+            Assert.Equal(after, player.transform.position);
         }
 
         [Fact]
@@ -169,9 +259,7 @@ namespace Tests
         {
             GameObject player = StartStanding();
             var equipment = player.GetComponent<PlayerEquipment>();
-            player.GetComponent<PlayerInventory>().AddItem("Item:LeatherJacket", 1);
-            Host.Program.Run("press Alpha3");
-            Host.Program.Run("press F");
+            Equip(player, "Item:LeatherJacket");
             Assert.Equal("Item:LeatherJacket", equipment.GetItemObject(ItemSystem.ItemType.Body).Id);
             var jacket = player.GetComponentsInChildren<SkinnedMeshRenderer>().Single();
             Assert.Equal(new[] { "Spine", "arm1", "arm2" }, jacket.bones.Select(b => b.name).ToArray());
@@ -215,7 +303,7 @@ namespace Tests
         public void EnteringTheHouseStartsItsQuestTheDoorOpensAndTheCupboardFinishesIt()
         {
             GameObject player = StartStanding();
-            GoTo(player, "HouseTile", new Vector3(0f, 0f, -7.5f));
+            GoTo(player, "HouseTile", new Vector3(0f, 0f, -8f)); // the door 4 units up-screen
             var house = Object.FindObjectOfType<House.HouseObject>();
             var door = house.GetComponentInChildren<House.Door>();
 

@@ -19,7 +19,7 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// Queries test enabled colliders of live objects on the layer mask; triggers count unless told to ignore them.
+    /// Queries test enabled colliders of live objects on the layer mask; triggers count unless told or set to ignore them.
     /// Spheres are exact, every other collider is its world bounds. A ray that starts inside a shape does not hit it.
     /// </summary>
     public static class Physics
@@ -31,6 +31,8 @@ namespace UnityEngine
         internal static readonly Vector3 s_Gravity = new Vector3(0f, -9.81f, 0f);
         internal static readonly List<Collider> s_Colliders = new List<Collider>();
         internal static readonly List<Rigidbody> s_Bodies = new List<Rigidbody>();
+        /// <summary>Whether queries that leave it to the project settings (UseGlobal) hit triggers.</summary>
+        public static bool queriesHitTriggers { get; set; } = true;
 
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers,
             QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
@@ -80,7 +82,7 @@ namespace UnityEngine
         static IEnumerable<Collider> Query(int layerMask, QueryTriggerInteraction q)
         {
             foreach (Collider c in s_Colliders.ToArray())
-                if (Usable(c) && (layerMask & (1 << c.gameObject.layer)) != 0 && !(q == QueryTriggerInteraction.Ignore && c.isTrigger))
+                if (Usable(c) && (layerMask & (1 << c.gameObject.layer)) != 0 && !(c.isTrigger && (q == QueryTriggerInteraction.Ignore || q == QueryTriggerInteraction.UseGlobal && !queriesHitTriggers)))
                     yield return c;
         }
 
