@@ -1,6 +1,7 @@
 // The multiplayer parts of the scenes and prefabs: the main menu's multiplayer window, the play scene's network objects
 // and the player's network components.
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.Networking;
 using UnityEngine.UI;
 using WorldGeneration;
@@ -34,6 +35,13 @@ namespace Host
         {
             creature.AddComponent<CreatureTransform>();
             creature.AddComponent<NetworkIdentity>();
+        }
+
+        /// <summary>A build's network parts: the server spawns it and LocalBuildCheck hands it to its owner.</summary>
+        public static void Build(GameObject build)
+        {
+            build.AddComponent<NetworkIdentity>();
+            build.AddComponent<LocalBuildCheck>();
         }
 
         /// <summary>The multiplayer game player: the player with its network parts; PlayerPicker enables the control parts
@@ -89,6 +97,7 @@ namespace Host
             var lobbyPlayer = LobbyPlayer().GetComponent<PlayerLobby>();
             window.lobbyPlayerPrefab = lobbyPlayer;
             window.gamePlayerPrefab = GamePlayer();
+            foreach (string build in new[] { "shelter", "workshop", "campfire" }) window.spawnPrefabs.Add(Engine.Prefab("Prefabs/Builds/" + build));
             window.loadingController = LoadingScreen().GetComponent<LoadingController>();
             Set(window, "MPAssistanceWindow", AssistanceWindow());
 
@@ -141,6 +150,7 @@ namespace Host
 
             GameObject search = Ui("Search", go.transform);
             search.AddComponent<Image>();
+            Typing(search, window);
             var field = search.AddComponent<InputField>();
             var searchField = search.AddComponent<MultiplayerSearchField>();
             Set(searchField, "inputField", field);
@@ -269,7 +279,20 @@ namespace Host
         {
             GameObject go = Ui(name, parent.transform);
             go.AddComponent<Image>();
+            Typing(go, parent.transform.parent.GetComponent<MultiplayerWindow>());
             return go.AddComponent<InputField>();
+        }
+
+        /// <summary>A field of the window tells it when it is selected for typing (Escape then closes nothing).</summary>
+        static void Typing(GameObject field, MultiplayerWindow window)
+        {
+            var trigger = field.AddComponent<EventTrigger>();
+            foreach (EventTriggerType id in new[] { EventTriggerType.Select, EventTriggerType.Deselect })
+            {
+                var entry = new EventTrigger.Entry { eventID = id };
+                entry.callback.AddPersistentListener(window, id == EventTriggerType.Select ? "SelectInput" : "DeselectInput");
+                trigger.triggers.Add(entry);
+            }
         }
     }
 }

@@ -253,6 +253,7 @@ namespace Host
             go.AddComponent<Usable>();
             go.AddComponent<BuildEntrance>();
             for (int level = 1; level <= levels; level++) Child(go, "Level" + level).AddComponent<MeshRenderer>();
+            MultiplayerScene.Build(go);
             return go;
         }
 
@@ -266,6 +267,7 @@ namespace Host
             Set(logic, "actorID", "campfire");
             go.AddComponent<BuildObject>();
             go.AddComponent<mBonfire>();
+            MultiplayerScene.Build(go);
             GameObject level = Child(go, "Level1");
             level.AddComponent<MeshRenderer>();
             GameObject fire = Child(level, "Fire");

@@ -45,7 +45,7 @@ public class DayNightControl : MonoBehaviour
     private Transform thisTransform;
 
     private Effect cold;
-    private PlayerStats stat;
+    public PlayerStats stat;
 
     private WeatherController wc;
 

@@ -328,14 +328,12 @@ public class MultiplayerWindow : NetworkLobbyManager
 
 	public void OnMatchDestroyed(BasicResponse resp)
 	{
-        StopMatchMaker();
 		StopHost();
 	}
 
     public void CancelGame_client()
     {
         StopClient();
-        StopMatchMaker();
     }
 
     public override void OnLobbyServerPlayersReady()

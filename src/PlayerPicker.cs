@@ -66,6 +66,7 @@ public class PlayerPicker : NetworkBehaviour
 
             FindObjectOfType<WorldGeneration.WorldManager>().playerObject = this.gameObject.GetComponent<PlayerLogic>();
             FindObjectOfType<WeatherController>().Init(soul.GUICanvasPlayerLogic);
+            FindObjectOfType<DayNightControl>().stat = playerStats;
         }
         else
         {

@@ -8,10 +8,9 @@ public class mBonfire : NetworkBehaviour {
 	private NetworkInstanceId lastSender;
 
 	void Awake () {
-		
+		selfLogic = GetComponent<BonfireLogic> ();
 	}
 	void Start () {
-		selfLogic = GetComponent<BonfireLogic> ();
 
 	}
 

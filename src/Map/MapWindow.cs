@@ -107,6 +107,7 @@ namespace Map
             {
                 Debug.Log("player: " + transports.Value.name);
             }
+            CreateMyPlayerIcon();
         }
 
         private void ShowPlayerTile(Vector2i p_PlayerTilePos)

@@ -1,5 +1,7 @@
-// Stand-in for UnityEngine.EventSystems: EventSystem, event data, handler interfaces, ExecuteEvents, and a pointer driver for the host.
+// Stand-in for UnityEngine.EventSystems: EventSystem, event data, handler interfaces, ExecuteEvents, EventTrigger, and a pointer driver for the host.
+using System.Collections.Generic;
 using System.Linq;
+using UnityEngine.Events;
 
 namespace UnityEngine.EventSystems
 {
@@ -50,6 +52,25 @@ namespace UnityEngine.EventSystems
     public interface IDropHandler : IEventSystemHandler { void OnDrop(PointerEventData eventData); }
     public interface ISelectHandler : IEventSystemHandler { void OnSelect(BaseEventData eventData); }
     public interface IDeselectHandler : IEventSystemHandler { void OnDeselect(BaseEventData eventData); }
+
+    public enum EventTriggerType { Select = 9, Deselect = 10 }
+
+    /// <summary>Calls the callbacks of its entries on the events of their ids (here selection).</summary>
+    public class EventTrigger : MonoBehaviour, ISelectHandler, IDeselectHandler
+    {
+        public class TriggerEvent : UnityEvent<BaseEventData> { }
+        public class Entry
+        {
+            public EventTriggerType eventID;
+            public TriggerEvent callback = new TriggerEvent();
+        }
+
+        public List<Entry> triggers = new List<Entry>();
+
+        void Execute(EventTriggerType id, BaseEventData eventData) { foreach (Entry e in triggers) if (e.eventID == id) e.callback.Invoke(eventData); }
+        public virtual void OnSelect(BaseEventData eventData) { Execute(EventTriggerType.Select, eventData); }
+        public virtual void OnDeselect(BaseEventData eventData) { Execute(EventTriggerType.Deselect, eventData); }
+    }
 
     public static class ExecuteEvents
     {
