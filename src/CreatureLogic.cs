@@ -92,10 +92,15 @@ public class CreatureLogic : ActorLogic
         base.OnPush();
 
         if (CreatureManager.GetManager() != null)
+        {
+            if (aiBase.IsEnabled)
+                CreatureManager.GetManager().CreatureDisabled(CreatureID);
             CreatureManager.GetManager().RemoveCreature(CreatureID);
+        }
 
         Control.SetCansValue(true);
         aiBase.enabled = true;
+        aiBase.IsEnabled = false;
     }
 
     public override void Died()

@@ -250,7 +250,7 @@ public class CreatureManager : NetworkBehaviour
             }
         }
         string [] containedEffectsArray = effectsNames.ToArray( );
-        crOwningControl.Cmd_CreatureGetHit( name, containedEffectsArray, attack.Value, attack.Target.startTilePos);
+        crOwningControl.Cmd_CreatureGetHit( name, containedEffectsArray, attack.Value, Creatures [name].AiBase.Ccontroller.actorLogic.startTilePos);
 
     }
 

@@ -28,7 +28,7 @@ public class CreatureTransform : MonoBehaviour
     }
     private float closeEnoughPos = 0.2f;
 
-    void Start()
+    void OnEnable()
     {
         if ( NetworkManager.singleton == null )
         {
@@ -44,10 +44,10 @@ public class CreatureTransform : MonoBehaviour
 
     IEnumerator WaitManager()
     {
-        while(CreatureManager.GetManager() == null)
+        do
         {
             yield return new WaitForEndOfFrame();
-        }
+        } while(CreatureManager.GetManager() == null);
         if ( ! CreatureManager.GetManager( ).Creatures.ContainsKey( gameObject.name ) )
             CreatureManager.GetManager( ).AddCreature( gameObject.name, this );
         yield return null;

@@ -424,6 +424,8 @@ public class MultiplayerWindow : NetworkLobbyManager
         {
             CancelJoinGame();
         }
+        if (Application.loadedLevelName == playScene)
+            Destroy(gameObject);
     }
 
 	void Update () 

@@ -1,5 +1,6 @@
 // Starts the game as the host does, in a scratch home folder, and drives it frame by frame.
 using System;
+using System.Globalization;
 using System.IO;
 using System.Reflection;
 using UnityEngine;
@@ -47,6 +48,13 @@ namespace Tests
         }
 
         public static void Frames(int count) { Host.Program.Frames(count); }
+
+        /// <summary>Points the mouse at a world point, as the player would.</summary>
+        public static void Aim(Vector3 world)
+        {
+            Vector3 p = Camera.main.WorldToScreenPoint(world);
+            Host.Program.Run(string.Format(CultureInfo.InvariantCulture, "mouse {0} {1}", p.x, p.y));
+        }
 
         public static GameObject Find(string path) { return Host.Program.Find(path); }
 

@@ -41,6 +41,19 @@ namespace Tests
             return window;
         }
 
+        /// <summary>A hosted game started from the lobby, past the controls overlay: the player has stood up.</summary>
+        static GameObject PlayHostedGame()
+        {
+            UnityEngine.Random.InitState(7);
+            HostGame("Wolves");
+            Game.Click(Window + "/Lobby/Ready");
+            Game.Click(Window + "/Lobby/Start");
+            Game.Frames(90);
+            Host.Program.Run("press Space");
+            Game.Frames(100);
+            return GameObject.FindGameObjectWithTag("Player");
+        }
+
         [Fact]
         public void TheMultiplayerLineOpensTheWindowAndEscapeOrCloseBringTheMenuBack()
         {
@@ -53,6 +66,11 @@ namespace Tests
             Assert.NotNull(Game.Find(Window + "/ServerBrowser/List"));
             Assert.Same(NetworkManager.singleton, MultiplayerWindow.instance);
 
+            // while a field is selected for typing, Escape is the field's, not the window's
+            Game.Click(Window + "/ServerBrowser/Search");
+            Host.Program.Run("press Escape");
+            Assert.Single(UnityEngine.Object.FindObjectsOfType<MultiplayerWindow>());
+            Game.Click(Window + "/ServerBrowser/List");
             Host.Program.Run("press Escape");
             Assert.Empty(UnityEngine.Object.FindObjectsOfType<MultiplayerWindow>());
             Assert.True(MainMenuLine.clickable);
@@ -89,6 +107,11 @@ namespace Tests
             Assert.Empty(names);
             Assert.False(NetworkServer.active);
             Assert.NotNull(Game.Find(Window + "/CreateGame"));
+
+            // and the game is created again
+            Game.Click(Window + "/CreateGame/Create");
+            Assert.True(NetworkServer.active);
+            Assert.Equal("Player_One", Text(Window + "/Lobby/Player1/Nickname"));
         }
 
         [Fact]
@@ -125,6 +148,108 @@ namespace Tests
         }
 
         [Fact]
+        public void AHostedGamesNightChillsTheSpawnedPlayerAndTheMapShowsHim()
+        {
+            GameObject player = PlayHostedGame();
+            int errors = Engine.errorCount;
+            Game.Frames(3000);
+            Assert.Equal(DayNightControl.DayPhase.Night, UnityEngine.Object.FindObjectOfType<DayNightControl>().currentPhase);
+            Assert.Equal(1, UnityEngine.Object.FindObjectOfType<DayNightControl>().DayCount);
+            Assert.True(player.GetComponent<PlayerStats>().effectsController.ActiveEffects.ContainsKey("Eff_NightCold"));
+
+            Host.Program.Run("press M");
+            Game.Frames(2);
+            Assert.Contains(Game.Find("Canvas/HUD/GameInterface/map").GetComponentsInChildren<Image>(), i => i.sprite != null && i.sprite.name == "playerIcon");
+            Assert.Equal(errors, Engine.errorCount);
+        }
+
+        [Fact]
+        public void AHostedGamesShelterAndCampfireAreSpawnedForTheirBuilderWhoPaysOnce()
+        {
+            GameObject player = PlayHostedGame();
+            int errors = Engine.errorCount;
+            var inventory = player.GetComponent<PlayerInventory>();
+            BuildConstruct builds = player.GetComponent<BuildConstruct>();
+            inventory.AddItem("Item:Wood", 20);
+            inventory.AddItem("Item:Stone", 10);
+            Host.Program.Run("press B");
+            Game.Click("Canvas/HUD/GameInterface/BuildWindow/List/BuildingIcon");
+            Assert.Equal(5, inventory.GetItemCount("Item:Wood"));
+            BuildObject shelter = builds.BuildedBuilds["shelter"];
+            Assert.Equal(1, shelter.BuildLevel);
+            Assert.True(shelter.GetComponent<NetworkIdentity>().hasAuthority);
+
+            player.GetComponent<PlayerStats>().AddSkill("campfire");
+            Host.Program.Run("press B");
+            Game.Click("Canvas/HUD/GameInterface/BuildWindow/List/BuildingIcon[1]");
+            Assert.True(((BonfireLogic)builds.BuildedBuilds["campfire"].logic).isBurning);
+            Assert.Single(UnityEngine.Object.FindObjectsOfType<BonfireLogic>());
+            Assert.Equal(errors, Engine.errorCount);
+        }
+
+        [Fact]
+        public void AHostedGamesCreaturesAreOwnedAgainAfterTheirTilesComeBackAndAThrownStickHurtsAWolf()
+        {
+            GameObject player = PlayHostedGame();
+            int errors = Engine.errorCount;
+            GameWorld world = AdapterWorldManager.GetInstance().gameWorld;
+            TileSeed den = Enumerable.Range(0, world.HorizontalCount * world.VerticialCount)
+                .Select(i => world[i % world.HorizontalCount, i / world.HorizontalCount]).First(t => t.Id == "WolfDen");
+            player.transform.position = new Vector3(den.Pos.x * 50f + 25f, 0f, den.Pos.y * 50f + 25f);
+            Game.Frames(100);
+            Host.Program.Run("hold S 900");
+            Game.Frames(60);
+            Host.Program.Run("hold W 900");
+            Game.Frames(60);
+
+            // every creature about the player, reused from the pool or not, is known by its name and run by its owner
+            CreatureLogic[] near = UnityEngine.Object.FindObjectsOfType<CreatureLogic>()
+                .Where(c => Vector3.Distance(c.transform.position, player.transform.position) < 20f && !c.IsDead).ToArray();
+            Assert.NotEmpty(near);
+            foreach (CreatureLogic creature in near)
+            {
+                Assert.True(CreatureManager.GetManager().Creatures.ContainsKey(creature.CreatureID), creature.CreatureID);
+                Assert.True(creature.aiBase.IsEnabled, creature.CreatureID);
+            }
+            Assert.Equal(errors, Engine.errorCount);
+
+            WolfLogic wolf = UnityEngine.Object.FindObjectsOfType<WolfLogic>().OrderBy(w => Vector3.Distance(w.transform.position, player.transform.position)).First();
+            player.transform.position = wolf.transform.position + new Vector3(0f, 0f, -4f);
+            Game.Frames(2);
+            Game.Aim(wolf.transform.position + Vector3.up * 0.5f);
+            Host.Program.Run("hold Mouse1 10");
+            Game.Frames(30);
+            Assert.True(wolf.Stat.Health.Value < wolf.Stat.Health.MaxValue);
+            Assert.Equal(errors, Engine.errorCount);
+        }
+
+        [Fact]
+        public void QuittingAHostedGameEndsTheWindowSoTheMenuHostsAgainAndASinglePlayerGameGetsAWorld()
+        {
+            PlayHostedGame();
+            int errors = Engine.errorCount;
+            Host.Program.Run("press Escape");
+            Game.Click("Canvas/PauseMenu/Quit");
+            Game.Click("Canvas/PauseMenu/QuitYes");
+            Game.Frames(2);
+            Assert.Equal("MainMenu", Engine.activeScene);
+            Assert.Empty(UnityEngine.Object.FindObjectsOfType<MultiplayerWindow>());
+
+            Game.Click("MainMenu/Lines/Multiplayer");
+            Game.Frames(1);
+            Assert.Same(NetworkManager.singleton, MultiplayerWindow.instance);
+            Assert.NotNull(Game.Find(Window + "/ServerBrowser/List"));
+            Game.Click(Window + "/Header/Close");
+
+            Game.Click("MainMenu/Lines/SingleGame");
+            Game.Frames(2);
+            Assert.Equal(Host.Scenes.GameScene, Engine.activeScene);
+            Assert.Equal("StartCamp", AdapterWorldManager.GetInstance().gameWorld[20, 20].Id);
+            Assert.Equal(new Vector3(1025f, 0f, 1025f), GameObject.FindGameObjectWithTag("Player").transform.position);
+            Assert.Equal(errors, Engine.errorCount);
+        }
+
+        [Fact]
         public void AListedMatchIsJoinedAsFarAsOneProcessAllows()
         {
             var otherHost = new GameObject("OtherHost").AddComponent<NetworkMatch>();
@@ -152,6 +277,8 @@ namespace Tests
             Host.Program.Run("press Escape");
             Assert.Null(window.client);
             Assert.Equal("HOST GAME", Text(Window + "/Header/HostGame/Text"));
+            Assert.Equal("Bears", Text(line + "/Name"));
+            Game.Click(Window + "/ServerBrowser/Refresh");
             Assert.Equal("Bears", Text(line + "/Name"));
         }
     }

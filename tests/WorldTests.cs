@@ -1,4 +1,3 @@
-using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using WorldGeneration;
@@ -19,16 +18,9 @@ namespace Tests
             return player;
         }
 
-        /// <summary>Points the mouse at a world point, as the player would.</summary>
-        static void Aim(Vector3 world)
-        {
-            Vector3 p = Camera.main.WorldToScreenPoint(world);
-            Host.Program.Run(string.Format(CultureInfo.InvariantCulture, "mouse {0} {1}", p.x, p.y));
-        }
-
         static void Swing(Vector3 at)
         {
-            Aim(at);
+            Game.Aim(at);
             Host.Program.Run("press Mouse0");
             Game.Frames(20);
         }
@@ -146,7 +138,7 @@ namespace Tests
         public void AThrownItemFliesLandsAndIsPickedUpByClickingIt()
         {
             GameObject player = StartStanding();
-            Aim(player.transform.position + new Vector3(0f, 0f, 5f));
+            Game.Aim(player.transform.position + new Vector3(0f, 0f, 5f));
             Host.Program.Run("hold Mouse1 10");
             Game.Frames(30);
             Assert.Equal(1, Count(player, "Item:Stick"));
@@ -155,9 +147,9 @@ namespace Tests
             Game.Frames(60);
             Assert.InRange(stick.transform.position.y, -0.1f, 0.5f);
 
-            Aim(stick.transform.position);
+            Game.Aim(stick.transform.position);
             Host.Program.Run("hold W 15");
-            Aim(stick.transform.position);
+            Game.Aim(stick.transform.position);
             Host.Program.Run("press Mouse0");
             Game.Frames(5);
             Assert.Equal(2, Count(player, "Item:Stick"));
@@ -222,7 +214,7 @@ namespace Tests
             Swing(door.transform.position + Vector3.up);
             Game.Frames(30);
             Assert.True(door.isOpened);
-            Aim(house.transform.position);
+            Game.Aim(house.transform.position);
             Host.Program.Run("hold W 60");
             Assert.Contains("Quest:House:Explore", Quests("ActivatedQuestList"));
             Assert.True(house.GetComponentsInChildren<House.HouseStage>().First().isViewed);
@@ -236,7 +228,7 @@ namespace Tests
         {
             GameObject player = StartStanding();
             var trap = (GameObject)Object.Instantiate(Resources.Load("Prefabs/Traps/SnareTrap"), player.transform.position + new Vector3(0f, 0f, 3f), Quaternion.identity);
-            Aim(trap.transform.position);
+            Game.Aim(trap.transform.position);
             Host.Program.Run("hold W 25");
             Assert.Equal(Color.red, trap.GetComponentInChildren<Light>().color);
 
