@@ -359,12 +359,6 @@ namespace UnityEngine.Networking
 
         public void StartMatchMaker() { matchMaker = gameObject.AddComponent<NetworkMatch>(); }
 
-        public void StopMatchMaker()
-        {
-            if (matchMaker != null) Destroy(matchMaker);
-            matchMaker = null;
-        }
-
         /// <summary>Loads the scene (at the end of the frame); the frame after the load calls the scene-changed callbacks.</summary>
         public void ServerChangeScene(string newSceneName)
         {
