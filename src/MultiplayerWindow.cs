@@ -328,14 +328,12 @@ public class MultiplayerWindow : NetworkLobbyManager
 
 	public void OnMatchDestroyed(BasicResponse resp)
 	{
-        StopMatchMaker();
 		StopHost();
 	}
 
     public void CancelGame_client()
     {
         StopClient();
-        StopMatchMaker();
     }
 
     public override void OnLobbyServerPlayersReady()
@@ -426,6 +424,8 @@ public class MultiplayerWindow : NetworkLobbyManager
         {
             CancelJoinGame();
         }
+        if (Application.loadedLevelName == playScene)
+            Destroy(gameObject);
     }
 
 	void Update () 

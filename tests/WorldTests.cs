@@ -1,4 +1,3 @@
-using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using WorldGeneration;
@@ -19,16 +18,9 @@ namespace Tests
             return player;
         }
 
-        /// <summary>Points the mouse at a world point, as the player would.</summary>
-        static void Aim(Vector3 world)
-        {
-            Vector3 p = Camera.main.WorldToScreenPoint(world);
-            Host.Program.Run(string.Format(CultureInfo.InvariantCulture, "mouse {0} {1}", p.x, p.y));
-        }
-
         static void Swing(Vector3 at)
         {
-            Aim(at);
+            Game.Aim(at);
             Host.Program.Run("press Mouse0");
             Game.Frames(20);
         }
@@ -81,7 +73,7 @@ namespace Tests
             MiningLogic stone = Nearest(player, "Stone");
             TileSeed tile = stone.tileSeed;
             Mine(player, stone, 0);
-            Aim(stone.transform.position + Vector3.up);
+            Game.Aim(stone.transform.position + Vector3.up);
             Host.Program.Run("press Mouse0");
             Game.Frames(10);
             PunchEffect[] punches = Object.FindObjectsOfType<PunchEffect>();
@@ -155,7 +147,7 @@ namespace Tests
 
             Host.Program.Run("down Mouse1");
             Vector3 wolf = wolves[0].transform.position;
-            Aim(wolf + (wolf - player.transform.position).normalized * 2f); // the arrow falls towards the ground point aimed at
+            Game.Aim(wolf + (wolf - player.transform.position).normalized * 2f); // the arrow falls towards the ground point aimed at
             Host.Program.Run("press Mouse0");
             Host.Program.Run("up Mouse1");
             Game.Frames(30);
@@ -178,7 +170,7 @@ namespace Tests
             var names = new System.Collections.Generic.List<string>();
             foreach (Vector3 at in new[] { stone.transform.position, tree.transform.position, wolf.transform.position, player.transform.position })
             {
-                Aim(at + Vector3.up * 0.5f);
+                Game.Aim(at + Vector3.up * 0.5f);
                 Game.Frames(10);
                 names.Add(Cursor.current.name);
             }
@@ -236,7 +228,7 @@ namespace Tests
         public void AThrownItemFliesLandsAndIsPickedUpByClickingIt()
         {
             GameObject player = StartStanding();
-            Aim(player.transform.position + new Vector3(0f, 0f, 5f));
+            Game.Aim(player.transform.position + new Vector3(0f, 0f, 5f));
             Host.Program.Run("hold Mouse1 10");
             Game.Frames(30);
             Assert.Equal(1, Count(player, "Item:Stick"));
@@ -245,9 +237,9 @@ namespace Tests
             Game.Frames(60);
             Assert.InRange(stick.transform.position.y, -0.1f, 0.5f);
 
-            Aim(stick.transform.position);
+            Game.Aim(stick.transform.position);
             Host.Program.Run("hold W 15");
-            Aim(stick.transform.position);
+            Game.Aim(stick.transform.position);
             Host.Program.Run("press Mouse0");
             Game.Frames(5);
             Assert.Equal(2, Count(player, "Item:Stick"));
@@ -310,7 +302,7 @@ namespace Tests
             Swing(door.transform.position + Vector3.up);
             Game.Frames(30);
             Assert.True(door.isOpened);
-            Aim(house.transform.position);
+            Game.Aim(house.transform.position);
             Host.Program.Run("hold W 60");
             Assert.Contains("Quest:House:Explore", Quests("ActivatedQuestList"));
             Assert.Equal("A HOUSE! MAYBE THERE IS FOOD INSIDE.", Object.FindObjectOfType<MindClasses.MindWindow>().GetComponentInChildren<UnityEngine.UI.Text>().text);
@@ -347,7 +339,7 @@ namespace Tests
             GameObject trap = Object.FindObjectOfType<TrapController>().transform.parent.gameObject;
             player.transform.position = trap.transform.position - new Vector3(0f, 0f, 3f);
             Game.Frames(2);
-            Aim(trap.transform.position);
+            Game.Aim(trap.transform.position);
             Host.Program.Run("hold W 25");
             Assert.Equal(Color.red, trap.GetComponentInChildren<Light>().color);
 
