@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum AnimatorUpdateMode { Normal, AnimatePhysics, UnscaledTime }
+    public enum AnimatorUpdateMode { UnscaledTime = 2 }
 
     public class AnimatorState
     {
@@ -58,10 +58,8 @@ namespace UnityEngine
         internal string m_Name, m_Tag;
         internal float m_Length, m_Time;
 
-        public bool IsName(string name) { return name == m_Name || name == "Base Layer." + m_Name; }
         public bool IsTag(string tag) { return tag == m_Tag; }
         public float length { get { return m_Length; } }
-        public float normalizedTime { get { return m_Length > 0f ? m_Time / m_Length : 0f; } }
     }
 
     public class Animator : Behaviour

@@ -9,15 +9,7 @@ namespace UnityEngine
         public AudioClip clip { get; set; }
         public bool loop { get; set; }
         public float volume { get; set; } = 1f;
-        public float pitch { get; set; } = 1f;
-        public bool mute { get; set; }
         public bool playOnAwake { get; set; } = true;
-
-        /// <summary>True from Play until Stop, or until the clip's length has passed when not looping; never while disabled.</summary>
-        public bool isPlaying
-        {
-            get { return m_Playing && isActiveAndEnabled && (loop || Time.unscaledTime - m_StartTime < clip.length); }
-        }
 
         public void Play()
         {
@@ -26,7 +18,6 @@ namespace UnityEngine
         }
         public void Stop() { m_Playing = false; }
         public void PlayOneShot(AudioClip clip) { }
-        public void PlayOneShot(AudioClip clip, float volumeScale) { }
 
         void OnEnable() { if (playOnAwake && !m_Playing) Play(); }
         void OnDisable() { m_Playing = false; }

@@ -16,7 +16,6 @@ namespace UnityEngine
         static readonly List<Coroutine> s_Coroutines = new List<Coroutine>();
         static readonly List<Object> s_DestroyQueue = new List<Object>();
         static readonly List<KeyValuePair<Object, float>> s_DelayedDestroys = new List<KeyValuePair<Object, float>>();
-        static readonly List<Tuple<MonoBehaviour, string, float>> s_Invokes = new List<Tuple<MonoBehaviour, string, float>>();
         static readonly Dictionary<string, Action> s_Scenes = new Dictionary<string, Action>();
         static readonly Dictionary<string, Func<GameObject>> s_PrefabBuilders = new Dictionary<string, Func<GameObject>>();
         static readonly Dictionary<string, GameObject> s_Prefabs = new Dictionary<string, GameObject>();
@@ -62,7 +61,7 @@ namespace UnityEngine
         {
             foreach (GameObject go in s_Objects.ToArray()) if (!go.m_Destroyed && !go.m_IsAsset && go.transform.parent == null) DestroyNow(go);
             s_Objects.RemoveAll(g => !g.m_IsAsset); s_Behaviours.RemoveAll(b => !b.gameObject.m_IsAsset);
-            s_PendingStart.Clear(); s_Coroutines.Clear(); s_DestroyQueue.Clear(); s_DelayedDestroys.Clear(); s_Invokes.Clear();
+            s_PendingStart.Clear(); s_Coroutines.Clear(); s_DestroyQueue.Clear(); s_DelayedDestroys.Clear();
             s_PendingScene = null; activeScene = ""; quitRequested = false; errorCount = 0;
             Time.timeScale = 1f;
         }
@@ -277,16 +276,6 @@ namespace UnityEngine
         internal static void StopCoroutines(Predicate<Coroutine> match)
         {
             foreach (Coroutine co in s_Coroutines) if (match(co)) co.done = true;
-        }
-
-        internal static void Invoke(MonoBehaviour owner, string name, float delay)
-        {
-            s_Invokes.Add(Tuple.Create(owner, name, Time.time + delay));
-        }
-
-        internal static void CancelInvoke(MonoBehaviour owner, string name)
-        {
-            s_Invokes.RemoveAll(i => i.Item1 == owner && (name == null || i.Item2 == name));
         }
 
         // ---------------------------------------------------------------- cloning
@@ -550,11 +539,6 @@ namespace UnityEngine
             RunStarts();
             StepPhysics();
             RunCoroutines(true);
-            foreach (var call in s_Invokes.Where(i => Time.time >= i.Item3).ToList())
-            {
-                s_Invokes.Remove(call);
-                if (call.Item1 != null) Send(call.Item1, call.Item2);
-            }
             ProcessDestroys();
             Input.EndFrame();
             if (s_PendingScene != null)

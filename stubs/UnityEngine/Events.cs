@@ -47,8 +47,6 @@ namespace UnityEngine.Events
         [NonSerialized] List<UnityAction> m_Calls = new List<UnityAction>();
 
         public void AddListener(UnityAction call) { m_Calls.Add(call); }
-        public void RemoveListener(UnityAction call) { m_Calls.Remove(call); }
-        public void RemoveAllListeners() { m_Calls.Clear(); }
         public void Invoke()
         {
             InvokePersistent(new object[0]);
@@ -61,8 +59,6 @@ namespace UnityEngine.Events
         [NonSerialized] List<UnityAction<T0>> m_Calls = new List<UnityAction<T0>>();
 
         public void AddListener(UnityAction<T0> call) { m_Calls.Add(call); }
-        public void RemoveListener(UnityAction<T0> call) { m_Calls.Remove(call); }
-        public void RemoveAllListeners() { m_Calls.Clear(); }
         public void Invoke(T0 arg0)
         {
             InvokePersistent(new object[] { arg0 });

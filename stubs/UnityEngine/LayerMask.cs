@@ -15,8 +15,6 @@ namespace UnityEngine
 
         int m_Mask;
 
-        public int value { get { return m_Mask; } set { m_Mask = value; } }
-
         public static implicit operator int(LayerMask mask) { return mask.m_Mask; }
         public static implicit operator LayerMask(int intVal) { LayerMask m; m.m_Mask = intVal; return m; }
 
@@ -25,12 +23,6 @@ namespace UnityEngine
             foreach (KeyValuePair<int, string> pair in s_Names)
                 if (pair.Value == layerName) return pair.Key;
             return -1;
-        }
-
-        public static string LayerToName(int layer)
-        {
-            string name;
-            return s_Names.TryGetValue(layer, out name) ? name : "";
         }
 
         public static int GetMask(params string[] layerNames)

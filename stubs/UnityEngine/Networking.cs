@@ -60,7 +60,6 @@ namespace UnityEngine.Networking
         public bool isServer { get { return NetworkServer.active && m_NetId.Value != 0; } }
         public bool isClient { get { return NetworkClient.active && m_NetId.Value != 0; } }
         public bool isLocalPlayer { get { return m_IsLocalPlayer; } }
-        public bool hasAuthority { get { return m_HasAuthority; } }
         public NetworkConnection connectionToClient { get { return m_ConnectionToClient; } }
 
         void Awake()
@@ -101,7 +100,6 @@ namespace UnityEngine.Networking
         public bool isServer { get { NetworkIdentity id = Identity(); return id != null && id.isServer; } }
         public bool isClient { get { NetworkIdentity id = Identity(); return id != null && id.isClient; } }
         public bool isLocalPlayer { get { NetworkIdentity id = Identity(); return id != null && id.isLocalPlayer; } }
-        public bool hasAuthority { get { NetworkIdentity id = Identity(); return id != null && id.hasAuthority; } }
         public NetworkInstanceId netId { get { NetworkIdentity id = Identity(); return id != null ? id.netId : new NetworkInstanceId(0); } }
         public NetworkConnection connectionToClient { get { NetworkIdentity id = Identity(); return id != null ? id.connectionToClient : null; } }
 
@@ -111,7 +109,6 @@ namespace UnityEngine.Networking
 
     public class NetworkConnection
     {
-        public int connectionId;
         public List<PlayerController> playerControllers = new List<PlayerController>();
     }
 
@@ -132,9 +129,6 @@ namespace UnityEngine.Networking
     public static class NetworkServer
     {
         public static bool active { get; internal set; }
-        public static Dictionary<NetworkInstanceId, NetworkIdentity> objects { get { return NetworkIdentity.s_Objects; } }
-
-        public static void Spawn(GameObject obj) { Spawn(obj, null); }
 
         public static bool SpawnWithClientAuthority(GameObject obj, NetworkConnection conn) { return Spawn(obj, conn); }
 
@@ -214,8 +208,6 @@ namespace UnityEngine.Networking
     {
         readonly List<byte> m_Buffer = new List<byte>();
 
-        public byte[] ToArray() { return m_Buffer.ToArray(); }
-
         public void WritePackedUInt32(uint value)
         {
             if (value <= 240) Add(value);
@@ -244,8 +236,6 @@ namespace UnityEngine.Networking
     {
         readonly byte[] m_Buffer;
         int m_Pos;
-
-        public NetworkReader(byte[] buffer) { m_Buffer = buffer; }
 
         public uint ReadPackedUInt32()
         {
@@ -290,8 +280,6 @@ namespace UnityEngine.Networking
         public static NetworkManager singleton;
 
         public string networkAddress = "localhost";
-        public int networkPort = 7777;
-        public int maxConnections = 4;
         public GameObject playerPrefab;
         public List<GameObject> spawnPrefabs = new List<GameObject>();
         public NetworkClient client;
@@ -321,8 +309,6 @@ namespace UnityEngine.Networking
             OnClientConnect(conn);
             return client;
         }
-
-        public NetworkClient StartClient() { return StartClient(null); }
 
         /// <summary>Joins in-process: the match's host is this process's server (when hosting) or no one.</summary>
         public NetworkClient StartClient(MatchInfo info)
@@ -527,10 +513,5 @@ namespace UnityEngine.Networking
 
 namespace UnityEngine.Networking.NetworkSystem
 {
-    public class StringMessage
-    {
-        public string value;
-        public StringMessage() { }
-        public StringMessage(string v) { value = v; }
-    }
+    public class StringMessage { }
 }

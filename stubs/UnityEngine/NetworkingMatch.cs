@@ -5,8 +5,8 @@ using UnityEngine.Networking.Types;
 
 namespace UnityEngine.Networking.Types
 {
-    public enum NetworkID : ulong { Invalid = ulong.MaxValue }
-    public enum NodeID : ushort { Invalid = 0 }
+    public enum NetworkID : ulong { }
+    public enum NodeID : ushort { }
 }
 
 namespace UnityEngine.Networking.Match
@@ -27,7 +27,6 @@ namespace UnityEngine.Networking.Match
         public NetworkID networkId { get; set; }
         public string accessTokenString { get; set; }
         public NodeID nodeId { get; set; }
-        public bool usingRelay { get; set; }
     }
 
     public class JoinMatchResponse : BasicResponse
@@ -73,13 +72,10 @@ namespace UnityEngine.Networking.Match
     public class JoinMatchRequest
     {
         public NetworkID networkId { get; set; }
-        public string password { get; set; }
     }
 
     public class ListMatchRequest
     {
-        public int pageSize { get; set; }
-        public int pageNum { get; set; }
         public string nameFilter { get; set; }
         public bool includePasswordMatches { get; set; }
         public int eloScore { get; set; }
@@ -93,7 +89,6 @@ namespace UnityEngine.Networking.Match
         public NodeID nodeId { get; private set; }
         public bool usingRelay { get; private set; }
 
-        public MatchInfo(CreateMatchResponse r) { address = r.address; port = r.port; networkId = r.networkId; nodeId = r.nodeId; usingRelay = r.usingRelay; }
         public MatchInfo(JoinMatchResponse r) { address = r.address; port = r.port; networkId = r.networkId; nodeId = r.nodeId; usingRelay = r.usingRelay; }
     }
 

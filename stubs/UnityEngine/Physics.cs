@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum QueryTriggerInteraction { UseGlobal, Ignore, Collide }
+    public enum QueryTriggerInteraction { UseGlobal, Ignore }
 
     public struct RaycastHit
     {
@@ -13,8 +13,6 @@ namespace UnityEngine
 
         public Collider collider { get { return m_Collider; } }
         public Vector3 point { get { return m_Point; } }
-        public Vector3 normal { get { return m_Normal; } }
-        public float distance { get { return m_Distance; } }
         public Transform transform { get { return m_Collider == null ? null : m_Collider.transform; } }
     }
 
@@ -52,12 +50,6 @@ namespace UnityEngine
             return found;
         }
 
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity,
-            int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-        {
-            return Raycast(new Ray(origin, direction), out hitInfo, maxDistance, layerMask, queryTriggerInteraction);
-        }
-
         public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = ~0,
             QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
         {
@@ -65,14 +57,6 @@ namespace UnityEngine
             foreach (Collider c in Query(layerMask, queryTriggerInteraction))
                 if (SphereTouches(position, radius, c, c.bounds)) found.Add(c);
             return found.ToArray();
-        }
-
-        public static bool CheckSphere(Vector3 position, float radius, int layerMask = DefaultRaycastLayers,
-            QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-        {
-            foreach (Collider c in Query(layerMask, queryTriggerInteraction))
-                if (SphereTouches(position, radius, c, c.bounds)) return true;
-            return false;
         }
 
         static bool Usable(Collider c) { return !c.m_Destroyed && c.enabled && c.gameObject.IsLive; }

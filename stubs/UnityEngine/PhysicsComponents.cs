@@ -3,13 +3,13 @@ using System;
 
 namespace UnityEngine
 {
-    public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
+    public enum ForceMode { Force = 0, Impulse = 1, Acceleration = 5 }
 
     [Flags]
     public enum RigidbodyConstraints
     {
-        None = 0, FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8, FreezePosition = 14,
-        FreezeRotationX = 16, FreezeRotationY = 32, FreezeRotationZ = 64, FreezeRotation = 112, FreezeAll = 126
+        None = 0, FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8,
+        FreezeRotationY = 32
     }
 
     /// <summary>A collider is a shape with world bounds; Physics tests these shapes (spheres exactly, the rest as boxes).</summary>
@@ -149,7 +149,6 @@ namespace UnityEngine
 
     public struct SoftJointLimit
     {
-        public float limit { get; set; }
     }
 
     /// <summary>Joint settings are kept as state; bodies are not constrained by them here.</summary>
@@ -182,7 +181,6 @@ namespace UnityEngine
         public Vector3 relativeVelocity { get; private set; }
         public Rigidbody rigidbody { get { return collider.attachedRigidbody; } }
         public Transform transform { get { Rigidbody rb = rigidbody; return rb != null ? rb.transform : collider.transform; } }
-        public GameObject gameObject { get { return transform.gameObject; } }
     }
 
     /// <summary>The legacy navigation agent: walks straight at its destination on the ground plane, facing its way.</summary>

@@ -4,14 +4,12 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    [Flags] public enum DepthTextureMode { None = 0, Depth = 1, DepthNormals = 2 }
+    [Flags] public enum DepthTextureMode { None = 0, Depth = 1 }
 
     /// <summary>A camera with an orthographic projection: the screen centre is the camera's position, right/up follow its rotation,
     /// and orthographicSize world units span half the screen height.</summary>
     public class Camera : Behaviour
     {
-        public float fieldOfView { get; set; } = 60f;
-        public bool orthographic { get; set; } = true;
         public float orthographicSize { get; set; } = 10f;
         public DepthTextureMode depthTextureMode { get; set; }
         public Rect rect { get; set; } = new Rect(0, 0, 1, 1);
@@ -59,7 +57,6 @@ namespace UnityEngine
         [NonSerialized] Material[] m_Instances;
 
         public bool enabled { get; set; } = true;
-        public Bounds bounds { get { return new Bounds(transform.position, transform.lossyScale); } }
 
         public Material sharedMaterial
         {
@@ -125,13 +122,11 @@ namespace UnityEngine
     public class Projector : Behaviour
     {
         public float orthographicSize { get; set; } = 10f;
-        public Material material { get; set; }
     }
 
     public class ParticleSystem : Component
     {
         public bool isPlaying { get; private set; }
-        public void Play() { isPlaying = true; }
         public void Stop() { isPlaying = false; }
         public void Clear() { }
         public void Emit(int count) { }
@@ -142,7 +137,5 @@ namespace UnityEngine
     {
         public bool isPlaying { get; private set; }
         public bool Play() { isPlaying = true; return true; }
-        public bool Play(string animation) { return Play(); }
-        public void Stop() { isPlaying = false; }
     }
 }

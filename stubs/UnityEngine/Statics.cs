@@ -15,7 +15,6 @@ namespace UnityEngine
         public static float unscaledDeltaTime { get; private set; }
         public static float time { get; private set; }
         public static float unscaledTime { get; private set; }
-        public static int frameCount { get { return Engine.frame; } }
         public static float timeScale { get { return s_TimeScale; } set { s_TimeScale = value; } }
         internal static void Advance(float frameTime)
         {
@@ -26,25 +25,16 @@ namespace UnityEngine
         }
     }
 
-    public enum LogType { Error, Assert, Warning, Log, Exception }
+    public enum LogType { Error, Warning = 2, Log, Exception }
 
     public static class Debug
     {
         public static void Log(object message) { Write(LogType.Log, message); }
-        public static void Log(object message, Object context) { Write(LogType.Log, message); }
         public static void LogWarning(object message) { Write(LogType.Warning, message); }
-        public static void LogWarning(object message, Object context) { Write(LogType.Warning, message); }
         public static void LogError(object message) { Write(LogType.Error, message); }
-        public static void LogError(object message, Object context) { Write(LogType.Error, message); }
         public static void LogException(Exception e) { Write(LogType.Exception, e); }
         public static void LogWarningFormat(string format, params object[] args) { Write(LogType.Warning, string.Format(format, args)); }
-        public static void LogErrorFormat(string format, params object[] args) { Write(LogType.Error, string.Format(format, args)); }
-        public static void DrawRay(Vector3 start, Vector3 dir) { }
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
         public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration) { }
-        public static void DrawLine(Vector3 start, Vector3 end) { }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
 
         static void Write(LogType type, object message)
         {
@@ -60,7 +50,6 @@ namespace UnityEngine
         public static event LogCallback logMessageReceived;
         internal static void RaiseLog(string text, LogType type) { logMessageReceived?.Invoke(text, "", type); }
         public static string loadedLevelName { get { return Engine.activeScene; } }
-        public static bool isPlaying { get { return true; } }
         public static void Quit() { Engine.quitRequested = true; }
     }
 
@@ -70,7 +59,7 @@ namespace UnityEngine
         public static int height { get { return 720; } }
     }
 
-    public enum CursorMode { Auto, ForceSoftware }
+    public enum CursorMode { Auto }
 
     public static class Cursor
     {
@@ -110,7 +99,6 @@ namespace UnityEngine
         public static bool GetMouseButtonDown(int button) { return GetKeyDown(KeyCode.Mouse0 + button); }
         public static bool GetMouseButtonUp(int button) { return GetKeyUp(KeyCode.Mouse0 + button); }
         public static bool anyKey { get { return s_Held.Count > 0; } }
-        public static bool anyKeyDown { get { return s_Held.Any(k => !s_Previous.Contains(k)); } }
 
         public static float GetAxisRaw(string axisName)
         {
@@ -216,14 +204,12 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public sealed class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
     [AttributeUsage(AttributeTargets.Field)] public sealed class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class TooltipAttribute : Attribute { public TooltipAttribute(string tooltip) { } }
     [AttributeUsage(AttributeTargets.Method)] public sealed class ContextMenu : Attribute { public ContextMenu(string itemName) { } }
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class RequireComponent : Attribute
     {
         internal Type m_Type0, m_Type1, m_Type2;
         public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
-        public RequireComponent(Type requiredComponent, Type requiredComponent2) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; }
     }
 
     // ---------------------------------------------------------------- assets
@@ -240,23 +226,19 @@ namespace UnityEngine
 
     public class Texture : Object
     {
-        public virtual int width { get { return 64; } }
-        public virtual int height { get { return 64; } }
     }
     public class Texture2D : Texture { }
     public class Sprite : Object
     {
         public Rect rect { get { return new Rect(0, 0, 64, 64); } }
-        public Texture2D texture { get { return Resources.Load<Texture2D>(name); } }
     }
     public class Font : Object { }
-    public class AudioClip : Object { public float length { get { return 1f; } } }
+    public class AudioClip : Object { }
     public class Mesh : Object { public Bounds bounds { get; set; } = new Bounds(Vector3.zero, Vector3.one); }
     public class Material : Object
     {
         readonly Dictionary<string, Color> m_Colors = new Dictionary<string, Color>();
         public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
-        public Texture mainTexture { get; set; }
         public void SetColor(string propertyName, Color value) { m_Colors[propertyName] = value; }
         public Color GetColor(string propertyName) { Color c; return m_Colors.TryGetValue(propertyName, out c) ? c : Color.white; }
         public bool HasProperty(string propertyName) { return propertyName == "_Color" || m_Colors.ContainsKey(propertyName); }
@@ -266,7 +248,6 @@ namespace UnityEngine
         public AudioClip audioClip { get { return Resources.Load<AudioClip>(name); } }
         public bool isPlaying { get; private set; }
         public void Play() { isPlaying = true; }
-        public void Stop() { isPlaying = false; }
     }
     /// <summary>The legacy GUI element base; uGUI prefabs hold none.</summary>
     public class GUIElement : Behaviour { }
@@ -291,6 +272,5 @@ namespace UnityEngine.Assertions
 {
     public static class Assert
     {
-        public static void IsTrue(bool condition) { if (!condition) Debug.LogError("Assertion failed"); }
     }
 }

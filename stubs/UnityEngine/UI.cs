@@ -5,8 +5,8 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine
 {
-    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
-    public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
+    public enum TextAnchor { MiddleCenter = 4 }
+    public enum RenderMode { WorldSpace = 2 }
 
     public sealed class Canvas : Behaviour
     {
@@ -36,7 +36,7 @@ namespace UnityEngine.UI
 
     public class Image : MaskableGraphic
     {
-        public enum Type { Simple, Sliced, Tiled, Filled }
+        public enum Type { Sliced = 1 }
         float m_FillAmount = 1f;
 
         public Sprite sprite { get; set; }
@@ -158,7 +158,6 @@ namespace UnityEngine.UI
         bool m_Focused;
 
         public string text { get { return m_Text; } set { m_Text = value ?? ""; } }
-        public bool isFocused { get { return m_Focused; } }
 
         /// <summary>Selects the field (OnSelect to the object's handlers) and takes keyboard input.</summary>
         public void ActivateInputField()
@@ -199,12 +198,10 @@ namespace UnityEngine.UI
 
     public class GridLayoutGroup : MonoBehaviour
     {
-        public enum Constraint { Flexible, FixedColumnCount, FixedRowCount }
+        public enum Constraint { FixedColumnCount = 1 }
         public Constraint constraint { get; set; }
         public int constraintCount { get; set; } = 2;
         public TextAnchor childAlignment { get; set; }
-        public Vector2 cellSize { get; set; } = new Vector2(100f, 100f);
-        public Vector2 spacing { get; set; }
     }
 
     public class CanvasScaler : MonoBehaviour
