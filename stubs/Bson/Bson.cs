@@ -1,9 +1,8 @@
-// Stands in for the SimpleBSON library (BSONValue, BSONObject, BSONArray, SimpleBSON) in namespace Bson; reads and writes standard BSON bytes.
+// Stands in for the SimpleBSON library (BSONValue, BSONObject, BSONArray, SimpleBSON) in namespace Bson; its bytes are read and written by the MongoDB.Bson package.
 using System;
 using System.Collections.Generic;
-using System.Globalization;
-using System.IO;
-using System.Text;
+using MongoDB.Bson;
+using MongoDB.Bson.Serialization;
 
 namespace Bson
 {
@@ -25,11 +24,6 @@ namespace Bson
         {
             get { throw new InvalidOperationException("BSON value is not an object"); }
             set { throw new InvalidOperationException("BSON value is not an object"); }
-        }
-
-        public virtual BSONValue this[int index]
-        {
-            get { throw new InvalidOperationException("BSON value is not an array"); }
         }
 
         public virtual void Add(string key, BSONValue value)
@@ -91,7 +85,7 @@ namespace Bson
     {
         readonly List<BSONValue> m_List = new List<BSONValue>();
 
-        public override BSONValue this[int index]
+        public BSONValue this[int index]
         {
             get { return m_List[index]; }
         }
@@ -104,117 +98,55 @@ namespace Bson
     {
         public static BSONObject Load(byte[] data)
         {
-            using (var reader = new BinaryReader(new MemoryStream(data)))
-                return (BSONObject)ReadDocument(reader, false);
+            return (BSONObject)From(BsonSerializer.Deserialize<BsonDocument>(data));
         }
 
         public static byte[] Dump(BSONObject obj)
         {
-            var stream = new MemoryStream();
-            using (var writer = new BinaryWriter(stream))
-                WriteDocument(writer, obj);
-            return stream.ToArray();
+            return To(obj).AsBsonDocument.ToBson();
         }
 
-        // Array element keys are skipped: items are taken in the order written.
-        static BSONValue ReadDocument(BinaryReader r, bool isArray)
+        static BSONValue From(BsonValue v)
         {
-            var obj = new BSONObject();
-            var array = new BSONArray();
-            r.ReadInt32();
-            byte type;
-            while ((type = r.ReadByte()) != 0)
+            switch (v.BsonType)
             {
-                string key = ReadCString(r);
-                BSONValue value = ReadValue(r, type);
-                if (isArray)
-                    array.Add(value);
-                else
-                    obj[key] = value;
-            }
-            return isArray ? array : (BSONValue)obj;
-        }
-
-        static BSONValue ReadValue(BinaryReader r, byte type)
-        {
-            switch (type)
-            {
-                case 0x01: return r.ReadDouble();
-                case 0x02:
-                    string s = Encoding.UTF8.GetString(r.ReadBytes(r.ReadInt32() - 1));
-                    r.ReadByte();
-                    return s;
-                case 0x03: return ReadDocument(r, false);
-                case 0x04: return ReadDocument(r, true);
-                case 0x08: return r.ReadByte() != 0;
-                case 0x0A: return null;
-                case 0x10: return r.ReadInt32();
-                case 0x12: return r.ReadInt64();
-                default: throw new NotSupportedException("BSON type 0x" + type.ToString("X2"));
+                case BsonType.Document:
+                    var obj = new BSONObject();
+                    foreach (BsonElement e in v.AsBsonDocument)
+                        obj[e.Name] = From(e.Value);
+                    return obj;
+                case BsonType.Array:
+                    var array = new BSONArray();
+                    foreach (BsonValue item in v.AsBsonArray)
+                        array.Add(From(item));
+                    return array;
+                case BsonType.Double: return v.AsDouble;
+                case BsonType.String: return v.AsString;
+                case BsonType.Boolean: return v.AsBoolean;
+                case BsonType.Null: return null;
+                case BsonType.Int32: return v.AsInt32;
+                case BsonType.Int64: return v.AsInt64;
+                default: throw new NotSupportedException("BSON type " + v.BsonType);
             }
         }
 
-        static string ReadCString(BinaryReader r)
+        static BsonValue To(BSONValue v)
         {
-            var bytes = new List<byte>();
-            byte b;
-            while ((b = r.ReadByte()) != 0)
-                bytes.Add(b);
-            return Encoding.UTF8.GetString(bytes.ToArray());
-        }
-
-        static void WriteDocument(BinaryWriter w, BSONValue doc)
-        {
-            long start = w.BaseStream.Position;
-            w.Write(0);
-            if (doc is BSONArray array)
+            if (v is BSONObject obj)
+            {
+                var doc = new BsonDocument();
+                foreach (string key in obj.Keys)
+                    doc.Add(key, To(obj[key]));
+                return doc;
+            }
+            if (v is BSONArray array)
+            {
+                var items = new BsonArray();
                 for (int i = 0; i < array.Count; i++)
-                    WriteElement(w, i.ToString(CultureInfo.InvariantCulture), array[i]);
-            else
-                foreach (string key in ((BSONObject)doc).Keys)
-                    WriteElement(w, key, doc[key]);
-            w.Write((byte)0);
-            long end = w.BaseStream.Position;
-            w.BaseStream.Position = start;
-            w.Write((int)(end - start));
-            w.BaseStream.Position = end;
-        }
-
-        static void WriteElement(BinaryWriter w, string key, BSONValue v)
-        {
-            if (v is BSONObject || v is BSONArray)
-            {
-                WriteHead(w, (byte)(v is BSONArray ? 0x04 : 0x03), key);
-                WriteDocument(w, v);
-                return;
+                    items.Add(To(array[i]));
+                return items;
             }
-            switch (v == null ? null : v.value)
-            {
-                case double d: WriteHead(w, 0x01, key); w.Write(d); break;
-                case string s:
-                    WriteHead(w, 0x02, key);
-                    byte[] bytes = Encoding.UTF8.GetBytes(s);
-                    w.Write(bytes.Length + 1);
-                    w.Write(bytes);
-                    w.Write((byte)0);
-                    break;
-                case bool b: WriteHead(w, 0x08, key); w.Write((byte)(b ? 1 : 0)); break;
-                case int i: WriteHead(w, 0x10, key); w.Write(i); break;
-                case long l: WriteHead(w, 0x12, key); w.Write(l); break;
-                default: WriteHead(w, 0x0A, key); break;
-            }
-        }
-
-        static void WriteHead(BinaryWriter w, byte type, string key)
-        {
-            w.Write(type);
-            WriteCString(w, key);
-        }
-
-        static void WriteCString(BinaryWriter w, string s)
-        {
-            w.Write(Encoding.UTF8.GetBytes(s));
-            w.Write((byte)0);
+            return v == null ? BsonNull.Value : BsonValue.Create(v.value);
         }
     }
 }
