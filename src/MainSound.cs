@@ -20,10 +20,6 @@ public class MainSound : MonoBehaviour
 	}
 
 	private AudioSource audioSource;
-	private string ownerId;
-
-	public string OwnerId { get { return ownerId; } }
-	public string LastSoundId { get; private set; }
 
 	void Awake()
 	{
@@ -33,7 +29,6 @@ public class MainSound : MonoBehaviour
 
 	public void Init(string ownerId)
 	{
-		this.ownerId = ownerId;
 	}
 
 	public void PlaySound(SoundType type, bool overlap = false, bool global = false, bool loop = false)
@@ -46,7 +41,6 @@ public class MainSound : MonoBehaviour
 	/// <param name="loop">repeat until another sound replaces it</param>
 	public void PlaySound(string id, bool overlap = false, bool global = false, bool loop = false)
 	{
-		LastSoundId = id;
 		if (global)
 		{
 			BackgroundSound.instance.PlaySound(id);
