@@ -137,7 +137,7 @@ namespace Pathfinding
             for (int i = e; ; i = from[i])
             {
                 Vector3 p = Position(i % Width, i / Width);
-                path.path.Insert(0, new GraphNode { position = new Int3(p), Walkable = true });
+                path.path.Insert(0, new GraphNode());
                 path.vectorPath.Insert(0, p);
                 if (i == s) break;
             }
@@ -148,11 +148,7 @@ namespace Pathfinding
         }
     }
 
-    public class GraphNode
-    {
-        public Int3 position;
-        public bool Walkable;
-    }
+    public class GraphNode { }
 
     /// <summary>A found path: the nodes and the points to walk (the exact start first); error when none was found.</summary>
     public class Path
@@ -162,13 +158,7 @@ namespace Pathfinding
         public bool error;
     }
 
-    /// <summary>An integer position in thousandths of a world unit.</summary>
-    public struct Int3
-    {
-        public int x, y, z;
-
-        public Int3(Vector3 p) { x = Mathf.RoundToInt(p.x * 1000f); y = Mathf.RoundToInt(p.y * 1000f); z = Mathf.RoundToInt(p.z * 1000f); }
-    }
+    public struct Int3 { }
 
     public struct Progress { }
 

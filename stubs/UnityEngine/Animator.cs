@@ -55,8 +55,8 @@ namespace UnityEngine
 
     public struct AnimatorStateInfo
     {
-        internal string m_Name, m_Tag;
-        internal float m_Length, m_Time;
+        internal string m_Tag;
+        internal float m_Length;
 
         public bool IsTag(string tag) { return tag == m_Tag; }
         public float length { get { return m_Length; } }
@@ -117,7 +117,7 @@ namespace UnityEngine
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layer)
         {
             AnimatorState s = Find(m_Current);
-            return new AnimatorStateInfo { m_Name = m_Current ?? "", m_Tag = s != null ? s.tag : "", m_Length = s != null ? s.length : 1f, m_Time = m_Time };
+            return new AnimatorStateInfo { m_Tag = s != null ? s.tag : "", m_Length = s != null ? s.length : 1f };
         }
 
         AnimatorState Find(string name) { return name == null ? null : m_States.Find(s => s.name == name); }

@@ -6,7 +6,6 @@ using UnityEngine.Networking.Types;
 namespace UnityEngine.Networking.Types
 {
     public enum NetworkID : ulong { }
-    public enum NodeID : ushort { }
 }
 
 namespace UnityEngine.Networking.Match
@@ -22,22 +21,10 @@ namespace UnityEngine.Networking.Match
 
     public class CreateMatchResponse : BasicResponse
     {
-        public string address { get; set; }
-        public int port { get; set; }
         public NetworkID networkId { get; set; }
-        public string accessTokenString { get; set; }
-        public NodeID nodeId { get; set; }
     }
 
-    public class JoinMatchResponse : BasicResponse
-    {
-        public string address { get; set; }
-        public int port { get; set; }
-        public NetworkID networkId { get; set; }
-        public string accessTokenString { get; set; }
-        public NodeID nodeId { get; set; }
-        public bool usingRelay { get; set; }
-    }
+    public class JoinMatchResponse : BasicResponse { }
 
     public class ListMatchResponse : BasicResponse
     {
@@ -46,8 +33,6 @@ namespace UnityEngine.Networking.Match
 
     public class MatchDirectConnectInfo
     {
-        public NodeID nodeId { get; set; }
-        public string publicAddress { get; set; }
         public string privateAddress { get; set; }
     }
 
@@ -57,7 +42,6 @@ namespace UnityEngine.Networking.Match
         public string name { get; set; }
         public int currentSize { get; set; }
         public int maxSize { get; set; }
-        public bool isPrivate { get; set; }
         public List<MatchDirectConnectInfo> directConnectInfos { get; set; } = new List<MatchDirectConnectInfo>();
     }
 
@@ -65,8 +49,6 @@ namespace UnityEngine.Networking.Match
     {
         public string name { get; set; }
         public uint size { get; set; }
-        public bool advertise { get; set; }
-        public string password { get; set; }
     }
 
     public class JoinMatchRequest
@@ -83,40 +65,33 @@ namespace UnityEngine.Networking.Match
 
     public class MatchInfo
     {
-        public string address { get; private set; }
-        public int port { get; private set; }
-        public NetworkID networkId { get; private set; }
-        public NodeID nodeId { get; private set; }
-        public bool usingRelay { get; private set; }
-
-        public MatchInfo(JoinMatchResponse r) { address = r.address; port = r.port; networkId = r.networkId; nodeId = r.nodeId; usingRelay = r.usingRelay; }
+        public MatchInfo(JoinMatchResponse r) { }
     }
 
     /// <summary>The matchmaker client; every instance in the process shares one list of matches. Callbacks run at once.</summary>
     public class NetworkMatch : MonoBehaviour
     {
         const string Address = "127.0.0.1";
-        const int Port = 7777;
         static readonly List<MatchDesc> s_Matches = new List<MatchDesc>();
         static ulong s_NextId;
 
         public void CreateMatch(string matchName, uint matchSize, bool matchAdvertise, string matchPassword, ResponseDelegate<CreateMatchResponse> callback)
         {
-            CreateMatch(new CreateMatchRequest { name = matchName, size = matchSize, advertise = matchAdvertise, password = matchPassword }, callback);
+            CreateMatch(new CreateMatchRequest { name = matchName, size = matchSize }, callback);
         }
 
         public void CreateMatch(CreateMatchRequest req, ResponseDelegate<CreateMatchResponse> callback)
         {
-            var host = new MatchDirectConnectInfo { nodeId = (NodeID)1, publicAddress = Address, privateAddress = Address };
+            var host = new MatchDirectConnectInfo { privateAddress = Address };
             var match = new MatchDesc
             {
                 networkId = (NetworkID)(++s_NextId), name = req.name, currentSize = 1, maxSize = (int)req.size,
-                isPrivate = !string.IsNullOrEmpty(req.password), directConnectInfos = new List<MatchDirectConnectInfo> { host }
+                directConnectInfos = new List<MatchDirectConnectInfo> { host }
             };
             s_Matches.Add(match);
             callback(new CreateMatchResponse
             {
-                success = true, networkId = match.networkId, address = Address, port = Port, nodeId = host.nodeId, accessTokenString = ""
+                success = true, networkId = match.networkId
             });
         }
 
@@ -131,10 +106,7 @@ namespace UnityEngine.Networking.Match
         {
             MatchDesc match = s_Matches.FirstOrDefault(m => m.networkId == req.networkId);
             if (match == null) { callback(new JoinMatchResponse { success = false, extendedInfo = "Match not found" }); return; }
-            callback(new JoinMatchResponse
-            {
-                success = true, networkId = match.networkId, address = Address, port = Port, nodeId = (NodeID)2, accessTokenString = ""
-            });
+            callback(new JoinMatchResponse { success = true });
         }
 
         public void DestroyMatch(NetworkID netId, ResponseDelegate<BasicResponse> callback)

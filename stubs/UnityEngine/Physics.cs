@@ -8,8 +8,7 @@ namespace UnityEngine
     public struct RaycastHit
     {
         internal Collider m_Collider;
-        internal Vector3 m_Point, m_Normal;
-        internal float m_Distance;
+        internal Vector3 m_Point;
 
         public Collider collider { get { return m_Collider; } }
         public Vector3 point { get { return m_Point; } }
@@ -40,12 +39,11 @@ namespace UnityEngine
             {
                 Bounds b = c.bounds;
                 float t;
-                Vector3 n;
-                bool hit = c is SphereCollider ? RaySphere(ray, b.center, b.extents.x, out t, out n) : RayBox(ray, b, out t, out n);
+                bool hit = c is SphereCollider ? RaySphere(ray, b.center, b.extents.x, out t) : RayBox(ray, b, out t);
                 if (!hit || t > maxDistance) continue;
                 maxDistance = t;
                 found = true;
-                hitInfo = new RaycastHit { m_Collider = c, m_Point = ray.GetPoint(t), m_Normal = n, m_Distance = t };
+                hitInfo = new RaycastHit { m_Collider = c, m_Point = ray.GetPoint(t) };
             }
             return found;
         }
@@ -68,10 +66,9 @@ namespace UnityEngine
                     yield return c;
         }
 
-        static bool RayBox(Ray ray, Bounds b, out float t, out Vector3 normal)
+        static bool RayBox(Ray ray, Bounds b, out float t)
         {
             t = 0f;
-            normal = Vector3.zero;
             Vector3 o = ray.origin, d = ray.direction, lo = b.min, hi = b.max;
             float near = float.NegativeInfinity, far = float.PositiveInfinity;
             for (int i = 0; i < 3; i++)
@@ -82,12 +79,7 @@ namespace UnityEngine
                     continue;
                 }
                 float t1 = (lo[i] - o[i]) / d[i], t2 = (hi[i] - o[i]) / d[i];
-                if (Mathf.Min(t1, t2) > near)
-                {
-                    near = Mathf.Min(t1, t2);
-                    normal = Vector3.zero;
-                    normal[i] = d[i] > 0f ? -1f : 1f;
-                }
+                near = Mathf.Max(near, Mathf.Min(t1, t2));
                 far = Mathf.Min(far, Mathf.Max(t1, t2));
             }
             if (near > far || near <= 0f) return false;
@@ -95,15 +87,13 @@ namespace UnityEngine
             return true;
         }
 
-        static bool RaySphere(Ray ray, Vector3 center, float radius, out float t, out Vector3 normal)
+        static bool RaySphere(Ray ray, Vector3 center, float radius, out float t)
         {
             t = 0f;
-            normal = Vector3.zero;
             Vector3 m = ray.origin - center;
             float b = Vector3.Dot(m, ray.direction), c = m.sqrMagnitude - radius * radius;
             if (c <= 0f || b > 0f || b * b - c < 0f) return false;
             t = -b - Mathf.Sqrt(b * b - c);
-            normal = (ray.GetPoint(t) - center).normalized;
             return true;
         }
 

@@ -58,11 +58,6 @@ namespace UnityEngine
 
         public bool enabled { get; set; } = true;
 
-        public Material sharedMaterial
-        {
-            get { return m_Shared.Length > 0 ? m_Shared[0] : null; }
-            set { m_Shared = new[] { value }; m_Instances = null; }
-        }
         public Material[] sharedMaterials
         {
             get { return (Material[])m_Shared.Clone(); }
@@ -84,7 +79,7 @@ namespace UnityEngine
         {
             get
             {
-                if (m_Shared.Length == 0) sharedMaterial = new Material { name = name };
+                if (m_Shared.Length == 0) sharedMaterials = new[] { new Material { name = name } };
                 return materials[0];
             }
             set { materials = new[] { value }; }
@@ -126,16 +121,14 @@ namespace UnityEngine
 
     public class ParticleSystem : Component
     {
-        public bool isPlaying { get; private set; }
-        public void Stop() { isPlaying = false; }
+        public void Stop() { }
         public void Clear() { }
         public void Emit(int count) { }
     }
 
-    /// <summary>The legacy Animation component: no clips run, it only remembers that it was told to play.</summary>
+    /// <summary>The legacy Animation component: no clips run.</summary>
     public class Animation : Behaviour
     {
-        public bool isPlaying { get; private set; }
-        public bool Play() { isPlaying = true; return true; }
+        public bool Play() { return true; }
     }
 }
