@@ -4,14 +4,12 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    [Flags] public enum DepthTextureMode { None = 0, Depth = 1, DepthNormals = 2 }
+    [Flags] public enum DepthTextureMode { None = 0, Depth = 1 }
 
     /// <summary>A camera with an orthographic projection: the screen centre is the camera's position, right/up follow its rotation,
     /// and orthographicSize world units span half the screen height.</summary>
     public class Camera : Behaviour
     {
-        public float fieldOfView { get; set; } = 60f;
-        public bool orthographic { get; set; } = true;
         public float orthographicSize { get; set; } = 10f;
         public DepthTextureMode depthTextureMode { get; set; }
         public Rect rect { get; set; } = new Rect(0, 0, 1, 1);
@@ -59,13 +57,7 @@ namespace UnityEngine
         [NonSerialized] Material[] m_Instances;
 
         public bool enabled { get; set; } = true;
-        public Bounds bounds { get { return new Bounds(transform.position, transform.lossyScale); } }
 
-        public Material sharedMaterial
-        {
-            get { return m_Shared.Length > 0 ? m_Shared[0] : null; }
-            set { m_Shared = new[] { value }; m_Instances = null; }
-        }
         public Material[] sharedMaterials
         {
             get { return (Material[])m_Shared.Clone(); }
@@ -87,7 +79,7 @@ namespace UnityEngine
         {
             get
             {
-                if (m_Shared.Length == 0) sharedMaterial = new Material { name = name };
+                if (m_Shared.Length == 0) sharedMaterials = new[] { new Material { name = name } };
                 return materials[0];
             }
             set { materials = new[] { value }; }
@@ -125,24 +117,18 @@ namespace UnityEngine
     public class Projector : Behaviour
     {
         public float orthographicSize { get; set; } = 10f;
-        public Material material { get; set; }
     }
 
     public class ParticleSystem : Component
     {
-        public bool isPlaying { get; private set; }
-        public void Play() { isPlaying = true; }
-        public void Stop() { isPlaying = false; }
+        public void Stop() { }
         public void Clear() { }
         public void Emit(int count) { }
     }
 
-    /// <summary>The legacy Animation component: no clips run, it only remembers that it was told to play.</summary>
+    /// <summary>The legacy Animation component: no clips run.</summary>
     public class Animation : Behaviour
     {
-        public bool isPlaying { get; private set; }
-        public bool Play() { isPlaying = true; return true; }
-        public bool Play(string animation) { return Play(); }
-        public void Stop() { isPlaying = false; }
+        public bool Play() { return true; }
     }
 }
