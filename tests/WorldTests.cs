@@ -326,7 +326,7 @@ namespace Tests
             Assert.All(console.transform.parent.GetComponentsInChildren<Light>(), lamp => Assert.Equal(1f, lamp.intensity));
             Game.Frames(20);
             Assert.False(GUICanvasSoul.Instance.transform.GetChild(0).gameObject.activeSelf);
-            Assert.Contains(screens, screen => screen.GetColor("_EmissionColor") != Color.black);
+            Assert.Contains(screens, screen => !screen.GetColor("_EmissionColor").Equals(Color.black));
             Game.Frames(30);
             Assert.NotNull(Game.Find("Canvas/EndScreen"));
         }

@@ -60,6 +60,7 @@ namespace UnityEngine.Networking
         public bool isServer { get { return NetworkServer.active && m_NetId.Value != 0; } }
         public bool isClient { get { return NetworkClient.active && m_NetId.Value != 0; } }
         public bool isLocalPlayer { get { return m_IsLocalPlayer; } }
+        public bool hasAuthority { get { return m_HasAuthority; } }
         public NetworkConnection connectionToClient { get { return m_ConnectionToClient; } }
 
         void Awake()

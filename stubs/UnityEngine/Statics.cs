@@ -64,7 +64,8 @@ namespace UnityEngine
     public static class Cursor
     {
         /// <summary>The texture last set as the cursor (kept so the host can show it).</summary>
-        public static void SetCursor(Texture2D texture, Vector2 hotspot, CursorMode cursorMode) { }
+        public static Texture2D current { get; private set; }
+        public static void SetCursor(Texture2D texture, Vector2 hotspot, CursorMode cursorMode) { current = texture; }
     }
 
     public static class RenderSettings
