@@ -258,7 +258,7 @@ namespace Host
 
         static GameObject Campfire()
         {
-            var go = new GameObject("campfire") { tag = "Bonfire" };
+            var go = new GameObject("campfire") { tag = "Bonfire", layer = LayerMask.NameToLayer("Build") };
             go.AddComponent<SphereCollider>().radius = 1f;
             go.AddComponent<MainStats>();
             go.AddComponent<BaseCommunicationComponent>();
@@ -266,8 +266,10 @@ namespace Host
             Set(logic, "actorID", "campfire");
             go.AddComponent<BuildObject>();
             go.AddComponent<mBonfire>();
+            go.AddComponent<Usable>();
             GameObject level = Child(go, "Level1");
             level.AddComponent<MeshRenderer>();
+            level.AddComponent<MeshFilter>();
             GameObject fire = Child(level, "Fire");
             fire.AddComponent<Light>();
             fire.AddComponent<ParticleSystem>();

@@ -35,7 +35,7 @@ public class AnimationHealper : MonoBehaviour
 		CameraMovement.Instance.Standed();
 	}
 
-	/// <summary>The swing reaches its hitting part: the hands and the weapon now held hit what they touch.</summary>
+	/// <summary>The swing reaches its hitting part: the weapon now held, or the bare hand when none is, hits what it touches.</summary>
 	public void OnHitStart()
 	{
 		PrepareSenders(true);
@@ -79,7 +79,8 @@ public class AnimationHealper : MonoBehaviour
 		{
 			sender.attackableTags = HitableTags;
 			sender.SetLogic(Control.actorLogic);
-			sender.SetColliderActive(active);
+			// the bare hand is the model's own child; a held weapon's sender lies deeper and hits in its place
+			sender.SetColliderActive(active && (attackSenders.Length == 1 || sender.transform.parent != transform));
 		}
 	}
 }

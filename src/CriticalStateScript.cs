@@ -67,7 +67,7 @@ public class CriticalStateScript : MonoBehaviour
                     break;
                 case "Hunger":
                     savedValue = States[1].activeInHierarchy;
-                    if (sender.criticalPercent * sender.MaxValue < value)
+                    if (sender.criticalPercent * sender.MaxValue > value)
                     {
                         States[1].SetActive(true);
                     }
@@ -82,7 +82,7 @@ public class CriticalStateScript : MonoBehaviour
                     break;
                 case "Cold":
                     savedValue = States[2].activeInHierarchy;
-                    if (sender.criticalPercent * sender.MaxValue < value)
+                    if (sender.criticalPercent * sender.MaxValue > value)
                     {
                         States[2].SetActive(true);
                     }

@@ -87,8 +87,8 @@ public class Effect : IRestart, IStackableEffect
 		{
 			if (bhv.EffectBehaviorStartTime == BehaviorBase.BehaviorStartTimes.Beginning) 
 			{
-				bhv.PerformBehavior(sender, target);
 				behaviors[bhv] = true;
+				bhv.PerformBehavior(sender, target);
 			}
 		}
 	}

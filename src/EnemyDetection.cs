@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// The creature's sight: a trigger collider on a child at head height that reports players entering and
-/// anything leaving it to the creature's AI (aiBase is set by AIBase.Start).
+/// leaving it to the creature's AI (aiBase is set by AIBase.Start).
 /// </summary>
 public class EnemyDetection : MonoBehaviour
 {
@@ -16,7 +16,7 @@ public class EnemyDetection : MonoBehaviour
 
 	private void OnTriggerExit(Collider other)
 	{
-		if (aiBase != null)
+		if (aiBase != null && other.CompareTag("Player"))
 			aiBase.AttackableTargetLost(other.transform);
 	}
 }

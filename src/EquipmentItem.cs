@@ -129,6 +129,10 @@ public class EquipmentItem : MonoBehaviour, IPointerDownHandler, IBeginDragHandl
 	}
 	public void OnEndDrag(PointerEventData eventData)
 	{
+		if(empty)
+		{
+			return;
+		}
 		thisTransform.position = equipmentWindow.equipmentSlots[slotID].transform.position;
 		thisTransform.SetParent(equipmentWindow.equipmentSlots[slotID].transform);
 		
@@ -155,16 +159,22 @@ public class EquipmentItem : MonoBehaviour, IPointerDownHandler, IBeginDragHandl
 			return;
 		}
 
-		if(slot.CurrentItemType != currentItemType && slot.CurrentItemType != ItemSystem.ItemType.NONE)
+		if(slot.CurrentItemType != currentItemType && slot.CurrentItemType != ItemSystem.ItemType.NONE || slot.gameObject == equipmentWindow.equipmentSlots[slotID])
 		{
 			return;
 		}
 
 		Stack items = new Stack();
-		items.Push(playerEquipment.PopItemObject(currentItemType));
+		ItemObject worn = playerEquipment.GetItemObject(currentItemType);
+		items.Push(worn);
 		
 		items = slot.SetItem(items);
 
+		if(items.Count > 0 && items.Peek() == worn)
+		{
+			return;
+		}
+		playerEquipment.PopItemObject(currentItemType);
 		if(items.Count > 0)
 		{
 			playerEquipment.EquiptItem(items.Pop() as ItemObject);

@@ -338,14 +338,14 @@ public class ItemSystem : Singleton<ItemSystem>
   }
 
   /// <summary>
-  /// Returns the offset into the equipment range, or -1. The bounds are exclusive: Body (5), Weapon
-  /// (6) and Boots (7) give 1, 2 and 3, while Head (4) and Ammo (8) give -1.
+  /// Returns the offset into the equipment range, or -1: Head (4), Body (5), Weapon (6) and Boots (7)
+  /// give 0 to 3, while Ammo (8) gives -1.
   /// </summary>
   public int IsEquipment(string id)
   {
     var type = (int)Singleton<ItemSystem>.GetInstance().GetBalance(id).type;
 
-    if (type > (int)ItemType.StartEquipmentItems && type < (int)ItemType.EndEquipmentItems)
+    if (type >= (int)ItemType.StartEquipmentItems && type < (int)ItemType.EndEquipmentItems)
     {
       return type - (int)ItemType.StartEquipmentItems;
     }

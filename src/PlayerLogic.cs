@@ -220,7 +220,11 @@ public class PlayerLogic : ActorLogic, IObservable
 	public void UseItemFromHotKey()
 	{
 		if (GUICanvasSoul.Instance.InDrag) return;
-		ReturnedObjectFromSelector(gameObject);
+		string activeItemId = ((PlayerInventory)Inventory).ActiveItemId;
+		if (activeItemId != string.Empty)
+			selector.SetSelectableTags(activeItemId);
+		GameObject target = selector.SelectPointedTarget();
+		ReturnedObjectFromSelector(target != null ? target : gameObject);
 	}
 
 	/// <summary>
@@ -304,7 +308,7 @@ public class PlayerLogic : ActorLogic, IObservable
 	public void ShootItem(Vector3 target)
 	{
 		PlayerInventory curInventory = (PlayerInventory)Inventory;
-		ItemObject selectedItem = curInventory.items[curInventory.ActiveSlot][0];
+		ItemObject selectedItem = curInventory.GetPeekItem(curInventory.ActiveSlot);
 		if (selectedItem == null || selectedItem.ParentId != GetEquipment.GetWeaponBalance().id)
 		{
 			return;

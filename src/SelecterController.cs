@@ -101,6 +101,15 @@ public class SelecterController : MonoBehaviour
         ColibrateSelectSize(targetTransform.gameObject);
     }
 
+    /// <summary>The object under the pointer, made the target, when it bears one of the selectable tags; otherwise null.</summary>
+    public GameObject SelectPointedTarget()
+    {
+        if (hit.collider == null || !selectableTags.Contains(hit.collider.tag))
+            return null;
+        SetTarget(hit.collider.gameObject);
+        return targetTransform.gameObject;
+    }
+
     private void ColibrateSelectSize(GameObject targetObject)
     {
         float xMax = 1f;

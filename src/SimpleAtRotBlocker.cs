@@ -48,6 +48,7 @@ public class SimpleAtRotBlocker : MonoBehaviour, IPointerEnterHandler, IPointerE
 	{
 		if (setted)
 		{
+			canvassoul.GUICanvasControlController.SetBlockAttackAndRotation(false);
 			canvassoul.GUICanvasPlayerLogic.Selector.CursorRendererEnabled = true;
 		}
 

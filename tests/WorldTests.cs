@@ -96,6 +96,10 @@ namespace Tests
             Host.Program.Run("press F");
             Assert.Equal("Item:StoneAxe", player.GetComponent<PlayerEquipment>().GetItemObject(ItemSystem.ItemType.Weapon).Id);
             Assert.NotNull(player.GetComponentsInChildren<AttackSender>().FirstOrDefault(s => s.transform.parent.name == "StoneAxe(Clone)"));
+            ItemObject axe = player.GetComponent<PlayerEquipment>().GetItemObject(ItemSystem.ItemType.Weapon);
+            player.GetComponent<PlayerInventory>().AddItem("Item:LeatherJacket", 1);
+            Host.Program.Run("press F");
+            ItemObject jacket = player.GetComponent<PlayerEquipment>().GetItemObject(ItemSystem.ItemType.Body);
 
             TileSeed den = GoTo(player, "WolfDen", Vector3.zero);
             CreatureLogic wolf = Object.FindObjectsOfType<WolfLogic>().OrderBy(w => Vector3.Distance(w.transform.position, player.transform.position)).First();
@@ -103,10 +107,12 @@ namespace Tests
             Stat health = player.GetComponent<PlayerStats>().Health;
             for (int i = 0; i < 60 && health.Value >= 99f; i++) Game.Frames(5);
             Assert.True(health.Value < 99f);
+            Assert.True(jacket.Durability < 80f);
             Assert.True(Vector3.Distance(wolf.transform.position, player.transform.position) < 3f);
 
             Swing(wolf.transform.position + Vector3.up * 0.5f);
             Assert.InRange(wolf.Stat.Health.Value, 28f, 52f);
+            Assert.Equal(59f, axe.Durability);
             for (int i = 0; i < 30 && !wolf.IsDead; i++)
             {
                 // a wounded wolf runs away: the player catches up with it when it stops
@@ -120,6 +126,10 @@ namespace Tests
             }
             Assert.True(wolf.IsDead);
             Assert.False(den.objectsData.ContainsKey(wolf.name));
+            float wear = axe.Durability, remains = wolf.Stat.Health.Value;
+            Swing(wolf.transform.position + Vector3.up * 0.5f);
+            Assert.Equal(wear, axe.Durability);
+            Assert.Equal(remains, wolf.Stat.Health.Value);
             Game.Frames(30);
             string[] loot = Object.FindObjectsOfType<ThrowItemController>().Where(t => t.gameObject.activeInHierarchy
                 && Vector3.Distance(t.transform.position, wolf.transform.position) < 5f).Select(t => t.GetData()["Item"].stringValue).ToArray();
@@ -135,10 +145,20 @@ namespace Tests
                 .OrderBy(c => Vector3.Distance(c.transform.position, player.transform.position)).First();
             player.transform.position = hare.transform.position + new Vector3(15f, 0f, 0f);
             Game.Frames(60);
+            // a tree leaves its sight while it sees no one: no player lost, nothing to end
+            Vector3 home = hare.transform.position;
+            hare.transform.position = Nearest(player, "Tree").transform.position + new Vector3(3f, 0f, 0f);
+            Game.Frames(2);
+            hare.transform.position = home;
+            Game.Frames(2);
             player.transform.position = hare.transform.position + new Vector3(5f, 0f, 0f);
             Game.Frames(5);
             Assert.Equal(AIBase.StateList.Escape, hare.aiBase.CurrentState);
-            Game.Frames(60);
+            for (int i = 0; i < 30; i++)
+            {
+                Game.Frames(10);
+                Assert.NotEqual(AIBase.StateList.Hunting, hare.aiBase.CurrentState);
+            }
             Assert.True(Vector3.Distance(hare.transform.position, player.transform.position) > 6f);
         }
 
@@ -175,6 +195,9 @@ namespace Tests
             Assert.Equal("Item:LeatherJacket", equipment.GetItemObject(ItemSystem.ItemType.Body).Id);
             var jacket = player.GetComponentsInChildren<SkinnedMeshRenderer>().Single();
             Assert.Equal(new[] { "Spine", "arm1", "arm2" }, jacket.bones.Select(b => b.name).ToArray());
+            player.GetComponent<PlayerInventory>().AddItem("Item:LeatherHat", 1);
+            Host.Program.Run("press F");
+            Assert.Equal("Item:LeatherHat", equipment.GetItemObject(ItemSystem.ItemType.Head).Id);
 
             player.GetComponent<ControlController>().Stun(1f, "Prefabs/Effects/StunAura");
             Assert.NotNull(player.GetComponentInChildren<SetIEffectOverHead>());

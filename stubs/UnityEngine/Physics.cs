@@ -204,9 +204,16 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>The project's layer collision matrix where it is not "all": Untouchable (the dead) meets neither Default nor Player, so no hand or weapon hits it.</summary>
+        static bool LayersCollide(int a, int b)
+        {
+            const int untouchable = 11, untouched = (1 << 0) | (1 << 9);
+            return !(a == untouchable && (untouched & (1 << b)) != 0 || b == untouchable && (untouched & (1 << a)) != 0);
+        }
+
         static void Test(Shape a, Shape b, Dictionary<long, Contact> now)
         {
-            if (a.body == b.body) return;
+            if (a.body == b.body || !LayersCollide(a.collider.gameObject.layer, b.collider.gameObject.layer)) return;
             bool trigger = a.collider.isTrigger || b.collider.isTrigger;
             if (!trigger && !a.moving && !b.moving) return;
             bool touch = a.collider is SphereCollider ? SphereTouches(a.bounds.center, a.bounds.extents.x, b.collider, b.bounds)
