@@ -43,6 +43,39 @@ namespace Tests
             Assert.Equal("Item:Berries", Inventory.GetPeekItem(3).Id);
             Assert.Equal("Item:Stick", Inventory.GetPeekItem(1).Id);
             Assert.Equal(2, Inventory.items[3].Count);
+
+            Stat speed = GUICanvasSoul.Instance.GUICanvasPlayerStats.GetStat("Speed");
+            float pace = speed.Value;
+            Inventory.AddItem("Item:Potion", 1);
+            Press("Alpha1");
+            Press("F");
+            Assert.True(speed.Value > pace);
+            Game.Frames(330);
+            Assert.False(GUICanvasSoul.Instance.GUICanvasPlayerStats.effectsController.ActiveEffects.ContainsKey("Eff_Potion"));
+        }
+
+        [Fact]
+        public void FRoastsRawMeatOnTheBurningCampfireUnderThePointerAndEatsItElsewhere()
+        {
+            Game.StartStanding();
+            PlayerLogic player = GUICanvasSoul.Instance.GUICanvasPlayerLogic;
+            player.transform.Rotate(0f, 180f, 0f);
+            player.buildConstruct.BuildObject("campfire", 1, player, null, null);
+            Vector3 fire = player.buildConstruct.BuildedBuilds["campfire"].transform.position;
+            Inventory.AddItem("Item:RawMeat", 2);
+            Press("Alpha3");
+            Vector3 screen = Camera.main.WorldToScreenPoint(fire);
+            Host.Program.Run(string.Format(CultureInfo.InvariantCulture, "mouse {0:0} {1:0}", screen.x, screen.y));
+            Game.Frames(10);
+            Press("F");
+            Assert.Equal(1, Inventory.GetItemCount("Item:RawMeat"));
+            Assert.Contains(Object.FindObjectsOfType<ThrowItemController>(), t => t.gameObject.activeInHierarchy && t.GetData()["Item"].stringValue == "Item:CookedMeat");
+
+            Host.Program.Run("mouse 640 600");
+            Game.Frames(10);
+            Press("F");
+            Assert.Equal(0, Inventory.GetItemCount("Item:RawMeat"));
+            Assert.Single(Object.FindObjectsOfType<ThrowItemController>(), t => t.gameObject.activeInHierarchy);
         }
 
         [Fact]
@@ -109,6 +142,20 @@ namespace Tests
             Assert.Null(equipment.GetItemObject(ItemSystem.ItemType.Weapon));
             Assert.Equal("Item:Club", Inventory.GetPeekItem(5).Id);
             Assert.Equal("empty_weapon", Sprite("EquipmentWindow/Weapon/Item"));
+
+            Drag("EquipmentWindow/Body/Item", "Hotbar/Slot[6]");
+            Assert.Equal(0, Inventory.GetItemCount("Item:Wood"));
+            Stat cold = GUICanvasSoul.Instance.GUICanvasPlayerStats.GetStat("Cold");
+            float coeff = cold.CoeffDelta;
+            Inventory.AddItem("Item:FurCoat", 1);
+            Drag("Hotbar/Slot[2]/Item", "EquipmentWindow/Body");
+            Drag("EquipmentWindow/Body/Item", "EquipmentWindow/Body");
+            Drag("EquipmentWindow/Body/Item", "Hotbar/Slot[1]");
+            Assert.Equal("Item:FurCoat", equipment.GetItemObject(ItemSystem.ItemType.Body).Id);
+            Assert.Equal("FurCoat", Sprite("EquipmentWindow/Body/Item"));
+            Drag("EquipmentWindow/Body/Item", "Hotbar/Slot[6]");
+            Game.Frames(2);
+            Assert.Equal(coeff, cold.CoeffDelta);
 
             Game.Click(Hud + "EquipmentWindow/Close");
             Game.Frames(1);

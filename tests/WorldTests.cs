@@ -182,6 +182,17 @@ namespace Tests
             Game.Frames(5);
             Assert.Equal(2, Count(player, "Item:Stick"));
             Assert.False(stick.gameObject.activeInHierarchy);
+
+            // a bow shot with the right button held, from an empty slot: nothing to shoot
+            player.GetComponent<PlayerInventory>().AddItem("Item:Bow", 1);
+            Host.Program.Run("press Alpha3");
+            Host.Program.Run("press F");
+            Input.SetKey(KeyCode.Mouse1, true);
+            Game.Frames(2);
+            Host.Program.Run("press Mouse0");
+            Input.SetKey(KeyCode.Mouse1, false);
+            Game.Frames(20);
+            Assert.Equal(s_Errors, Engine.errorCount);
         }
 
         [Fact]
@@ -204,6 +215,14 @@ namespace Tests
             Game.Frames(40);
             Assert.Null(player.GetComponentInChildren<SetIEffectOverHead>());
             Assert.Equal(s_Errors, Engine.errorCount);
+
+            // hunger and cold icons show when the stat runs low, like health's
+            Stat hunger = player.GetComponent<PlayerStats>().GetStat("Hunger");
+            GameObject hungry = player.GetComponentInChildren<CriticalStateScript>().States[1];
+            hunger.Value = 5f;
+            Assert.True(hungry.activeSelf);
+            hunger.Value = 90f;
+            Assert.False(hungry.activeSelf);
         }
 
         [Fact]
