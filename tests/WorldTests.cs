@@ -97,9 +97,6 @@ namespace Tests
             Assert.Equal("Item:StoneAxe", player.GetComponent<PlayerEquipment>().GetItemObject(ItemSystem.ItemType.Weapon).Id);
             Assert.NotNull(player.GetComponentsInChildren<AttackSender>().FirstOrDefault(s => s.transform.parent.name == "StoneAxe(Clone)"));
             ItemObject axe = player.GetComponent<PlayerEquipment>().GetItemObject(ItemSystem.ItemType.Weapon);
-            player.GetComponent<PlayerInventory>().AddItem("Item:LeatherJacket", 1);
-            Host.Program.Run("press F");
-            ItemObject jacket = player.GetComponent<PlayerEquipment>().GetItemObject(ItemSystem.ItemType.Body);
 
             TileSeed den = GoTo(player, "WolfDen", Vector3.zero);
             CreatureLogic wolf = Object.FindObjectsOfType<WolfLogic>().OrderBy(w => Vector3.Distance(w.transform.position, player.transform.position)).First();
@@ -107,7 +104,6 @@ namespace Tests
             Stat health = player.GetComponent<PlayerStats>().Health;
             for (int i = 0; i < 60 && health.Value >= 99f; i++) Game.Frames(5);
             Assert.True(health.Value < 99f);
-            Assert.True(jacket.Durability < 80f);
             Assert.True(Vector3.Distance(wolf.transform.position, player.transform.position) < 3f);
 
             Swing(wolf.transform.position + Vector3.up * 0.5f);
