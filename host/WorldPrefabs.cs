@@ -265,7 +265,7 @@ namespace Host
 
         static GameObject Campfire()
         {
-            var go = new GameObject("campfire") { tag = "Bonfire" };
+            var go = new GameObject("campfire") { tag = "Bonfire", layer = LayerMask.NameToLayer("Build") };
             go.AddComponent<SphereCollider>().radius = 1f;
             go.AddComponent<MainStats>();
             go.AddComponent<BaseCommunicationComponent>();
@@ -274,8 +274,10 @@ namespace Host
             go.AddComponent<BuildObject>();
             go.AddComponent<mBonfire>();
             MultiplayerScene.Build(go);
+            go.AddComponent<Usable>();
             GameObject level = Child(go, "Level1");
             level.AddComponent<MeshRenderer>();
+            level.AddComponent<MeshFilter>();
             GameObject fire = Child(level, "Fire");
             fire.AddComponent<Light>();
             fire.AddComponent<ParticleSystem>();

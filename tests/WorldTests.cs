@@ -101,6 +101,7 @@ namespace Tests
             Equip(player, "Item:StoneAxe");
             Assert.Equal("Item:StoneAxe", player.GetComponent<PlayerEquipment>().GetItemObject(ItemSystem.ItemType.Weapon).Id);
             Assert.NotNull(player.GetComponentsInChildren<AttackSender>().FirstOrDefault(s => s.transform.parent.name == "StoneAxe(Clone)"));
+            ItemObject axe = player.GetComponent<PlayerEquipment>().GetItemObject(ItemSystem.ItemType.Weapon);
 
             TileSeed den = GoTo(player, "WolfDen", Vector3.zero);
             CreatureLogic wolf = Object.FindObjectsOfType<WolfLogic>().OrderBy(w => Vector3.Distance(w.transform.position, player.transform.position)).First();
@@ -112,6 +113,7 @@ namespace Tests
 
             Swing(wolf.transform.position + Vector3.up * 0.5f);
             Assert.InRange(wolf.Stat.Health.Value, 28f, 52f);
+            Assert.Equal(59f, axe.Durability);
             for (int i = 0; i < 30 && !wolf.IsDead; i++)
             {
                 // a wounded wolf runs away: the player catches up with it when it stops
@@ -125,6 +127,10 @@ namespace Tests
             }
             Assert.True(wolf.IsDead);
             Assert.False(den.objectsData.ContainsKey(wolf.name));
+            float wear = axe.Durability, remains = wolf.Stat.Health.Value;
+            Swing(wolf.transform.position + Vector3.up * 0.5f);
+            Assert.Equal(wear, axe.Durability);
+            Assert.Equal(remains, wolf.Stat.Health.Value);
             Game.Frames(30);
             string[] loot = Object.FindObjectsOfType<ThrowItemController>().Where(t => t.gameObject.activeInHierarchy
                 && Vector3.Distance(t.transform.position, wolf.transform.position) < 5f).Select(t => t.GetData()["Item"].stringValue).ToArray();
@@ -217,10 +223,20 @@ namespace Tests
                 .OrderBy(c => Vector3.Distance(c.transform.position, player.transform.position)).First();
             player.transform.position = hare.transform.position + new Vector3(15f, 0f, 0f);
             Game.Frames(60);
+            // a tree leaves its sight while it sees no one: no player lost, nothing to end
+            Vector3 home = hare.transform.position;
+            hare.transform.position = Nearest(player, "Tree").transform.position + new Vector3(3f, 0f, 0f);
+            Game.Frames(2);
+            hare.transform.position = home;
+            Game.Frames(2);
             player.transform.position = hare.transform.position + new Vector3(5f, 0f, 0f);
             Game.Frames(5);
             Assert.Equal(AIBase.StateList.Escape, hare.aiBase.CurrentState);
-            Game.Frames(60);
+            for (int i = 0; i < 30; i++)
+            {
+                Game.Frames(10);
+                Assert.NotEqual(AIBase.StateList.Hunting, hare.aiBase.CurrentState);
+            }
             Assert.True(Vector3.Distance(hare.transform.position, player.transform.position) > 6f);
         }
 
@@ -244,6 +260,17 @@ namespace Tests
             Game.Frames(5);
             Assert.Equal(2, Count(player, "Item:Stick"));
             Assert.False(stick.gameObject.activeInHierarchy);
+
+            // a bow shot with the right button held, from an empty slot: nothing to shoot
+            player.GetComponent<PlayerInventory>().AddItem("Item:Bow", 1);
+            Host.Program.Run("press Alpha3");
+            Host.Program.Run("press F");
+            Input.SetKey(KeyCode.Mouse1, true);
+            Game.Frames(2);
+            Host.Program.Run("press Mouse0");
+            Input.SetKey(KeyCode.Mouse1, false);
+            Game.Frames(20);
+            Assert.Equal(s_Errors, Engine.errorCount);
         }
 
         [Fact]
@@ -255,12 +282,23 @@ namespace Tests
             Assert.Equal("Item:LeatherJacket", equipment.GetItemObject(ItemSystem.ItemType.Body).Id);
             var jacket = player.GetComponentsInChildren<SkinnedMeshRenderer>().Single();
             Assert.Equal(new[] { "Spine", "arm1", "arm2" }, jacket.bones.Select(b => b.name).ToArray());
+            player.GetComponent<PlayerInventory>().AddItem("Item:LeatherHat", 1);
+            Host.Program.Run("press F");
+            Assert.Equal("Item:LeatherHat", equipment.GetItemObject(ItemSystem.ItemType.Head).Id);
 
             player.GetComponent<ControlController>().Stun(1f, "Prefabs/Effects/StunAura");
             Assert.NotNull(player.GetComponentInChildren<SetIEffectOverHead>());
             Game.Frames(40);
             Assert.Null(player.GetComponentInChildren<SetIEffectOverHead>());
             Assert.Equal(s_Errors, Engine.errorCount);
+
+            // hunger and cold icons show when the stat runs low, like health's
+            Stat hunger = player.GetComponent<PlayerStats>().GetStat("Hunger");
+            GameObject hungry = player.GetComponentInChildren<CriticalStateScript>().States[1];
+            hunger.Value = 5f;
+            Assert.True(hungry.activeSelf);
+            hunger.Value = 90f;
+            Assert.False(hungry.activeSelf);
         }
 
         [Fact]
