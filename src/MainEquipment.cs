@@ -203,7 +203,7 @@ public class MainEquipment : MonoBehaviour
         foreach (var key in p_BsonData.Keys)
         {
             EquiptItem(Singleton<ItemSystem>.GetInstance().CreateObject(key));
-            equipments[Singleton<ItemSystem>.GetInstance().GetBalance(key).type].Durability = (long)p_BsonData[key];
+            equipments[Singleton<ItemSystem>.GetInstance().GetBalance(key).type].Durability = (float)p_BsonData[key].doubleValue;
         }
     }
     public Bson.BSONObject GetBsonData()

@@ -297,9 +297,9 @@ public class MainInventory : MonoBehaviour
         slotCount = p_BsonValue.Count;
         foreach (var key in p_BsonValue.Keys)
         {
+            m_Items[i].Clear();
             if (((Bson.BSONObject)p_BsonValue[key]).Count > 0)
             {
-                m_Items[i].Clear();
                 string itemId = (string)p_BsonValue[key]["Item"];
                 int count = (int)p_BsonValue[key]["Count"];
                 Bson.BSONObject additionInfo = null;

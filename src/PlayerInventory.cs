@@ -268,7 +268,7 @@ public class PlayerInventory : MainInventory
 	/// <summary>
 	/// Проверяет, подготовился ли игрок к выживанию.
 	/// </summary>
-	private void TutorialResourcesCheck()
+	public void TutorialResourcesCheck()
 	{
 		if (GetItemCount("Item:Wood") >= 15 && GetItemCount("Item:Stone") >= 5)
 		{

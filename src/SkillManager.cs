@@ -228,9 +228,9 @@ public class SkillController : Singleton<SkillController> {
 
 		int fastSkillCount = tempFastSkills.Count;
 		if (fastSkillCount > 0) {
-			// Integer division sets an exact threshold: 6 or 7 skills at this level both need
-			// exactly 4 achieved, and any other count returns null.
-			if(fastSkillCount == ((AllSkillCount/2)+1)){
+			// Integer division sets the threshold: 6 or 7 skills at this level both need at
+			// least 4 achieved, and fewer return null.
+			if(fastSkillCount >= ((AllSkillCount/2)+1)){
 
 				// Offers the first unachieved skill of the build's first listed category; if all
 				// are achieved, ReqResources stays null and null is returned.

@@ -235,13 +235,12 @@ public class Stat
     /// <param name="bson">Описание энтиьи для создания объекта в BSON формате</param>
     public void InitBsonData(Bson.BSONValue bson)
     {
-        // Integer-stored fields are read through Int64 and widened to float, while CriticalPercent
-        // is read as a double.
-        baseValue = (float)((Int64)bson["BaseValue"]);
-        additionalValue = (float)((Int64)bson["AdditionalValue"]);
-        coeffDelta = (float)((Int64)bson["CoeffDelta"]);
-        MaxValue = (float)((Int64)bson["MaxValue"]);
-        MinValue = (float)((Int64)bson["MinValue"]);
+        // Every field is read as a double, fractions kept.
+        baseValue = Convert.ToSingle(bson["BaseValue"].doubleValue);
+        additionalValue = Convert.ToSingle(bson["AdditionalValue"].doubleValue);
+        coeffDelta = Convert.ToSingle(bson["CoeffDelta"].doubleValue);
+        MaxValue = Convert.ToSingle(bson["MaxValue"].doubleValue);
+        MinValue = Convert.ToSingle(bson["MinValue"].doubleValue);
         criticalPercent = Convert.ToSingle(bson["CriticalPercent"].doubleValue);
     }
 

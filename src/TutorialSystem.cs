@@ -58,6 +58,8 @@ public class TutorialSystem : Singleton<TutorialSystem>
 			else
 				NextStep(false);
 		}
+		else if (currentStep == 3 && soul != null)
+			soul.GUICanvasPlayerInventory.TutorialResourcesCheck(); // gathered before the step: it passes at once
 	}
 
 	private IEnumerator PassHint(int step)

@@ -59,11 +59,13 @@ namespace House
 				m_PlayerEntry = true;
 				//view house
 				viewStage.SetView(true);
+				viewStage.house.PlayerEntered(true);
 			}
 			if (m_ExitCollider.bounds.Contains(m_PlayerTransform.position) && m_PlayerEntry) {
 				m_PlayerEntry = false;
 				//unview house
 				viewStage.SetView(false);
+				viewStage.house.PlayerEntered(false);
 			}
 			if (m_IsDoorAnim) {
 				DoorAnimate();
@@ -86,7 +88,7 @@ namespace House
 		public void SetDoorRotation(float yAngle)
 		{
 			var angles = m_DoorPivot.localRotation.eulerAngles;
-			angles.y = yAngle;
+			angles.y = m_TargetAngle = yAngle;
 			m_DoorPivot.localRotation = Quaternion.Euler(angles.x, angles.y, angles.z);
 		}
 

@@ -278,15 +278,16 @@ namespace WorldGeneration
 
 		public virtual void SetData(BSONObject p_Data)
 		{
+			m_RegionType = (RegionType) p_Data["RegionType"].int32Value;
 			for(int i = 0; i < ((BSONArray)p_Data["TilesPos"]).Count; i++)
 			{
 				Vector2i l_TilePos = BSONTemplates.ToVector2i(((BSONArray)p_Data["TilesPos"])[i]);
 
 				m_Tiles.Add(m_GameWorld[l_TilePos.x, l_TilePos.y]);
 				m_Tiles[i].currentRegion = this;
+				m_Tiles[i].regionType = m_RegionType;
 			}
 			m_Direction = (Direction) p_Data["Direction"].int32Value;
-			m_RegionType = (RegionType) p_Data["RegionType"].int32Value;
 			m_RegionPosition = BSONTemplates.ToVector2i((BSONObject)p_Data["Pos"]);
 			m_Id = (string)p_Data["Id"];
 			m_DistanceBetweenOtherType = (int)p_Data["DistanceBetweenOtherType"];

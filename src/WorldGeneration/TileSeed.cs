@@ -159,6 +159,8 @@ namespace WorldGeneration
             l_Data["Direction"] = new BSONValue(System.Convert.ToInt32(m_Direction) );
 
             l_Data["WorldObjects"] = m_ObjectsData;
+			if(!string.IsNullOrEmpty(questId))
+				l_Data["QuestId"] = questId;
 
 			l_Data["EffectList"] = new BSONArray();
 			for(int i = 0; i < m_EffectList.Count; i++)
@@ -175,6 +177,9 @@ namespace WorldGeneration
 
 			if(p_NewData.ContainsKey("MapImagePath"))
 				m_MapImagePath = (string)p_NewData["MapImagePath"];
+
+			if(p_NewData.ContainsKey("QuestId"))
+				questId = (string)p_NewData["QuestId"];
 
 			if(p_NewData.ContainsKey("EffectList"))
 			{
@@ -251,6 +256,7 @@ namespace WorldGeneration
 		public void ChangeStat(string p_GameObjectName, string p_StatName, float p_Value)
 		{
 			m_ObjectsData[p_GameObjectName]["Stats"][p_StatName]["BaseValue"] = (double)p_Value;
+			m_ObjectsData[p_GameObjectName]["Stats"][p_StatName]["AdditionalValue"] = 0.0;
 		}
 
 		public void UpdateTransform(string p_GameObjectName, Vector3 p_NewPosition)
