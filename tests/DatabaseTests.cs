@@ -179,6 +179,8 @@ namespace Tests
             quests.NotifyEvent(QuestDependency.DependencyType.Kill, "Wolf");
             quests.NotifyEvent(QuestDependency.DependencyType.Start, "Main_tutor");
             quests.NotifyEvent(QuestDependency.DependencyType.Collect, "tutorialResources");
+            quests.NotifyEvent(QuestDependency.DependencyType.Research, "workshopLevel1");
+            quests.NotifyEvent(QuestDependency.DependencyType.Craft, "Item:StoneAxe");
             byte[] save = SimpleBSON.Dump(quests.GetBsonData());
             QuestSystem.ShutDown();
             QuestParse.ShutDown();
@@ -188,7 +190,12 @@ namespace Tests
             BSONObject loaded = QuestSystem.GetInstance().GetBsonData();
             Assert.Equal(new[] { "Quest:Tutorial:Gather" }, Strings(loaded["CompletedQuestList"]));
             Assert.Equal(new[] { "Quest:Tutorial:Shelter" }, Strings(loaded["ActivatedQuestList"]));
-            Assert.Equal(new[] { "Quest:Hunt:Wolf" }, Strings(loaded["EarlyCompletedQuestList"]));
+            Assert.Equal(new[] { "Quest:Hunt:Wolf", "Quest:Tutorial:Workshop", "Quest:Tutorial:Axe" }, Strings(loaded["EarlyCompletedQuestList"]));
+
+            // the workshop and the axe made before the campfire was researched: their quests complete when they come
+            QuestSystem.GetInstance().NotifyEvent(QuestDependency.DependencyType.Research, "shelterLevel1");
+            QuestSystem.GetInstance().NotifyEvent(QuestDependency.DependencyType.Research, "campfire");
+            Assert.Equal(new[] { "Quest:IRIS816Flight:TryToFind" }, Strings(QuestSystem.GetInstance().GetBsonData()["ActivatedQuestList"]));
         }
 
         static IEnumerable<string> Strings(BSONValue array)

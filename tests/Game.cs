@@ -55,5 +55,30 @@ namespace Tests
             PointerDriver.Click(Find(path));
             Frames(1);
         }
+
+        const string Console = "Canvas/HUD/GameInterface/Console/";
+
+        /// <summary>A line typed into the HUD's console, opened first if it is closed.</summary>
+        public static void Command(string text)
+        {
+            if (!GUICanvasSoul.Instance.consoleOpen) Click(Console + "Button");
+            Host.Program.Run("type " + Console + "ConsoleWindow/Input " + text);
+        }
+
+        /// <summary>SaveWorld in the console, quit to the main menu and Continue: the loaded player, stood up.</summary>
+        public static PlayerLogic SaveAndContinue()
+        {
+            Command("SaveWorld");
+            Click(Console + "ConsoleWindow/Close");
+            Host.Program.Run("press Escape");
+            Click("Canvas/PauseMenu/Quit");
+            Click("Canvas/PauseMenu/QuitYes");
+            Frames(2);
+            Click("MainMenu/Lines/Continue");
+            Frames(90);
+            Host.Program.Run("press Space");
+            Frames(100);
+            return GUICanvasSoul.Instance.GUICanvasPlayerLogic;
+        }
     }
 }

@@ -12,12 +12,6 @@ namespace Tests
         const string Hud = "Canvas/HUD/GameInterface/";
         const string Console = Hud + "Console/";
 
-        static void Command(string text)
-        {
-            if (!GUICanvasSoul.Instance.consoleOpen) Game.Click(Console + "Button");
-            Host.Program.Run("type " + Console + "ConsoleWindow/Input " + text);
-        }
-
         static string[] Texts(string path)
         {
             return Game.Find(path).GetComponentsInChildren<Text>().Select(t => t.text).ToArray();
@@ -27,8 +21,8 @@ namespace Tests
         public void TheConsoleRunsCommandsRejectsUnknownOnesAndKeepsItsHistory()
         {
             PlayerLogic player = Game.StartStanding().GetComponent<PlayerLogic>();
-            Command("item_Wood_5_add");
-            Command("teleport_home");
+            Game.Command("item_Wood_5_add");
+            Game.Command("teleport_home");
             Assert.True(GUICanvasSoul.Instance.consoleOpen);
             Assert.Equal(5, player.Inventory.GetItemCount("Item:Wood"));
             Assert.Equal(new[] { "item_Wood_5_add", "Error: command is not correct" }, Texts(Console + "ConsoleWindow/Log"));
@@ -44,22 +38,21 @@ namespace Tests
         public void SaveWorldFromTheConsoleIsWhatContinueLoads()
         {
             PlayerLogic player = Game.StartStanding().GetComponent<PlayerLogic>();
+            player.Inventory.AddItem("Item:LeatherBoots", 1);
+            Host.Program.Run("press Alpha3");
+            Host.Program.Run("press F");
             Host.Program.Run("hold D 100");
             Vector3 saved = player.transform.position;
-            Command("item_Wood_5_add");
-            Command("stats_Hunger_50");
-            Command("SaveWorld");
-            Game.Click(Console + "ConsoleWindow/Close");
-            Host.Program.Run("press Escape");
-            Game.Click("Canvas/PauseMenu/Quit");
-            Game.Click("Canvas/PauseMenu/QuitYes");
-            Game.Frames(2);
+            Game.Command("item_Wood_5_add");
+            Game.Command("item_Berries_3_remove");
+            player.Stat.GetStat("Hunger").Value = 56.5f;
+            float boots = player.GetEquipment.GetItemObject(ItemSystem.ItemType.Boots).Durability;
 
-            Game.Click("MainMenu/Lines/Continue");
-            Game.Frames(2);
-            player = GUICanvasSoul.Instance.GUICanvasPlayerLogic;
+            player = Game.SaveAndContinue();
             Assert.Equal(5, player.Inventory.GetItemCount("Item:Wood"));
-            Assert.InRange(player.Stat.GetStat("Hunger").Value, 49f, 50.5f);
+            Assert.Equal(0, player.Inventory.GetItemCount("Item:Berries"));
+            Assert.InRange(player.Stat.GetStat("Hunger").Value, 55.8f, 56.5f);
+            Assert.InRange(player.GetEquipment.GetItemObject(ItemSystem.ItemType.Boots).Durability, boots - 0.01f, boots + 0.01f);
             Assert.InRange(Vector3.Distance(saved, player.transform.position), 0f, 0.5f);
         }
 
@@ -112,7 +105,7 @@ namespace Tests
         {
             Game.StartStanding();
             Host.Program.Run("press W");
-            Command("effect_Poison_add");
+            Game.Command("effect_Poison_add");
             Game.Frames(20);
             Assert.Equal(new[] { "Move with W, A, S, D; the mouse turns you." }, Texts(Hud + "Messages"));
             Assert.Equal("Poison", Game.Find(Hud + "Effects/EffectIcon").GetComponent<Image>().sprite.name);
@@ -120,6 +113,18 @@ namespace Tests
             Game.Frames(320);
             Assert.DoesNotContain("Move with W, A, S, D; the mouse turns you.", Texts(Hud + "Messages"));
             Assert.Null(GameObject.Find("EffectIcon(Clone)"));
+        }
+
+        [Fact]
+        public void WoodAndStoneGatheredBeforeTheirTutorialStepPassItWhenItComes()
+        {
+            Game.StartStanding();
+            Host.Program.Run("press W");
+            Game.Command("item_Wood_15_add");
+            Game.Command("item_Stone_5_add");
+            Game.Frames(500);
+            Assert.Equal(4, TutorialSystem.GetInstance().currentStep);
+            Assert.Contains("Research the campfire in your shelter.", Texts(Hud + "Messages"));
         }
 
         [Fact]
@@ -137,7 +142,7 @@ namespace Tests
         public void DeathShowsTheDeathScreenWhoseButtonsRestartOrQuit()
         {
             Game.StartStanding();
-            Command("stats_Health_0");
+            Game.Command("stats_Health_0");
             Assert.True(GUICanvasSoul.Instance.playerIsDead);
             Assert.Equal(new[] { "YOU DIED", "DAYS SURVIVED: 1", "RESTART", "QUIT" }, Texts("Canvas/DeathMessage"));
 
@@ -151,7 +156,7 @@ namespace Tests
             Game.Frames(90);
             Host.Program.Run("press Space");
             Game.Frames(100);
-            Command("stats_Health_0");
+            Game.Command("stats_Health_0");
             Game.Click("Canvas/DeathMessage/Quit");
             Game.Frames(40);
             Assert.Equal("MainMenu", Engine.activeScene);
@@ -185,7 +190,7 @@ namespace Tests
         public void TheEndScreenFadesInAndEscapeReturnsToTheMainMenu()
         {
             Game.StartStanding();
-            Command("endScreen");
+            Game.Command("endScreen");
             var screen = Game.Find("Canvas/EndScreen").GetComponent<CanvasGroup>();
             Assert.InRange(screen.alpha, 0f, 0.9f);
             Game.Frames(60);

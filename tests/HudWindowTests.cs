@@ -157,19 +157,30 @@ namespace Tests
         }
 
         [Fact]
-        public void ThreeShelterSkillsOfferTheUpgradeWhichRaisesTheShelterAndOpensItsStorage()
+        public void TheShelterUpgradeIsOfferedFromThreeSkillsOnScoutingRaisesTheCameraAndTheUpgradeOpensTheStorage()
         {
             Game.StartStanding();
             PlayerLogic player = GUICanvasSoul.Instance.GUICanvasPlayerLogic;
             player.buildConstruct.BuildObject("shelter", 1, player, null, null);
             BuildObject shelter = player.buildConstruct.BuildedBuilds["shelter"];
             foreach (string skill in new[] { "campfire", "evasion", "toolsBasic" }) player.Stat.AddSkill(skill);
-            Inventory.AddItem("Item:Wood", 20);
-            Inventory.AddItem("Item:Stone", 10);
+            Inventory.AddItem("Item:Wood", 24);
+            Inventory.AddItem("Item:Stone", 14);
             Inventory.AddItem("Item:Leather", 2);
 
             UseInTheWorld(shelter.transform.position);
             Assert.Equal(0, Game.Find(Hud + "ShelterWindow/Storage").transform.childCount);
+            Assert.True(Game.Find(Hud + "ShelterWindow/Shelter/UpgradeMask/Upgrade").activeSelf);
+            float height = Camera.main.transform.position.y;
+            Assert.Equal("scouting", Sprite("ShelterWindow/Shelter/SkillTree/Category1/SkillIcon[2]/Icon"));
+            Game.Click(Hud + "ShelterWindow/Shelter/SkillTree/Category1/SkillIcon[2]");
+            Game.Click(Hud + "ShelterWindow/Shelter/SkillTree/Category1/SkillIcon[2]/Buttons/Yes");
+            Game.Frames(40);
+            Assert.True(player.Stat.AchievedSkills.ContainsKey("scouting"));
+            Assert.True(Camera.main.transform.position.y > height + 0.5f);
+            Press("Escape");
+            UseInTheWorld(shelter.transform.position);
+            Assert.True(Game.Find(Hud + "ShelterWindow/Shelter/UpgradeMask/Upgrade").activeSelf);
             Game.Click(Hud + "ShelterWindow/Shelter/UpgradeMask/Upgrade");
             Game.Frames(40);
 

@@ -73,8 +73,21 @@ namespace Tests
             MiningLogic stone = Nearest(player, "Stone");
             TileSeed tile = stone.tileSeed;
             Mine(player, stone, 1);
-            Assert.InRange(stone.Stat.Health.Value, 32f, 36f);
+            float health = stone.Stat.Health.Value;
+            string name = stone.name;
+            Assert.InRange(health, 32f, 36f);
             Assert.InRange(Count(player, "Item:Stone"), 3, 4);
+            for (int i = 0; i < 2; i++)
+            {
+                // its tile hidden and shown again: the node comes back as it was left
+                Vector3 at = player.transform.position;
+                player.transform.position = at + new Vector3(200f, 0f, 0f);
+                Game.Frames(200);
+                player.transform.position = at;
+                Game.Frames(200);
+            }
+            stone = Object.FindObjectsOfType<MiningLogic>().Single(m => m.name == name && m.gameObject.activeInHierarchy);
+            Assert.Equal(health, stone.Stat.Health.Value);
             Mine(player, stone);
             Assert.True(stone.IsDead);
             Game.Frames(200);
@@ -226,9 +239,31 @@ namespace Tests
             Host.Program.Run("hold W 60");
             Assert.Contains("Quest:House:Explore", Quests("ActivatedQuestList"));
             Assert.True(house.GetComponentsInChildren<House.HouseStage>().First().isViewed);
+            EffectsController effects = player.GetComponent<PlayerStats>().effectsController;
+            Assert.Single(effects.ActiveEffects["Eff_In_House"]);
 
             Swing(house.GetComponentInChildren<QuestUsable>().transform.position);
             Assert.Contains("Quest:House:Explore", Quests("CompletedQuestList"));
+            Host.Program.Run("hold S 90");
+            Assert.False(house.GetComponentsInChildren<House.HouseStage>().First().isViewed);
+            Assert.False(effects.ActiveEffects.ContainsKey("Eff_In_House"));
+        }
+
+        [Fact]
+        public void AnOpenedDoorAndThePlaneTailsQuestTileSurviveASave()
+        {
+            GameObject player = StartStanding();
+            GoTo(player, "HouseTile", new Vector3(0f, 0f, -7.5f));
+            Swing(Object.FindObjectOfType<House.Door>().transform.position + Vector3.up);
+            Game.Frames(30);
+
+            player = Game.SaveAndContinue().gameObject;
+            var door = Object.FindObjectsOfType<House.Door>().Single(d => d.gameObject.activeInHierarchy);
+            Assert.True(door.isOpened);
+            Assert.Equal(90f, door.transform.GetChild(0).localEulerAngles.y, 1);
+
+            GoTo(player, "PlaneTail", Vector3.zero);
+            Assert.Contains("Quest:IRIS816Flight:TryToFind", Quests("CompletedQuestList"));
         }
 
         [Fact]
