@@ -34,7 +34,7 @@ namespace Tests
         }
 
         [Fact]
-        public void StatBsonRoundTripKeepsWholeNumbersAndCutsFractions()
+        public void StatBsonRoundTripKeepsFractions()
         {
             var saved = new Stat("Health");
             saved.Value = 57.5f;
@@ -47,8 +47,7 @@ namespace Tests
             Assert.Equal(100f, stat.BaseValue);
             Assert.Equal(100f, stat.MaxValue);
             Assert.Equal(0.3f, stat.criticalPercent);
-            // Stat writes floats as doubles but reads them back through Int64: 57.5 health loads as 58.
-            Assert.Equal(58f, stat.Value);
+            Assert.Equal(57.5f, stat.Value);
         }
 
         [Fact]
