@@ -2,9 +2,11 @@
 using System;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using WorldGeneration;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -54,6 +56,25 @@ namespace Tests
         {
             Vector3 p = Camera.main.WorldToScreenPoint(world);
             Host.Program.Run(string.Format(CultureInfo.InvariantCulture, "mouse {0} {1}", p.x, p.y));
+        }
+
+        /// <summary>Points at a world point and presses the left button: a hit, or the use of what is there.</summary>
+        public static void Swing(Vector3 at)
+        {
+            Aim(at);
+            Host.Program.Run("press Mouse0");
+            Frames(20);
+        }
+
+        /// <summary>Stands the player on the first tile of that type, at its centre plus offset, once it is shown.</summary>
+        public static TileSeed GoTo(GameObject player, string tileId, Vector3 offset)
+        {
+            GameWorld world = AdapterWorldManager.GetInstance().gameWorld;
+            TileSeed tile = Enumerable.Range(0, world.HorizontalCount * world.VerticialCount)
+                .Select(i => world[i % world.HorizontalCount, i / world.HorizontalCount]).First(t => t.Id == tileId);
+            player.transform.position = new Vector3(tile.Pos.x * 50f + 25f, 0f, tile.Pos.y * 50f + 25f) + offset;
+            Frames(60);
+            return tile;
         }
 
         public static GameObject Find(string path) { return Host.Program.Find(path); }

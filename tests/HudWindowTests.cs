@@ -1,4 +1,3 @@
-using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -64,8 +63,7 @@ namespace Tests
             Vector3 fire = player.buildConstruct.BuildedBuilds["campfire"].transform.position;
             Inventory.AddItem("Item:RawMeat", 2);
             Press("Alpha3");
-            Vector3 screen = Camera.main.WorldToScreenPoint(fire);
-            Host.Program.Run(string.Format(CultureInfo.InvariantCulture, "mouse {0:0} {1:0}", screen.x, screen.y));
+            Game.Aim(fire);
             Game.Frames(10);
             Press("F");
             Assert.Equal(1, Inventory.GetItemCount("Item:RawMeat"));
@@ -182,7 +180,7 @@ namespace Tests
             Assert.Equal(3, Inventory.GetItemCount("Item:Wood"));
             Assert.True(stats.AchievedSkills.ContainsKey("shelterLevel1"));
 
-            UseInTheWorld(builds.BuildedBuilds["shelter"].transform.position);
+            Game.Swing(builds.BuildedBuilds["shelter"].transform.position);
             Assert.Equal("SHELTER", Text("ShelterWindow/Shelter/Name"));
             Assert.Equal("campfire", Sprite("ShelterWindow/Shelter/SkillTree/Category1/SkillIcon/Icon"));
             Game.Click(Hud + "ShelterWindow/Shelter/SkillTree/Category1/SkillIcon");
@@ -215,7 +213,7 @@ namespace Tests
             Inventory.AddItem("Item:Stone", 14);
             Inventory.AddItem("Item:Leather", 2);
 
-            UseInTheWorld(shelter.transform.position);
+            Game.Swing(shelter.transform.position);
             Assert.Equal(0, Game.Find(Hud + "ShelterWindow/Storage").transform.childCount);
             Assert.True(Game.Find(Hud + "ShelterWindow/Shelter/UpgradeMask/Upgrade").activeSelf);
             float height = Camera.main.transform.position.y;
@@ -226,7 +224,7 @@ namespace Tests
             Assert.True(player.Stat.AchievedSkills.ContainsKey("scouting"));
             Assert.True(Camera.main.transform.position.y > height + 0.5f);
             Press("Escape");
-            UseInTheWorld(shelter.transform.position);
+            Game.Swing(shelter.transform.position);
             Assert.True(Game.Find(Hud + "ShelterWindow/Shelter/UpgradeMask/Upgrade").activeSelf);
             Game.Click(Hud + "ShelterWindow/Shelter/UpgradeMask/Upgrade");
             Game.Frames(40);
@@ -242,15 +240,6 @@ namespace Tests
             Assert.Equal(3, shelter.GetComponent<ShelterInventory>().GetItemCount("Item:Berries"));
             Assert.Equal("Berries", Sprite("ShelterWindow/Storage/Slot[1]/Item"));
             Assert.Equal(0, Inventory.GetItemCount("Item:Berries"));
-        }
-
-        /// <summary>The pointer over the point of the world, and a left click there.</summary>
-        static void UseInTheWorld(Vector3 point)
-        {
-            Vector3 screen = Camera.main.WorldToScreenPoint(point);
-            Host.Program.Run(string.Format(CultureInfo.InvariantCulture, "mouse {0:0} {1:0}", screen.x, screen.y));
-            Press("Mouse0");
-            Game.Frames(1);
         }
     }
 }

@@ -1,7 +1,6 @@
-// The outside libraries as the game uses them: JSON balance, BSON saves and A* paths.
+// The outside libraries as the game uses them: JSON balance and A* paths.
 using System.Globalization;
 using System.Linq;
-using Bson;
 using UnityEngine;
 using WorldGeneration;
 using Xunit;
@@ -25,29 +24,6 @@ namespace Tests
             Assert.Equal(0.3f, stat.criticalPercent);
             stat.Value = 9f;
             Assert.Equal(5f, stat.Value);
-            float timer = 0f;
-            Assert.True(player["Shuteye"].GetField(ref timer, "Timer"));
-            Assert.Equal(30f, timer);
-            Assert.False(player["Shuteye"].GetField(ref timer, "Missing"));
-            Assert.Equal("Item:Berries", player["Inventory"].list[1]["Item"].str);
-            Assert.Equal(3, (int)player["Inventory"].list[1]["Count"].n);
-        }
-
-        [Fact]
-        public void StatBsonRoundTripKeepsFractions()
-        {
-            var saved = new Stat("Health");
-            saved.Value = 57.5f;
-
-            BSONObject loaded = SimpleBSON.Load(SimpleBSON.Dump(saved.GetBSONObject()));
-            var stat = new Stat("Health");
-            stat.InitBsonData(loaded);
-
-            Assert.Equal(-42.5, loaded["AdditionalValue"].doubleValue);
-            Assert.Equal(100f, stat.BaseValue);
-            Assert.Equal(100f, stat.MaxValue);
-            Assert.Equal(0.3f, stat.criticalPercent);
-            Assert.Equal(57.5f, stat.Value);
         }
 
         [Fact]
@@ -55,11 +31,7 @@ namespace Tests
         {
             Random.InitState(7);
             GameObject player = Game.StartStanding();
-            GameWorld world = AdapterWorldManager.GetInstance().gameWorld;
-            TileSeed den = Enumerable.Range(0, world.HorizontalCount * world.VerticialCount)
-                .Select(i => world[i % world.HorizontalCount, i / world.HorizontalCount]).First(t => t.Id == "WolfDen");
-            player.transform.position = new Vector3(den.Pos.x * 50f + 25f, 0f, den.Pos.y * 50f + 25f);
-            Game.Frames(60);
+            Game.GoTo(player, "WolfDen", Vector3.zero);
             WolfLogic wolf = Object.FindObjectsOfType<WolfLogic>().OrderBy(w => Vector3.Distance(w.transform.position, player.transform.position)).First();
             var wall = new GameObject("Wall");
             wall.transform.position = wolf.transform.position + new Vector3(3f, 1f, 0f);

@@ -192,11 +192,8 @@ namespace Tests
         {
             GameObject player = PlayHostedGame();
             int errors = Engine.errorCount;
-            GameWorld world = AdapterWorldManager.GetInstance().gameWorld;
-            TileSeed den = Enumerable.Range(0, world.HorizontalCount * world.VerticialCount)
-                .Select(i => world[i % world.HorizontalCount, i / world.HorizontalCount]).First(t => t.Id == "WolfDen");
-            player.transform.position = new Vector3(den.Pos.x * 50f + 25f, 0f, den.Pos.y * 50f + 25f);
-            Game.Frames(100);
+            Game.GoTo(player, "WolfDen", Vector3.zero);
+            Game.Frames(40);
             Host.Program.Run("hold S 900");
             Game.Frames(60);
             Host.Program.Run("hold W 900");

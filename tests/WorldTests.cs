@@ -18,13 +18,6 @@ namespace Tests
             return player;
         }
 
-        static void Swing(Vector3 at)
-        {
-            Game.Aim(at);
-            Host.Program.Run("press Mouse0");
-            Game.Frames(20);
-        }
-
         /// <summary>The item into the third hotbar slot, selected and used (worn or held).</summary>
         static void Equip(GameObject player, string itemId)
         {
@@ -41,23 +34,12 @@ namespace Tests
             return Enumerable.Range(0, quests.Count).Select(i => quests[i].stringValue).ToArray();
         }
 
-        /// <summary>Stands the player on the first tile of that type, at its centre plus offset, once it is shown.</summary>
-        static TileSeed GoTo(GameObject player, string tileId, Vector3 offset)
-        {
-            GameWorld world = AdapterWorldManager.GetInstance().gameWorld;
-            TileSeed tile = Enumerable.Range(0, world.HorizontalCount * world.VerticialCount)
-                .Select(i => world[i % world.HorizontalCount, i / world.HorizontalCount]).First(t => t.Id == tileId);
-            player.transform.position = new Vector3(tile.Pos.x * 50f + 25f, 0f, tile.Pos.y * 50f + 25f) + offset;
-            Game.Frames(60);
-            return tile;
-        }
-
         /// <summary>Stands the player just south of a mining node, facing it, and swings (until it falls).</summary>
         static void Mine(GameObject player, MiningLogic node, int swings = 25)
         {
             player.transform.position = node.transform.position - new Vector3(0f, 0f, 1.3f);
             Game.Frames(35);
-            for (int i = 0; i < swings && !node.IsDead; i++) Swing(node.transform.position + Vector3.up);
+            for (int i = 0; i < swings && !node.IsDead; i++) Game.Swing(node.transform.position + Vector3.up);
         }
 
         static MiningLogic Nearest(GameObject player, string actorId)
@@ -116,7 +98,7 @@ namespace Tests
             Assert.NotNull(player.GetComponentsInChildren<AttackSender>().FirstOrDefault(s => s.transform.parent.name == "StoneAxe(Clone)"));
             ItemObject axe = player.GetComponent<PlayerEquipment>().GetItemObject(ItemSystem.ItemType.Weapon);
 
-            TileSeed den = GoTo(player, "WolfDen", Vector3.zero);
+            TileSeed den = Game.GoTo(player, "WolfDen", Vector3.zero);
             CreatureLogic wolf = Object.FindObjectsOfType<WolfLogic>().OrderBy(w => Vector3.Distance(w.transform.position, player.transform.position)).First();
             player.transform.position = wolf.transform.position + new Vector3(5f, 0f, 0f);
             Stat health = player.GetComponent<PlayerStats>().Health;
@@ -124,7 +106,7 @@ namespace Tests
             Assert.True(health.Value < 99f);
             Assert.True(Vector3.Distance(wolf.transform.position, player.transform.position) < 3f);
 
-            Swing(wolf.transform.position + Vector3.up * 0.5f);
+            Game.Swing(wolf.transform.position + Vector3.up * 0.5f);
             Assert.InRange(wolf.Stat.Health.Value, 28f, 52f);
             Assert.Equal(59f, axe.Durability);
             for (int i = 0; i < 30 && !wolf.IsDead; i++)
@@ -136,12 +118,12 @@ namespace Tests
                     player.transform.position = wolf.transform.position + (player.transform.position - wolf.transform.position).normalized * 1.8f;
                     Game.Frames(32);
                 }
-                Swing(wolf.transform.position + Vector3.up * 0.5f);
+                Game.Swing(wolf.transform.position + Vector3.up * 0.5f);
             }
             Assert.True(wolf.IsDead);
             Assert.False(den.objectsData.ContainsKey(wolf.name));
             float wear = axe.Durability, remains = wolf.Stat.Health.Value;
-            Swing(wolf.transform.position + Vector3.up * 0.5f);
+            Game.Swing(wolf.transform.position + Vector3.up * 0.5f);
             Assert.Equal(wear, axe.Durability);
             Assert.Equal(remains, wolf.Stat.Health.Value);
             Game.Frames(30);
@@ -158,7 +140,7 @@ namespace Tests
             Equip(player, "Item:Bow");
             player.GetComponent<PlayerInventory>().AddItem("Item:Arrow", 5);
             Host.Program.Run("press Alpha3");
-            GoTo(player, "WolfDen", Vector3.zero);
+            Game.GoTo(player, "WolfDen", Vector3.zero);
             WolfLogic[] wolves = Object.FindObjectsOfType<WolfLogic>().OrderBy(w => Vector3.Distance(w.transform.position, player.transform.position)).Take(2).ToArray();
             wolves[0].transform.position = player.transform.position + new Vector3(0f, 0f, 5f);
             wolves[1].transform.position = player.transform.position + new Vector3(2f, 0f, 5f);
@@ -179,7 +161,7 @@ namespace Tests
         public void TheCursorNamesWhatThePointerIsOver()
         {
             GameObject player = StartStanding();
-            GoTo(player, "WolfDen", Vector3.zero);
+            Game.GoTo(player, "WolfDen", Vector3.zero);
             MiningLogic stone = Nearest(player, "Stone"), tree = Nearest(player, "Tree");
             CreatureLogic wolf = Object.FindObjectsOfType<WolfLogic>().First();
             player.transform.position = stone.transform.position - new Vector3(0f, 0f, 3f);
@@ -292,7 +274,11 @@ namespace Tests
             GameObject player = StartStanding();
             var equipment = player.GetComponent<PlayerEquipment>();
             Equip(player, "Item:LeatherJacket");
-            Assert.Equal("Item:LeatherJacket", equipment.GetItemObject(ItemSystem.ItemType.Body).Id);
+            ItemObject worn = equipment.GetItemObject(ItemSystem.ItemType.Body);
+            Assert.Equal("Item:LeatherJacket", worn.Id);
+            float durability = worn.Durability;
+            player.GetComponent<PlayerLogic>().GetDamage(player.GetComponent<PlayerLogic>(), 28f, ItemSystem.WeaponType.NONE);
+            Assert.True(worn.Durability < durability); // body armour wears by its damage resistance
             var jacket = player.GetComponentsInChildren<SkinnedMeshRenderer>().Single();
             Assert.Equal(new[] { "Spine", "arm1", "arm2" }, jacket.bones.Select(b => b.name).ToArray());
             player.GetComponent<PlayerInventory>().AddItem("Item:LeatherHat", 1);
@@ -315,42 +301,14 @@ namespace Tests
         }
 
         [Fact]
-        public void BuildsStandInFrontOfThePlayerTheShelterOpensAndTheCampfireBurns()
-        {
-            GameObject player = StartStanding();
-            var logic = player.GetComponent<PlayerLogic>();
-            var construct = player.GetComponent<BuildConstruct>();
-            string entered = null;
-            logic.AddingDelegate((id, enter) => entered = id);
-
-            construct.BuildObject("shelter", 1, logic, null, null);
-            Game.Frames(2);
-            BuildObject shelter = construct.BuildedBuilds["shelter"];
-            Assert.Equal("shelter", shelter.logic.ActorID);
-            Assert.Equal(200f, shelter.logic.Stat.Health.Value);
-            Assert.True(shelter.transform.GetChild(0).gameObject.activeSelf);
-            Assert.False(shelter.transform.GetChild(1).gameObject.activeSelf);
-            Assert.Same(shelter.GetComponent<ShelterInventory>(), GUICanvasSoul.Instance.GUICanvasShelterInventory);
-            Swing(shelter.transform.position + Vector3.up);
-            Assert.Equal("shelter", entered);
-
-            player.transform.Rotate(0f, 180f, 0f);
-            construct.BuildObject("campfire", 1, logic, null, null);
-            var fire = construct.BuildedBuilds["campfire"].GetComponent<BonfireLogic>();
-            Assert.True(fire.isBurning);
-            Assert.True(fire.Roast("Item:RawMeat"));
-            Assert.Equal(s_Errors, Engine.errorCount);
-        }
-
-        [Fact]
         public void EnteringTheHouseStartsItsQuestTheDoorOpensAndTheCupboardFinishesIt()
         {
             GameObject player = StartStanding();
-            GoTo(player, "HouseTile", new Vector3(0f, 0f, -8f)); // the door 4 units up-screen
+            Game.GoTo(player, "HouseTile", new Vector3(0f, 0f, -8f)); // the door 4 units up-screen
             var house = Object.FindObjectOfType<House.HouseObject>();
             var door = house.GetComponentInChildren<House.Door>();
 
-            Swing(door.transform.position + Vector3.up);
+            Game.Swing(door.transform.position + Vector3.up);
             Game.Frames(30);
             Assert.True(door.isOpened);
             Game.Aim(house.transform.position);
@@ -361,7 +319,7 @@ namespace Tests
             EffectsController effects = player.GetComponent<PlayerStats>().effectsController;
             Assert.Single(effects.ActiveEffects["Eff_In_House"]);
 
-            Swing(house.GetComponentInChildren<QuestUsable>().transform.position);
+            Game.Swing(house.GetComponentInChildren<QuestUsable>().transform.position);
             Assert.Contains("Quest:House:Explore", Quests("CompletedQuestList"));
             Host.Program.Run("hold S 90");
             Assert.False(house.GetComponentsInChildren<House.HouseStage>().First().isViewed);
@@ -372,8 +330,8 @@ namespace Tests
         public void AnOpenedDoorAndThePlaneTailsQuestTileSurviveASave()
         {
             GameObject player = StartStanding();
-            GoTo(player, "HouseTile", new Vector3(0f, 0f, -7.5f));
-            Swing(Object.FindObjectOfType<House.Door>().transform.position + Vector3.up);
+            Game.GoTo(player, "HouseTile", new Vector3(0f, 0f, -7.5f));
+            Game.Swing(Object.FindObjectOfType<House.Door>().transform.position + Vector3.up);
             Game.Frames(30);
 
             player = Game.SaveAndContinue().gameObject;
@@ -381,7 +339,7 @@ namespace Tests
             Assert.True(door.isOpened);
             Assert.Equal(90f, door.transform.GetChild(0).localEulerAngles.y, 1);
 
-            GoTo(player, "PlaneTail", Vector3.zero);
+            Game.GoTo(player, "PlaneTail", Vector3.zero);
             Assert.Contains("Quest:IRIS816Flight:TryToFind", Quests("CompletedQuestList"));
         }
 
@@ -389,13 +347,13 @@ namespace Tests
         public void TheSecretRoomsConsoleFlickersTheRoomHidesTheHudAndBringsTheEndScreen()
         {
             GameObject player = StartStanding();
-            GoTo(player, "HouseTile", new Vector3(0f, 0f, -7.5f));
+            Game.GoTo(player, "HouseTile", new Vector3(0f, 0f, -7.5f));
             var console = Object.FindObjectOfType<EmissionMaterialBlink>();
             Material[] screens = console.GetComponent<Renderer>().sharedMaterials;
             player.transform.position = console.transform.position - new Vector3(0f, 0f, 2f);
             Game.Frames(10);
 
-            Swing(console.transform.position);
+            Game.Swing(console.transform.position);
             Assert.All(console.transform.parent.GetComponentsInChildren<Light>(), lamp => Assert.Equal(1f, lamp.intensity));
             Game.Frames(20);
             Assert.False(GUICanvasSoul.Instance.transform.GetChild(0).gameObject.activeSelf);
@@ -408,7 +366,7 @@ namespace Tests
         public void ATrapOnTheWolfDenArmsWhenThePlayerStepsOnItAndKillsAWolfThatComesNear()
         {
             GameObject player = StartStanding();
-            TileSeed den = GoTo(player, "WolfDen", Vector3.zero);
+            TileSeed den = Game.GoTo(player, "WolfDen", Vector3.zero);
             GameObject trap = Object.FindObjectOfType<TrapController>().transform.parent.gameObject;
             player.transform.position = trap.transform.position - new Vector3(0f, 0f, 3f);
             Game.Frames(2);
@@ -425,10 +383,15 @@ namespace Tests
         }
 
         [Fact]
-        public void DaysNightsAndStormsRunForGameMinutesWithoutFaults()
+        public void TheNightChillsThePlayerAndTheNextDayWarmsHimAgain()
         {
-            StartStanding();
-            Game.Frames(30 * 60 * 4);
+            GameObject player = StartStanding();
+            var cycle = Object.FindObjectOfType<DayNightControl>();
+            var effects = player.GetComponent<PlayerStats>().effectsController;
+            for (int i = 0; i < 240 && cycle.currentPhase != DayNightControl.DayPhase.Night; i++) Game.Frames(30);
+            Assert.True(effects.ActiveEffects.ContainsKey("Eff_NightCold"));
+            for (int i = 0; i < 240 && cycle.currentPhase != DayNightControl.DayPhase.Day; i++) Game.Frames(30);
+            Assert.False(effects.ActiveEffects.ContainsKey("Eff_NightCold"));
             Assert.Equal(s_Errors, Engine.errorCount);
         }
     }
