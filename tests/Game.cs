@@ -88,5 +88,16 @@ namespace Tests
             Frames(100);
             return GUICanvasSoul.Instance.GUICanvasPlayerLogic;
         }
+
+        /// <summary>The errors the game logs while it runs the given code.</summary>
+        public static System.Collections.Generic.List<string> Errors(Action run)
+        {
+            var errors = new System.Collections.Generic.List<string>();
+            Application.LogCallback log = (text, stack, type) => { if (type == LogType.Error) errors.Add(text); };
+            Application.logMessageReceived += log;
+            try { run(); }
+            finally { Application.logMessageReceived -= log; }
+            return errors;
+        }
     }
 }
