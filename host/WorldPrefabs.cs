@@ -141,6 +141,8 @@ namespace Host
             var tile = go.AddComponent<WorldTile>();
             tile.ID = id;
             Set(tile, "m_DynamicObjects", Child(go, "DynamicObjects").transform);
+            // the world's edge: a wall over the whole tile, which no one walks into and no path crosses
+            if (id == "Bound") Child(go, "Wall").AddComponent<BoxCollider>().size = new Vector3(50f, 10f, 50f);
             return go;
         }
 

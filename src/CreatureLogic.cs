@@ -46,7 +46,8 @@ public class CreatureLogic : ActorLogic
                 UnityPoolObject unityPoolObject = Singleton<AdapterWorldManager>.GetInstance().gameWorld[prevX, prevY].PopTileObject(gameObject.name);
                 Singleton<AdapterWorldManager>.GetInstance().gameWorld[currentX, currentY].MovingTileObject(unityPoolObject);
 
-                if (!Singleton<AdapterWorldManager>.GetInstance().gameWorld[currentX, currentY].worldTile)
+                WorldTile currentTile = Singleton<AdapterWorldManager>.GetInstance().gameWorld[currentX, currentY].worldTile;
+                if (!currentTile || currentTile.pushing)
                 {
                     Push();
                 }

@@ -263,7 +263,9 @@ public class CreatureManager : NetworkBehaviour
         if ( !Creatures.ContainsKey( name ) )
         {
             string [] name_splited = name.Split( '!' );
-            Singleton<AdapterWorldManager>.GetInstance().gameWorld [tilePos.x, tilePos.y].ChangeStat(name_splited[0], "Health", damageValue);
+            TileSeed tile = Singleton<AdapterWorldManager>.GetInstance().gameWorld [tilePos.x, tilePos.y];
+            Bson.BSONValue health = tile.objectsData[name_splited[0]]["Stats"]["Health"];
+            tile.ChangeStat(name_splited[0], "Health", (float)(health["BaseValue"].doubleValue + health["AdditionalValue"].doubleValue) - damageValue);
             return;
         }
         if ( localPlayerId == sender )

@@ -33,6 +33,7 @@ namespace Tests
                 Singleton<GameSaveSystem.SaveSystem>.ShutDown();
             }
             Engine.Reset();
+            UnityEngine.Random.InitState(7); // the same world whatever ran before
             Host.Program.Start();
             Frames(2);
             return home;

@@ -29,7 +29,6 @@ namespace Tests
         [Fact]
         public void AWolfFindsItsWayAroundAWallToThePlayer()
         {
-            Random.InitState(7);
             GameObject player = Game.StartStanding();
             Game.GoTo(player, "WolfDen", Vector3.zero);
             WolfLogic wolf = Object.FindObjectsOfType<WolfLogic>().OrderBy(w => Vector3.Distance(w.transform.position, player.transform.position)).First();

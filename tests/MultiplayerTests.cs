@@ -44,7 +44,6 @@ namespace Tests
         /// <summary>A hosted game started from the lobby, past the controls overlay: the player has stood up.</summary>
         static GameObject PlayHostedGame()
         {
-            UnityEngine.Random.InitState(7);
             HostGame("Wolves");
             Game.Click(Window + "/Lobby/Ready");
             Game.Click(Window + "/Lobby/Start");
@@ -222,6 +221,17 @@ namespace Tests
             Game.Frames(30);
             Assert.True(wolf.Stat.Health.Value < wolf.Stat.Health.MaxValue);
             Assert.Equal(errors, Engine.errorCount);
+
+            // a hit on a creature this client does not hold comes off the health its tile records
+            GameWorld world = AdapterWorldManager.GetInstance().gameWorld;
+            TileSeed far = Enumerable.Range(0, world.HorizontalCount * world.VerticialCount).Select(i => world[i % world.HorizontalCount, i / world.HorizontalCount])
+                .First(t => t.worldTile == null && t.objectsData.Keys.Any(k => k.StartsWith("Wolf")));
+            string name = far.objectsData.Keys.First(k => k.StartsWith("Wolf"));
+            Bson.BSONValue health = far.objectsData[name]["Stats"]["Health"];
+            double held = health["BaseValue"].doubleValue + health["AdditionalValue"].doubleValue;
+            CreatureManager.GetManager().Rpc_CreatureGetHit(name + "!" + far.Pos, new string[0], "7", default(NetworkInstanceId), far.Pos);
+            health = far.objectsData[name]["Stats"]["Health"];
+            Assert.Equal(held - 7, health["BaseValue"].doubleValue + health["AdditionalValue"].doubleValue, 3);
         }
 
         [Fact]

@@ -82,6 +82,41 @@ namespace Tests
         }
 
         [Fact]
+        public void ACreatureThatCrossesIntoAnUnloadingTileGoesToThePool()
+        {
+            GameObject player = Game.StartStanding();
+            CreatureLogic creature = Object.FindObjectsOfType<CreatureLogic>().Where(c => c.gameObject.activeInHierarchy)
+                .OrderBy(c => Vector3.Distance(c.transform.position, player.transform.position)).First();
+            creature.transform.position = player.transform.position + new Vector3(5f, 0f, 5f);
+            Game.Frames(40);
+            // a step south-east: the three tiles west and north of the start tile unload together
+            player.transform.position += new Vector3(1f, 0f, -1f);
+            for (int i = 0; i < 30 && !Object.FindObjectsOfType<WorldTile>().Any(t => t.pushing); i++) Game.Frames(1);
+            Vector3 into = Object.FindObjectsOfType<WorldTile>().First(t => t.pushing).transform.position, at = player.transform.position;
+            creature.transform.position = new Vector3(Mathf.Clamp(at.x, into.x - 23f, into.x + 23f), 0f, Mathf.Clamp(at.z, into.z - 23f, into.z + 23f));
+
+            Assert.Empty(Game.Errors(() => Game.Frames(60)));
+        }
+
+        [Fact]
+        public void TheBoundTilesAtTheWorldsEdgeStopThePlayer()
+        {
+            GameObject player = Game.StartStanding();
+            GameWorld world = AdapterWorldManager.GetInstance().gameWorld;
+            // two tiles short of the northern edge (no teleport lands on an effect tile not shown yet), then next to it
+            TileSeed before = Enumerable.Range(21, world.VerticialCount - 23).SelectMany(y => Enumerable.Range(10, 20).Select(x => world[x, y]))
+                .First(t => world[t.Pos.x, t.Pos.y + 2].Id == "Bound" && world[t.Pos.x, t.Pos.y + 1].Id != "Bound" && t.effectList.Count == 0);
+            float edge = (before.Pos.y + 2) * 50f;
+            player.transform.position = new Vector3(before.Pos.x * 50f + 25f, 0f, edge - 55f);
+            Game.Frames(60);
+            player.transform.position = new Vector3(before.Pos.x * 50f + 25f, 0f, edge - 5f);
+            Game.Frames(60);
+
+            Assert.Empty(Game.Errors(() => Host.Program.Run("hold W 100")));
+            Assert.InRange(player.transform.position.z, edge - 2f, edge);
+        }
+
+        [Fact]
         public void ATileWithEffectsAppliesThemWhileThePlayerIsOnIt()
         {
             GameObject player = Game.StartStanding();

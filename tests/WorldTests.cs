@@ -12,7 +12,6 @@ namespace Tests
 
         static GameObject StartStanding()
         {
-            Random.InitState(7);
             GameObject player = Game.StartStanding();
             s_Errors = Engine.errorCount;
             return player;
@@ -89,6 +88,20 @@ namespace Tests
             Assert.Equal(s_Errors, Engine.errorCount);
         }
 
+        /// <summary>The player stands still 4.3 units from the wolf den's nearest wolf (off its path grid's nodes), until it has come and bitten him.</summary>
+        static CreatureLogic Bitten(GameObject player)
+        {
+            Game.GoTo(player, "WolfDen", Vector3.zero);
+            CreatureLogic wolf = Object.FindObjectsOfType<WolfLogic>().OrderBy(w => Vector3.Distance(w.transform.position, player.transform.position)).First();
+            player.transform.position = wolf.transform.position + new Vector3(4.3f, 0f, 0f);
+            Stat health = player.GetComponent<PlayerStats>().Health;
+            float before = health.Value;
+            for (int i = 0; i < 60 && health.Value >= before - 1f; i++) Game.Frames(5);
+            Assert.True(health.Value < before - 1f);
+            Assert.True(Vector3.Distance(wolf.transform.position, player.transform.position) < 3f);
+            return wolf;
+        }
+
         [Fact]
         public void AWolfSeesThePlayerChasesAndBitesAndDiesToAnAxeDroppingItsLoot()
         {
@@ -98,13 +111,8 @@ namespace Tests
             Assert.NotNull(player.GetComponentsInChildren<AttackSender>().FirstOrDefault(s => s.transform.parent.name == "StoneAxe(Clone)"));
             ItemObject axe = player.GetComponent<PlayerEquipment>().GetItemObject(ItemSystem.ItemType.Weapon);
 
-            TileSeed den = Game.GoTo(player, "WolfDen", Vector3.zero);
-            CreatureLogic wolf = Object.FindObjectsOfType<WolfLogic>().OrderBy(w => Vector3.Distance(w.transform.position, player.transform.position)).First();
-            player.transform.position = wolf.transform.position + new Vector3(5f, 0f, 0f);
-            Stat health = player.GetComponent<PlayerStats>().Health;
-            for (int i = 0; i < 60 && health.Value >= 99f; i++) Game.Frames(5);
-            Assert.True(health.Value < 99f);
-            Assert.True(Vector3.Distance(wolf.transform.position, player.transform.position) < 3f);
+            CreatureLogic wolf = Bitten(player);
+            TileSeed den = wolf.tileSeed;
 
             Game.Swing(wolf.transform.position + Vector3.up * 0.5f);
             Assert.InRange(wolf.Stat.Health.Value, 28f, 52f);
@@ -298,6 +306,11 @@ namespace Tests
             Assert.True(hungry.activeSelf);
             hunger.Value = 90f;
             Assert.False(hungry.activeSelf);
+
+            // a worn jacket keeps no hunting wolf from its bite
+            durability = worn.Durability;
+            Bitten(player);
+            Assert.True(worn.Durability < durability);
         }
 
         [Fact]

@@ -145,6 +145,8 @@ namespace WorldGeneration
 			}
 			else if(m_WorldTile.pushing)
 			{
+				JobMaker.jobMaker.StopCoroutine(m_SlowPush);
+				m_WorldTile.pushing = false;
 				m_WorldTile.generateOption = WorldTile.GenerateOption.Reload;
 				m_WorldTile.SetData(m_ObjectsData);
 			}

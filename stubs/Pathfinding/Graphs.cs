@@ -24,7 +24,8 @@ namespace Pathfinding
 
     /// <summary>
     /// Width × Depth square nodes of nodeSize, centred on center at its height. A node is unwalkable where a
-    /// non-trigger collider (not on the "Ground" layer, not the seeker's own) comes within 0.4 of the point 0.5 above it.
+    /// non-trigger collider of the level (not on the "Ground" layer, nor on the "Player" or "Enemy" layers of the actors who
+    /// move on it, not the seeker's own) comes within 0.4 of the point 0.5 above it.
     /// Walkability is read from the colliders at each search.
     /// </summary>
     public class GridGraph : NavGraph
@@ -92,8 +93,7 @@ namespace Pathfinding
             int sx, sz, ex, ez;
             if (!Cell(start, out sx, out sz) || !Cell(end, out ex, out ez)) { path.error = true; return path; }
 
-            int mask = ~0, ground = LayerMask.NameToLayer("Ground");
-            if (ground >= 0) mask &= ~(1 << ground);
+            int mask = ~LayerMask.GetMask("Ground", "Player", "Enemy");
             float reach = 0.5f * nodeSize * Mathf.Sqrt(Width * Width + Depth * Depth) + 1f;
             m_Obstacles = new List<Collider>();
             foreach (Collider c in Physics.OverlapSphere(center + Vector3.up * 0.5f, reach, mask, QueryTriggerInteraction.Ignore))

@@ -64,6 +64,7 @@ namespace UnityEngine
             s_PendingStart.Clear(); s_Coroutines.Clear(); s_DestroyQueue.Clear(); s_DelayedDestroys.Clear();
             s_PendingScene = null; activeScene = ""; quitRequested = false; errorCount = 0;
             Time.timeScale = 1f;
+            Time.Reset();
         }
 
         internal static void Register(GameObject go)

@@ -180,6 +180,24 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>Whether a character's capsule moved to position would enter a solid of the level that it is not in already:
+        /// here only the plain walls and rocks on the Default layer with no Rigidbody or CharacterController (what the game's layers
+        /// name, such as trees, stones and builds, is walked through); what is no higher than the step offset above the feet is stepped over.</summary>
+        internal static bool Blocks(CharacterController cc, Vector3 position)
+        {
+            const float stepOffset = 0.3f;
+            Bounds now = cc.bounds, at = now;
+            at.center += position - cc.transform.position;
+            foreach (Collider c in Query(1, QueryTriggerInteraction.Ignore))
+            {
+                Bounds b = c.bounds;
+                bool touch = c is SphereCollider ? SphereTouches(b.center, b.extents.x, cc, at) : at.Intersects(b);
+                if (!touch || b.max.y <= position.y + stepOffset || c.attachedRigidbody != null || c.GetComponentInParent<CharacterController>() != null) continue;
+                if (!(c is SphereCollider ? SphereTouches(b.center, b.extents.x, cc, now) : now.Intersects(b))) return true;
+            }
+            return false;
+        }
+
         /// <summary>The project's layer collision matrix where it is not "all": Untouchable (the dead) meets neither Default nor Player, so no hand or weapon hits it.</summary>
         static bool LayersCollide(int a, int b)
         {

@@ -83,13 +83,16 @@ namespace UnityEngine
 
         internal override Bounds WorldBounds() { return Capsule(center, radius, height, 1); }
 
-        /// <summary>Moves at once by speed × deltaTime horizontally and drops onto the ground (gravity is instant here).</summary>
+        /// <summary>Moves at once by speed × deltaTime horizontally, sliding along the level's solid colliders (Physics.Blocks),
+        /// and drops onto the ground (gravity is instant here).</summary>
         public bool SimpleMove(Vector3 speed)
         {
             if (!enabled) return isGrounded;
             float dt = Time.deltaTime;
-            Vector3 from = transform.position;
-            Vector3 to = from + new Vector3(speed.x, 0f, speed.z) * dt;
+            Vector3 from = transform.position, step = new Vector3(speed.x, 0f, speed.z) * dt;
+            Vector3 to = from + step;
+            if (Physics.Blocks(this, to)) to = !Physics.Blocks(this, from + new Vector3(step.x, 0f, 0f)) ? from + new Vector3(step.x, 0f, 0f)
+                : !Physics.Blocks(this, from + new Vector3(0f, 0f, step.z)) ? from + new Vector3(0f, 0f, step.z) : from;
             if (to.y > 0f) to.y = 0f;
             transform.position = to;
             velocity = dt > 0f ? (to - from) / dt : Vector3.zero;

@@ -16,6 +16,8 @@ namespace UnityEngine
         public static float time { get; private set; }
         public static float unscaledTime { get; private set; }
         public static float timeScale { get { return s_TimeScale; } set { s_TimeScale = value; } }
+        /// <summary>A fresh engine's clock (Engine.Reset): every run's timers then fall on the same frames.</summary>
+        internal static void Reset() { time = unscaledTime = 0f; }
         internal static void Advance(float frameTime)
         {
             unscaledDeltaTime = frameTime;
