@@ -67,12 +67,17 @@ namespace Tests
             Frames(20);
         }
 
+        /// <summary>Every tile of the world, row by row.</summary>
+        public static System.Collections.Generic.IEnumerable<TileSeed> Tiles()
+        {
+            GameWorld world = AdapterWorldManager.GetInstance().gameWorld;
+            return Enumerable.Range(0, world.HorizontalCount * world.VerticialCount).Select(i => world[i % world.HorizontalCount, i / world.HorizontalCount]);
+        }
+
         /// <summary>Stands the player on the first tile of that type, at its centre plus offset, once it is shown.</summary>
         public static TileSeed GoTo(GameObject player, string tileId, Vector3 offset)
         {
-            GameWorld world = AdapterWorldManager.GetInstance().gameWorld;
-            TileSeed tile = Enumerable.Range(0, world.HorizontalCount * world.VerticialCount)
-                .Select(i => world[i % world.HorizontalCount, i / world.HorizontalCount]).First(t => t.Id == tileId);
+            TileSeed tile = Tiles().First(t => t.Id == tileId);
             player.transform.position = new Vector3(tile.Pos.x * 50f + 25f, 0f, tile.Pos.y * 50f + 25f) + offset;
             Frames(60);
             return tile;

@@ -223,9 +223,7 @@ namespace Tests
             Assert.Equal(errors, Engine.errorCount);
 
             // a hit on a creature this client does not hold comes off the health its tile records
-            GameWorld world = AdapterWorldManager.GetInstance().gameWorld;
-            TileSeed far = Enumerable.Range(0, world.HorizontalCount * world.VerticialCount).Select(i => world[i % world.HorizontalCount, i / world.HorizontalCount])
-                .First(t => t.worldTile == null && t.objectsData.Keys.Any(k => k.StartsWith("Wolf")));
+            TileSeed far = Game.Tiles().First(t => t.worldTile == null && t.objectsData.Keys.Any(k => k.StartsWith("Wolf")));
             string name = far.objectsData.Keys.First(k => k.StartsWith("Wolf"));
             Bson.BSONValue health = far.objectsData[name]["Stats"]["Health"];
             double held = health["BaseValue"].doubleValue + health["AdditionalValue"].doubleValue;
