@@ -138,7 +138,7 @@ public class CraftButton : MonoBehaviour,IPointerDownHandler,IPointerUpHandler,I
 
     public void SetInCraftZone(bool _inCraftZone)
     {
-        if (CraftSystem.GetInstance().GetReceipt(craftWindow.currentReceiptID).near)
+        if (craftWindow.currentReceiptID != null && CraftSystem.GetInstance().GetReceipt(craftWindow.currentReceiptID).near)
         {
             if (_inCraftZone)
             {

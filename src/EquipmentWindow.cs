@@ -54,9 +54,9 @@ public class EquipmentWindow : MonoBehaviour, IBeginDragHandler, IDragHandler , 
 		playerOverview = canvassoul.PlayerObject.GetComponent<PlayerOverviewController>();
 		playerOverview.EquipmentWindow = this;
 		playerOverviewTransform = playerOverview.playerOverviewObject.transform;
-		RotateVector.x = playerOverviewTransform.localRotation.x;
-		RotateVector.y = playerOverviewTransform.localRotation.y;
-		RotateVector.z = playerOverviewTransform.localRotation.z;
+		RotateVector.x = playerOverviewTransform.localEulerAngles.x;
+		RotateVector.y = playerOverviewTransform.localEulerAngles.y;
+		RotateVector.z = playerOverviewTransform.localEulerAngles.z;
 		
 		if(EquipmentWindowOpened != null)
 		{

@@ -276,10 +276,9 @@ public class ItemSystem : Singleton<ItemSystem>
         {
           case "tag":
             tagStr = attrib.Value;
+            targetTagList.Add(tagStr);
             break;
         }
-
-        targetTagList.Add(tagStr);
       }
     }
 

@@ -115,7 +115,10 @@ public class MainInventory : MonoBehaviour
         if (m_Items[p_DestSlot].Count == 0 || m_Items[p_DestSlot].Count > 0 && m_Items[p_DestSlot][0].Id == p_ItemObject.Id)
         {
             m_Items[p_DestSlot].Insert(0, p_ItemObject);
-            renderItemDelegate(p_ItemObject.Id, p_DestSlot, m_Items[p_DestSlot].Count);
+            if (renderItemDelegate != null)
+            {
+                renderItemDelegate(p_ItemObject.Id, p_DestSlot, m_Items[p_DestSlot].Count);
+            }
             return true;
         }
         return false;

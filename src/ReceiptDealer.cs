@@ -107,6 +107,7 @@ public class ReceiptDealer : MonoBehaviour
             {
                 if (!enoughIngredients[i])
                 {
+                    craftWindow.isEnoughIngredients = false;
                     craftButton.CanCraft(false, 0);
                     break;
                 }

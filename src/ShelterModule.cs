@@ -73,6 +73,10 @@ public class ShelterModule : MonoBehaviour
         
         if (isEnough)
         {
+            if (!upgradeButton.GetComponent<ShelterUpgradeButton>().active)
+            {
+                upgradeButton.GetComponent<ShelterUpgradeButton>().EnoughRes();
+            }
             upgradeButton.GetComponent<ShelterUpgradeButton>().active = true;
         }
         else

@@ -39,11 +39,11 @@ public class ShelterUpgradeButton : MonoBehaviour, IPointerDownHandler, IPointer
     void Awake()
     {
         upgradeMaskRect = transform.parent.GetComponent<RectTransform>();
+        myTextColor = myText.color;
     }
 
     void Start()
     {
-        myTextColor = myText.color;
     }
 
     #endregion
@@ -54,6 +54,15 @@ public class ShelterUpgradeButton : MonoBehaviour, IPointerDownHandler, IPointer
 
         myImage.color = new Color(0.55f, 0.55f, 0.55f, 1f);
         myOutline.color = myText.color = new Color(0.4f, 0.4f, 0.4f, 1f);
+    }
+
+    public void EnoughRes()
+    {
+        myAnimationLine.SetActive(true);
+
+        myImage.color = Color.white;
+        myOutline.color = Color.white;
+        myText.color = myTextColor;
     }
 
     #endregion
@@ -101,13 +110,13 @@ public class ShelterUpgradeButton : MonoBehaviour, IPointerDownHandler, IPointer
                 if (pointerIn)
                 {
                     StartCoroutine(UpgradeAnimation());
+                    BackgroundSound.instance.PlaySound("ResearchComplete", 0f);
                 }
                 else
                 {
                     myTransform.localScale = Vector3.one;
                 }
             }
-            BackgroundSound.instance.PlaySound("ResearchComplete", 0f);
         }
     }
     #endregion

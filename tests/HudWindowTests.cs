@@ -108,9 +108,18 @@ namespace Tests
             Assert.Equal(1, Inventory.GetItemCount("Item:Club"));
             Assert.Equal(1, Inventory.GetItemCount("Item:Wood"));
             Assert.Equal("1 / 4", Text("CraftWindow/Receipt/Ingredients/Ingredient1/Count"));
+            Inventory.AddItem("Item:Wood", 2);
+            Game.Click(Hud + "CraftWindow/List/CraftListLine[0]");
+            Assert.False(GUICanvasSoul.Instance.GUICanvasCraftWindow.isEnoughIngredients); // the axe's wood is there, its stone is not
 
             Game.Click(Hud + "CraftWindow/Types/Goods");
             Assert.Equal("STICK", Text("CraftWindow/List/CraftListLine[0]/Name"));
+            Game.Click(Hud + "CraftWindow/Types/Armor");
+            int errors = Engine.errorCount;
+            PlayerLogic player = GUICanvasSoul.Instance.GUICanvasPlayerLogic;
+            player.buildConstruct.BuildObject("workshop", 1, player, null, null);
+            Game.Frames(2);
+            Assert.Equal(errors, Engine.errorCount); // entering the workshop's radius with no recipe listed
 
             Press("Escape");
             Assert.Null(GameObject.Find("CraftWindow(Clone)"));
@@ -123,6 +132,8 @@ namespace Tests
             Game.StartStanding();
             MainEquipment equipment = GUICanvasSoul.Instance.GUICanvasPlayerLogic.GetEquipment;
             Inventory.AddItem("Item:Club", 1);
+            Transform overview = GUICanvasSoul.Instance.PlayerObject.GetComponent<PlayerOverviewController>().playerOverviewObject.transform;
+            overview.localRotation = Quaternion.Euler(20f, 0f, 0f);
             Press("V");
             Game.Frames(1);
             Assert.Equal("empty_weapon", Sprite("EquipmentWindow/Weapon/Item"));
@@ -159,6 +170,7 @@ namespace Tests
             Game.Frames(1);
             Assert.Null(GameObject.Find("EquipmentWindow(Clone)"));
             Assert.True(GUICanvasSoul.Instance.IsNoOpenWindows());
+            Assert.Equal(20f, overview.localEulerAngles.x, 1); // the overview keeps its tilt
         }
     
         [Fact]
@@ -211,11 +223,12 @@ namespace Tests
             foreach (string skill in new[] { "campfire", "evasion", "toolsBasic" }) player.Stat.AddSkill(skill);
             Inventory.AddItem("Item:Wood", 24);
             Inventory.AddItem("Item:Stone", 14);
-            Inventory.AddItem("Item:Leather", 2);
 
             Game.Swing(shelter.transform.position);
             Assert.Equal(0, Game.Find(Hud + "ShelterWindow/Storage").transform.childCount);
-            Assert.True(Game.Find(Hud + "ShelterWindow/Shelter/UpgradeMask/Upgrade").activeSelf);
+            GameObject upgrade = Game.Find(Hud + "ShelterWindow/Shelter/UpgradeMask/Upgrade");
+            Assert.False(upgrade.transform.Find("AnimationLine").gameObject.activeSelf); // greyed: no leather
+            Inventory.AddItem("Item:Leather", 2);
             float height = Camera.main.transform.position.y;
             Assert.Equal("scouting", Sprite("ShelterWindow/Shelter/SkillTree/Category1/SkillIcon[2]/Icon"));
             Game.Click(Hud + "ShelterWindow/Shelter/SkillTree/Category1/SkillIcon[2]");
@@ -223,6 +236,8 @@ namespace Tests
             Game.Frames(40);
             Assert.True(player.Stat.AchievedSkills.ContainsKey("scouting"));
             Assert.True(Camera.main.transform.position.y > height + 0.5f);
+            Assert.Equal(Color.white, upgrade.GetComponent<Image>().color);
+            Assert.True(upgrade.transform.Find("AnimationLine").gameObject.activeSelf);
             Press("Escape");
             Game.Swing(shelter.transform.position);
             Assert.True(Game.Find(Hud + "ShelterWindow/Shelter/UpgradeMask/Upgrade").activeSelf);

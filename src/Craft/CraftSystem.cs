@@ -46,6 +46,7 @@ namespace Craft
             if (!m_MainItemsIdDictionary.ContainsKey(mainItemId))
             {
                 Debug.LogError("Cannot find receipt for " + mainItemId);
+                return null;
             }
             return m_MainItemsIdDictionary[mainItemId];
         }
