@@ -38,6 +38,11 @@ public class ActorStats : MainStats {
 
 	protected override void Awake () {
 		base.Awake ();
+		// loading the serialized fields replaced the stats the constructor registered
+		Stats [SpeedStatName] = speed;
+		Stats [AttackSpeedStatName] = attackSpeed;
+		Stats [AttackForceStatName] = attackForce;
+		Stats [DefenseStatName] = defense;
 	}
 
 }

@@ -143,6 +143,8 @@ public class DropChanger : BehaviorBase
         {
             if (!CI.MayDropable.ContainsKey(ItemID))
                 CI.MayDropable.Add(ItemID, chance);
+            if (Duration > 0)
+                JobMaker.jobMaker.StartCoroutine(ItemMayDrop(Duration));
         }
     }
     
@@ -154,6 +156,7 @@ public class DropChanger : BehaviorBase
                 if (CI.MayDropable.ContainsKey(ItemID))
                     CI.MayDropable.Remove(ItemID);
             }
+            BehaviorOver();
             Stop();
         
     }
@@ -162,7 +165,7 @@ public class DropChanger : BehaviorBase
     {
         if (behaviorOverCallback != null)
         {
-            base.BehaviorOver();
+            behaviorOverCallback(this);
         }
         else
         {

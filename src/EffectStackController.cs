@@ -63,7 +63,8 @@ public class EffectStackController
         }
         foreach (KeyValuePair<string, int> effect in condition.quaredEffectIDS)
         {
-            for (int i = 0; i < currEffQuanty; i++) {
+            int quanty = effect.Key == currEffectID ? currEffQuanty : effect.Value;
+            for (int i = 0; i < quanty; i++) {
                 effectController.RemoveEffect(effect.Key);
             }
         }

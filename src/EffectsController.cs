@@ -72,7 +72,7 @@ public class EffectsController : MonoBehaviour
             case EffectOverlayType.ManyExistOneEffective:
                 if (effects.Count > 1)
                 {
-                    ActiveEffects[effect.EffectName][1].SetEffective(false);
+                    effects[effects.Count - 1].SetEffective(false);
                 }
                 break;
             case EffectOverlayType.Stackable:
@@ -175,7 +175,7 @@ public class EffectsController : MonoBehaviour
         effects.Remove(effect);
         if (effects.Count > 0)
         {
-            if(effects[0].EffectOverlayType == EffectOverlayType.Stackable)
+            if(effects[0].EffectOverlayType == EffectOverlayType.Stackable && effects[0].EffectTarget == null)
             {
                 UseEffect(gameObject, effects[0]);
             }

@@ -28,6 +28,7 @@ public class LifeStatsChanger : MonoBehaviour
 		set
 		{ 
 			enable = value;
+			StopCoroutine("Change");
 			if (value)
 			{
 				StartCoroutine("Change");	
@@ -112,6 +113,8 @@ public class LifeStatsChanger : MonoBehaviour
 			}
 			else
 			{
+				if (multiEffect)
+					pValue -= valueChangedObjects[sender];
 				valueChangedObjects.Remove(sender);
 			}
 		}

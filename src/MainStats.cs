@@ -39,6 +39,8 @@ public class MainStats : MonoBehaviour
 
     protected virtual void Awake()
     {
+        // loading the serialized fields replaced the stat the constructor registered
+        Stats[HealthStatName] = health;
         SkillController lSkillController = Singleton<SkillController>.GetInstance();
     }
 

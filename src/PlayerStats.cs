@@ -146,6 +146,12 @@ public class PlayerStats : ActorStats
 	protected override void Awake()
 	{
 		base.Awake();
+		// loading the serialized fields replaced the stats the constructor registered
+		Stats[StaminaStatName] = stamina;
+		Stats[ColdStatName] = cold;
+		Stats[HungerStatName] = hunger;
+		Stats[CritChanceStatName] = critChance;
+		Stats[CritModifierStatName] = critModifier;
 		Speed.Value = Speed.Value;
 	}
 }

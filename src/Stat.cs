@@ -1,10 +1,11 @@
 /*
  * Holds one numeric character stat whose effective value is base plus additional, scaled up by a
  * percentage bonus, along with a stack of effect colours whose newest entry is the current colour.
- * Writing Value clamps the request to MinValue..MaxValue, adds CoeffDelta, stores the difference
- * from the base as additionalValue and raises the change events. Writing BaseValue or Bonus only
- * raises changedEvent with the recomputed, clamped total. The raw fields are loaded from and saved
- * to JSON or BSON under the same six keys; bonus and the colour stack take no part in either.
+ * Writing Value takes the bonus out of the request, clamps it to MinValue..MaxValue, adds
+ * CoeffDelta, stores the difference from the base as additionalValue and raises the change
+ * events. Writing BaseValue or Bonus only raises changedEvent with the recomputed, clamped total.
+ * The raw fields are loaded from and saved to JSON or BSON under the same six keys; bonus and the
+ * colour stack take no part in either.
  */
 using System.Collections.Generic;
 using UnityEngine;
@@ -124,9 +125,10 @@ public class Stat
         {
             if (enabled)
             {
-                // Example: MinValue 0, MaxValue 100, CoeffDelta 5 and a request of 120 give 100 +
-                // 5 = 105, so the stored total can exceed MaxValue by CoeffDelta.
-                var realValue = Mathf.Clamp(value, MinValue, MaxValue) + CoeffDelta;
+                // The request is a total as the getter returns it, so Bonus is taken out first.
+                // Example: MinValue 0, MaxValue 100, no Bonus, CoeffDelta 5 and a request of 120
+                // give 100 + 5 = 105, so the stored total can exceed MaxValue by CoeffDelta.
+                var realValue = Mathf.Clamp(value / (1f + Bonus / 100f), MinValue, MaxValue) + CoeffDelta;
                 // The comparison leaves out Bonus, so it tests the raw stored total, not what the
                 // Value getter returns.
                 if ((changedEvent != null) && (realValue != (baseValue + additionalValue)))

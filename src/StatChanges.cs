@@ -69,7 +69,7 @@ public class StatCoeffChange : BehaviorBase
 			targetStat = targetStats.GetStat(statName);
 
 			if (targetStat != null) {
-				targetStat.CoeffDelta += Value;
+				targetStat.CoeffDelta += isPercent ? (targetStat.MaxValue / 100) * Value : Value;
 				JobMaker.jobMaker.StartCoroutine(Wait());
 			} 
 			else 
@@ -86,7 +86,7 @@ public class StatCoeffChange : BehaviorBase
 			yield return new WaitForEndOfFrame();
 		}
 
-		targetStat.CoeffDelta -= Value;
+		targetStat.CoeffDelta -= isPercent ? (targetStat.MaxValue / 100) * Value : Value;
 		BehaviorOver();
 	}
 
@@ -133,7 +133,7 @@ public class StatOnceChange : StatChange_Base
 			targetStat = targetStats.GetStat(statName);
 
 			if (targetStat != null)
-				targetStat.Value += Value;
+				targetStat.Value += isPercent ? (targetStat.MaxValue / 100) * Value : Value;
 			else
 				Debug.LogWarning(target.name + " don't have " + statName + " stat");
 		} 

@@ -112,6 +112,75 @@ namespace Tests
             potion.UseEffect(target.gameObject, target.gameObject);
 
             Assert.Equal(90f, target.Health.Value);
+
+            // a percentage is of the stat's maximum, once or as a coefficient; a drop chance ends with its duration
+            GameObject go = target.gameObject;
+            target.Health.MaxValue = 200f;
+            new StatOnceChange("Health", "10%", b => { }).PerformBehavior(go, go);
+            Assert.Equal(110f, target.Health.Value);
+            new StatCoeffChange("Health", "10%", b => { }).PerformBehavior(go, go);
+            Assert.Equal(20f, target.Health.CoeffDelta);
+            var inventory = go.AddComponent<CreatureInventory>();
+            bool over = false;
+            new DropChanger("Item:Leather", "0.5", "1", b => over = true).PerformBehavior(go, go);
+            Assert.True(inventory.MayDropable.ContainsKey("Item:Leather"));
+            Game.Frames(45);
+            Assert.False(inventory.MayDropable.ContainsKey("Item:Leather"));
+            Assert.True(over);
+        }
+
+        [Fact]
+        public void ASkillsHealthBonusStaysTenPercentThroughHits()
+        {
+            MainStats stats = NewStats();
+            stats.AddSkill("toughness");
+
+            stats.Health.Value -= 10f;
+            stats.Health.Value -= 10f;
+
+            Assert.Equal(90f, stats.Health.Value, 3);
+        }
+
+        [Fact]
+        public void ALifeStatsChangerMovesItsStatOncePerDelayByWhatItsSendersAdd()
+        {
+            MainStats stats = NewStats();
+            var changer = stats.gameObject.AddComponent<LifeStatsChanger>();
+            changer.SetAffectedParameter(stats.Health);
+            changer.AddValue("fire", -2f);
+            changer.AddValue("frost", -3f);
+            changer.RemoveValue("fire");
+            Assert.Equal(-3f, changer.value);
+
+            Game.Frames(1);
+            changer.Enable = false;
+            changer.Enable = true;
+            Game.Frames(45);
+            Assert.Equal(91f, stats.Health.Value);
+        }
+
+        [Fact]
+        public void OnlyTheFirstWarmthWorksAndAPoisonLeftRunningIsNotAppliedAgain()
+        {
+            MainStats target = NewStats();
+            EffectStackSystem.ShutDown();
+            GameObject go = target.gameObject;
+            EffectsController controller = target.effectsController;
+            for (int i = 0; i < 3; i++) controller.AddEffect(go, EffectsSystem.GetInstance().CreateEffect("Eff_Warm"));
+            Assert.Equal(new[] { true, false, false }, controller.ActiveEffects["Eff_Warm"].Select(e => e.IsEffective));
+
+            EffectStackSystem.GetInstance().Balance["Eff_Poison"].Clear(); // poisons that do not stack
+            int shown = 0;
+            controller.effectAdded += e => shown++;
+            Effect first = EffectsSystem.GetInstance().CreateEffect("Eff_Poison"), second = EffectsSystem.GetInstance().CreateEffect("Eff_Poison");
+            first.usePopupInfo = second.usePopupInfo = false;
+            controller.AddEffect(go, first);
+            controller.AddEffect(go, second);
+            controller.RemoveEffect(go, first);
+            EffectStackSystem.ShutDown();
+
+            Assert.Equal(2, shown);
+            Assert.Equal(98f, target.Health.Value);
         }
 
         [Fact]
@@ -128,6 +197,16 @@ namespace Tests
             Assert.Equal("Eff_StrongPoison", controller.EffectStackController.GetStackEffect("Eff_Poison"));
 
             Assert.False(controller.ActiveEffects.ContainsKey("Eff_Poison"));
+
+            // a stack of one poison on two bleedings takes both bleedings
+            Dictionary<string, int> needs = EffectStackSystem.GetInstance().Balance["Eff_Poison"][0].quaredEffectIDS;
+            needs["Eff_Poison"] = 1;
+            needs["Eff_Bleeding"] = 2;
+            controller.ActiveEffects["Eff_Poison"] = new List<Effect> { EffectsSystem.GetInstance().CreateEffect("Eff_Poison") };
+            controller.ActiveEffects["Eff_Bleeding"] = new List<Effect> { EffectsSystem.GetInstance().CreateEffect("Eff_Bleeding"), EffectsSystem.GetInstance().CreateEffect("Eff_Bleeding") };
+            Assert.Equal("Eff_StrongPoison", controller.EffectStackController.GetStackEffect("Eff_Poison"));
+            EffectStackSystem.ShutDown();
+            Assert.False(controller.ActiveEffects.ContainsKey("Eff_Bleeding"));
         }
 
         [Fact]
