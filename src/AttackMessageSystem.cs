@@ -44,7 +44,7 @@ public class AttackMessageSystem : BaseMessageSystem
                 float critChanceValue = critChance.Value;
                 if (isBackstep(SenderLogic.transform, _target.transform))
                     critChanceValue *= 2;
-                if (Random.Range(0, 100) <= critChanceValue)
+                if (Random.Range(0, 100) < critChanceValue)
                 {
                     isCrit = true;
                     globalModifier = stats.GetStat("CritModifier").Value;
@@ -140,7 +140,7 @@ public class AttackMessageSystem : BaseMessageSystem
     private bool isBackstep(Transform attacker, Transform target)
     {
         Vector3 targetDir = attacker.position - target.position;
-        float angle = Mathf.Acos(Vector3.Dot(targetDir, -target.position) / (targetDir.magnitude * -target.position.magnitude));
+        float angle = Mathf.Acos(Vector3.Dot(targetDir, -target.forward) / (targetDir.magnitude * target.forward.magnitude));
         float acosAngle = angle * 180 / Mathf.PI;
         if (acosAngle > 40.0f)
             return false;

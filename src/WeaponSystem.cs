@@ -7,6 +7,7 @@
  */
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using System.Xml;
 
@@ -112,20 +113,21 @@ public class WeaponSystem : Singleton<WeaponSystem>
           id = attrib.Value;
           break;
         case "minvalue":
-          // float.TryParse uses the current culture and leaves the value at 0 on failure.
-          if (!float.TryParse(attrib.Value,out minValue))
+          // The data file writes decimals with a point whatever the device's culture; a failed parse
+          // leaves the value at 0.
+          if (!float.TryParse(attrib.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out minValue))
           {
             Debug.LogError("Cannot parse value for weapon " + id);
           }
           break;
         case "maxvalue":
-          if (!float.TryParse(attrib.Value,out maxValue))
+          if (!float.TryParse(attrib.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out maxValue))
           {
             Debug.LogError("Cannot parse value for weapon " + id);
           }
           break;
         case "speed":
-          if (!float.TryParse(attrib.Value, out speed))
+          if (!float.TryParse(attrib.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out speed))
           {
             Debug.LogError("Cannot parse value for weapon " + id);
           }

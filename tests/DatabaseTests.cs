@@ -52,13 +52,15 @@ namespace Tests
         [Fact]
         public void WeaponsHaveTheirBalanceAndUnknownIdsFallBackToFists()
         {
-            CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE"); // a device that writes decimals with a comma
             WeaponSystem.ShutDown();
 
             WeaponSystem.WeaponBalance bow = WeaponSystem.GetInstance().GetBalance("Item:Bow");
             WeaponSystem.WeaponBalance fist = WeaponSystem.GetInstance().GetBalance("Item:Stick");
+            CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
 
             Assert.True(bow.range);
+            Assert.Equal(1.2f, WeaponSystem.GetInstance().GetBalance("Item:Club").attackSpeed);
             Assert.Equal(new[] { 1f, 2f, 1f }, new[] { fist.minValue, fist.maxValue, fist.attackSpeed });
             Assert.Equal(WeaponSystem.WeaponPosition.arm2, fist.position);
             Assert.Equal(WeaponSystem.AnimationType.bracelet, fist.animType);
