@@ -172,7 +172,10 @@ public class CowardType : AIBase
         else
         {
             target = null;
-            StartCoroutine(WaitReachedAndChangeState(StateList.Patrol));
+            if (currentState != StateList.Escape)
+            {
+                StartCoroutine(WaitReachedAndChangeState(StateList.Patrol));
+            }
         }
     }
 

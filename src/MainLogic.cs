@@ -259,7 +259,7 @@ public class MainLogic : UnityPoolObject
     }
     void InitInventory()
     {
-        if (Singleton<SceneObjectSystem>.GetInstance().GetData[ActorID].HasField("Inventory"))
+        if (Singleton<SceneObjectSystem>.GetInstance().GetData.ContainsKey(ActorID) && Singleton<SceneObjectSystem>.GetInstance().GetData[ActorID].HasField("Inventory"))
         {
             var inv = Singleton<SceneObjectSystem>.GetInstance().GetData[ActorID]["Inventory"].list;
             if (Inventory.slotCount < inv.Count)
@@ -282,7 +282,10 @@ public class MainLogic : UnityPoolObject
     }
     void ResetStats()
     {
-        Stat.GetStat("Health").Init(Singleton<SceneObjectSystem>.GetInstance().GetData[ActorID]["Stats"]["Health"]);
+        if (Singleton<SceneObjectSystem>.GetInstance().GetData.ContainsKey(ActorID))
+        {
+            Stat.GetStat("Health").Init(Singleton<SceneObjectSystem>.GetInstance().GetData[ActorID]["Stats"]["Health"]);
+        }
     }
 
     public override Bson.BSONObject GetData()

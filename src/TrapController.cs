@@ -23,6 +23,8 @@ public class TrapController : UnityPoolObject
   public MainLogic playerLogic;
 
   private Transform parentTrans;
+  // Actors a WaitForTarget coroutine already polls; the engine stops those coroutines when the trap is disabled.
+  private List<ActorLogic> m_Targets = new List<ActorLogic>();
   
   void Start()
   {
@@ -44,8 +46,9 @@ public class TrapController : UnityPoolObject
   void OnTriggerEnter(Collider other)
   {
     ActorLogic actor = (ActorLogic)ComponentSeeker.FindComponentInGameObject(other.gameObject,typeof(ActorLogic), ComponentSeeker.SeekPriority.Child);
-    if (actor && other.gameObject.layer != 11 && AvailvableIds.Contains(actor.ActorID) && !actor.IsDead)
+    if (actor && other.gameObject.layer != 11 && AvailvableIds.Contains(actor.ActorID) && !actor.IsDead && !this.m_Targets.Contains(actor))
     {
+      this.m_Targets.Add(actor);
       StartCoroutine(this.WaitForTarget(actor));
     }
     
@@ -68,14 +71,24 @@ public class TrapController : UnityPoolObject
   IEnumerator WaitForTarget(ActorLogic target)
   {
     // Polls every half second until the squared distance is 3 or less, about 1.73 units, then
-    // deals 999 damage with playerLogic as the source and destroys the trap's parent.
-    while ((this.transform.position - target.transform.position).sqrMagnitude > 3)
+    // deals 999 damage with playerLogic as the source and destroys the trap's parent. A target
+    // that dies meanwhile ends the wait.
+    while (!target.IsDead && (this.transform.position - target.transform.position).sqrMagnitude > 3)
     {
       yield return new WaitForSeconds(0.5f);
+    }
+    this.m_Targets.Remove(target);
+    if (target.IsDead)
+    {
+      yield break;
     }
     target.GetDamage(playerLogic, 999f,ItemSystem.WeaponType.NONE);
     BackgroundSound.instance.PlaySound("Trap", 0);
     this.transform.parent.gameObject.AddComponent<DestroyObject>().DestroyObj();
+  }
+  void OnDisable()
+  {
+    this.m_Targets.Clear();
   }
   public override BSONObject GetData()
   {

@@ -142,6 +142,26 @@ namespace Tests
         }
 
         [Fact]
+        public void AHitIsCriticalByTheCritChanceAndTwiceAsOftenFromBehind()
+        {
+            GameObject player = StartStanding();
+            CreatureLogic target = Object.FindObjectsOfType<CreatureLogic>().First();
+            target.transform.rotation = Quaternion.identity;
+            var attack = new AttackMessageSystem(player.GetComponent<PlayerLogic>());
+            System.Func<Vector3, int> crits = side =>
+            {
+                player.transform.position = target.transform.position + side;
+                return Enumerable.Range(0, 200).Count(i => ((AttackMessage)attack.GetGeneratedMessage(target)).IsCrit);
+            };
+            Stat chance = player.GetComponent<PlayerStats>().CritChance;
+            chance.Value = 0f;
+            Assert.Equal(0, crits(-Vector3.forward));
+            chance.Value = 50f;
+            Assert.Equal(200, crits(-Vector3.forward));
+            Assert.InRange(crits(Vector3.forward), 70, 130);
+        }
+
+        [Fact]
         public void AnArrowShotWithTheRightButtonHeldHitsTheAimedWolfNotTheOneBesideIt()
         {
             GameObject player = StartStanding();
@@ -387,7 +407,16 @@ namespace Tests
             Host.Program.Run("hold W 25");
             Assert.Equal(Color.red, trap.GetComponentInChildren<Light>().color);
 
-            WolfLogic wolf = Object.FindObjectsOfType<WolfLogic>().First();
+            // a wolf that comes by and dies of something else: its body by the trap springs nothing
+            WolfLogic[] wolves = Object.FindObjectsOfType<WolfLogic>().Take(2).ToArray();
+            wolves[1].transform.position = trap.transform.position + new Vector3(4f, 0f, 0f);
+            Game.Frames(2);
+            wolves[1].GetDamage(player.GetComponent<PlayerLogic>(), 999f, ItemSystem.WeaponType.NONE);
+            wolves[1].transform.position = trap.transform.position + new Vector3(1f, 0f, 0f);
+            Game.Frames(20);
+            Assert.True(trap.activeSelf);
+
+            WolfLogic wolf = wolves[0];
             wolf.transform.position = trap.transform.position;
             Game.Frames(5);
             Assert.True(wolf.IsDead);

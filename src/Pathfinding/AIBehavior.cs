@@ -344,7 +344,8 @@ namespace Pathfinding
                             case "Player":
                                 currentState = BehaviorState.Escape;
                                 linkedEnemiesList.AddFirst(enemyTransform);
-                                StartCoroutine(Escaping(enemyTransform));
+                                StopCoroutine("Escaping");
+                                StartCoroutine("Escaping", enemyTransform);
                                 break;
                         }
                     }
@@ -361,6 +362,7 @@ namespace Pathfinding
             switch (currentType)
             {
                 case BehaviorType.Aggressive:
+                case BehaviorType.AggroCoward:
                 case BehaviorType.Passive:
                     if (linkedEnemiesList.Contains(enemyTransform))
                     {
@@ -415,8 +417,12 @@ namespace Pathfinding
                 case BehaviorType.Coward:
 
                     currentState = BehaviorState.Escape;
-                    linkedEnemiesList.AddFirst(enemyTransform);
-                    StartCoroutine(Escaping(enemyTransform));
+                    if (!linkedEnemiesList.Contains(enemyTransform))
+                    {
+                        linkedEnemiesList.AddFirst(enemyTransform);
+                    }
+                    StopCoroutine("Escaping");
+                    StartCoroutine("Escaping", enemyTransform);
 
                     break;
                 case BehaviorType.Passive:
@@ -438,7 +444,7 @@ namespace Pathfinding
             float x = UnityEngine.Random.Range(10, 20);
             float z = UnityEngine.Random.Range(-5, 5);
             Vector3 rn = new Vector3(z, 0f, x);
-            Vector3 pos = awayFromPlayer.normalized + rn;
+            Vector3 pos = tr.position + awayFromPlayer.normalized + Quaternion.LookRotation(awayFromPlayer) * rn;
 
             seeker.StartPath(transform.position, pos);
         }
