@@ -167,7 +167,7 @@ public class CreatureManager : NetworkBehaviour
 
     public void SetAnimationTrigger( string name, string trigger )
     {
-        if ( NetworkManager.singleton.isNetworkActive && Creatures [name].AiBase.IsEnabled )
+        if ( NetworkManager.singleton.isNetworkActive && Creatures.ContainsKey( name ) && Creatures [name].AiBase.IsEnabled )
         {
             if ( crOwningControl )
             {
@@ -178,7 +178,7 @@ public class CreatureManager : NetworkBehaviour
 
     public void SetAnimationFloat( string name, string param, float val )
     {
-        if ( NetworkManager.singleton.isNetworkActive && Creatures [name].AiBase.IsEnabled )
+        if ( NetworkManager.singleton.isNetworkActive && Creatures.ContainsKey( name ) && Creatures [name].AiBase.IsEnabled )
         {
             if ( crOwningControl )
             {
@@ -189,7 +189,7 @@ public class CreatureManager : NetworkBehaviour
 
     public void ResetAnimationTrigger( string name, string trigger )
     {
-        if ( NetworkManager.singleton.isNetworkActive && Creatures [name].AiBase.IsEnabled )
+        if ( NetworkManager.singleton.isNetworkActive && Creatures.ContainsKey( name ) && Creatures [name].AiBase.IsEnabled )
         {
             if ( crOwningControl )
             {
@@ -250,7 +250,10 @@ public class CreatureManager : NetworkBehaviour
             }
         }
         string [] containedEffectsArray = effectsNames.ToArray( );
-        crOwningControl.Cmd_CreatureGetHit( name, containedEffectsArray, attack.Value, Creatures [name].AiBase.Ccontroller.actorLogic.startTilePos);
+        if ( crOwningControl )
+        {
+            crOwningControl.Cmd_CreatureGetHit( name, containedEffectsArray, attack.Value, Creatures [name].AiBase.Ccontroller.actorLogic.startTilePos);
+        }
 
     }
 

@@ -62,7 +62,7 @@ public class CreatureTransform : MonoBehaviour
                 yield return new WaitForEndOfFrame( );
                 continue;
             }
-            tr.position = Vector3.Lerp( tr.position, Positions [0], lerpRatePos );
+            tr.position = Vector3.Lerp( tr.position, Positions [0], lerpRatePos * Time.deltaTime );
             float sqrMgn = ( tr.position - Positions [0] ).sqrMagnitude;
             if ( sqrMgn < ( closeEnoughPos * closeEnoughPos ) )
             {

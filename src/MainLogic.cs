@@ -217,7 +217,7 @@ public class MainLogic : UnityPoolObject
 
             MainLogic.DropProperties properties;
             properties.AdditionalInfo = string.Empty;
-            properties.ForceCoeff = 2000;
+            properties.ForceCoeff = coeff;
             properties.ForceVector = forceVector;
             properties.InstanceID = throwObj.gameObject.GetInstanceID();
             properties.InstantiatePosition = transform.position + transform.up;

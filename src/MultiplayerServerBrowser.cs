@@ -231,7 +231,7 @@ public class MultiplayerServerBrowser : MonoBehaviour
 				// settings server pvp text
 				_newLine.pvpText.text = matchInfo[1] == "1" ? "YES" : "NO";
 
-				matchPosVector.y -= myRect.sizeDelta.y * (i + 1);
+				matchPosVector.y -= myRect.sizeDelta.y;
 			}
 		}
 	}

@@ -394,6 +394,13 @@ public class MultiplayerWindow : NetworkLobbyManager
 
     private void MatchJoined(JoinMatchResponse response)
     {
+        if (!response.success)
+        {
+            gameJoined = false;
+            OpenServerBrowser();
+            ManageAssistanceWindow(3);
+            return;
+        }
         MatchInfo matchInfo = new MatchInfo(response);
         StartClient(matchInfo);
 

@@ -64,7 +64,7 @@ public class PlayerLobby : NetworkLobbyPlayer
         }
     }
 
-    private enum Numbers { One, Two, Three, Four, Five, Six, Seven, Nine, Ten }
+    private enum Numbers { One, Two, Three, Four, Five, Six, Seven, Eight, Nine, Ten }
 
     public override void OnStartClient()
     {

@@ -363,10 +363,10 @@ public class PlayerLogic : ActorLogic, IObservable
 				dropEvent.ForceVector = droppedObject.transform.forward;
 				dropEvent.InstanceID = droppedObject.gameObject.GetInstanceID();
 				dropEvent.InstantiatePosition = GetEquipment.Palm2.transform.position;
-				dropEvent.ItemCount = 1;
+				dropEvent.ItemCount = counCreatingItem;
 				dropEvent.ItemID = _tmp.Id;
 				dropEvent.LookAtVector = transform.forward;
-				dropEvent.WithForce = true;
+				dropEvent.WithForce = withForce;
 				CallDropEvent(dropEvent);
 				Destroy(droppedObject.gameObject);
 			}

@@ -233,6 +233,47 @@ namespace Tests
         }
 
         [Fact]
+        public void AHostedGamesDropsAreThrownOrPutDownWithTheirCountAndTheirDroppersForce()
+        {
+            GameObject player = PlayHostedGame();
+            int errors = Engine.errorCount;
+            var inventory = player.GetComponent<PlayerInventory>();
+            inventory.AddItem("Item:Wood", 10);
+            Host.Program.Run("press Alpha3");
+
+            // thrown, a resource goes as a stack of up to eight, and flies off
+            Vector3 from;
+            ThrowItemController wood = Spawned(() => { Host.Program.Run("hold Mouse1 10"); Game.Frames(10); }, out from);
+            Game.Frames(20);
+            Assert.Equal(2, inventory.GetItemCount("Item:Wood"));
+            Assert.Equal(8, wood.count);
+            Assert.True(Vector3.Distance(new Vector3(from.x, 0f, from.z), wood.transform.position) > 1f);
+
+            // put down, it stays where it was let go
+            ThrowItemController put = Spawned(() => player.GetComponent<PlayerLogic>().DropItem(false), out from);
+            Game.Frames(20);
+            Assert.True(Vector3.Distance(new Vector3(from.x, 0f, from.z), put.transform.position) < 0.1f);
+
+            // a creature's loot is lifted by the creature's own coefficient: 1500 × 0.02 s / 15 kg is 2 m/s, about 0.2 m up (2000 lifts it 0.32 m)
+            CreatureLogic creature = UnityEngine.Object.FindObjectsOfType<CreatureLogic>().First();
+            ThrowItemController meat = Spawned(() => creature.DropItem(Singleton<ItemSystem>.GetInstance().CreateObject("Item:RawMeat"), Vector3.up, 1500f), out from);
+            float top = from.y;
+            for (int i = 0; i < 10; i++) { Game.Frames(1); top = Mathf.Max(top, meat.transform.position.y); }
+            Assert.InRange(top - from.y, 0.1f, 0.2f);
+            Assert.Equal(errors, Engine.errorCount);
+        }
+
+        /// <summary>The item that a drop in a hosted game spawns (named after its dropper), and where it appeared.</summary>
+        static ThrowItemController Spawned(Action drop, out Vector3 at)
+        {
+            ThrowItemController[] before = UnityEngine.Object.FindObjectsOfType<ThrowItemController>().Where(t => t.gameObject.activeInHierarchy).ToArray();
+            drop();
+            ThrowItemController item = UnityEngine.Object.FindObjectsOfType<ThrowItemController>().Where(t => t.gameObject.activeInHierarchy && t.name.Contains("_")).Except(before).Single();
+            at = item.transform.position;
+            return item;
+        }
+
+        [Fact]
         public void QuittingAHostedGameEndsTheWindowSoTheMenuHostsAgainAndASinglePlayerGameGetsAWorld()
         {
             PlayHostedGame();
@@ -263,10 +304,25 @@ namespace Tests
         {
             var otherHost = new GameObject("OtherHost").AddComponent<NetworkMatch>();
             otherHost.CreateMatch("Bears!1!1!10.0.0.7", 4, true, "secret", r => { });
+            otherHost.CreateMatch("Elks!0!0!10.0.0.8", 4, true, "", r => { });
+            UnityEngine.Networking.Types.NetworkID owls = default(UnityEngine.Networking.Types.NetworkID);
+            otherHost.CreateMatch("Owls!0!0!10.0.0.9", 4, true, "", r => owls = r.networkId);
             MultiplayerWindow window = OpenWindow();
 
             Game.Frames(10);
             string line = Window + "/ServerBrowser/List/ServerLine";
+            // the rows lie one row's height apart
+            Assert.Equal(new[] { 0f, -30f, -60f }, Game.Find(Window + "/ServerBrowser/List").GetComponentsInChildren<MultiplayerServerListLine>()
+                .Select(l => l.transform.localPosition.y));
+
+            // a match gone since the list came fails to join: the browser is back, with the error
+            otherHost.DestroyMatch(owls, r => { });
+            Game.Click(line + "[2]");
+            Game.Click(line + "[2]");
+            Assert.Null(window.client);
+            Assert.Equal("Could not connect to the game", Text(Window + "/AssistanceWindow/Info"));
+            Assert.Equal("Elks", Text(line + "[1]/Name"));
+            Game.Click(Window + "/AssistanceWindow/Close");
             Assert.Equal("Bears", Text(line + "/Name"));
             Assert.Equal("10.0.0.7", Text(line + "/Address"));
             Assert.Equal("1/4", Text(line + "/Players"));
