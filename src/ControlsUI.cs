@@ -52,6 +52,7 @@ public class ControlsUI : MonoBehaviour {
     {
         if (Input.anyKey&&animShowed)
         {
+            animShowed = false;
             StartCoroutine(SetAnimation(false));
         }
     }

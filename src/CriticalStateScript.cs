@@ -217,6 +217,7 @@ public class CriticalStateScript : MonoBehaviour
 
     private void OnDestroy()
     {
-        this.EventSubscription(SimpleOperations.Subtract);
+        if (playerStat)
+            this.EventSubscription(SimpleOperations.Subtract);
     }
 }

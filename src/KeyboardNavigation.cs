@@ -71,7 +71,11 @@ public class KeyboardNavigation : MonoBehaviour
 	private void Start()
 	{
 	    controlController = GetComponent<ControlController>();
-        if (Application.loadedLevelName != "battleTest")
+	    if (!controlController)
+	    {
+	        Debug.LogError("ControlController didn't found. Please add ControlController component into the object.");
+	    }
+        else if (Application.loadedLevelName != "battleTest")
 	    {
             controlController.SetLie();
 	    }
@@ -81,10 +85,6 @@ public class KeyboardNavigation : MonoBehaviour
 	    }
 
         canvassoul = GUICanvasSoul.Instance;
-	    if (!controlController)
-	    {
-	        Debug.LogError("ControlController didn't found. Please add ControlController component into the object.");
-	    }
         RefreshPlayerScreenPosition();
 	    StartCoroutine("CheckResolutionChange");
 

@@ -57,7 +57,10 @@ public class MessagesPanelLine : MonoBehaviour {
         {
             if (coolAnimate)
             {
+                // a newer line pushed this one up since the last step: its target moves up with it
+                moveVector += myRect.localPosition - startVector;
                 myRect.localPosition = Vector3.Lerp(myRect.localPosition, moveVector, (_elapsedTime / _time));
+                startVector = myRect.localPosition;
                 _elapsedTime += Time.deltaTime;
             }
             yield return new WaitForEndOfFrame();

@@ -393,7 +393,7 @@ public class PopUpController : MonoBehaviour,
 	{
 		if(myPopUp != null)
 		{
-			Destroy(myPopUp);
+			ClosePopUp();
 		}
 	}
 }

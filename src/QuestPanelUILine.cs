@@ -13,6 +13,7 @@ public class QuestPanelUILine : MonoBehaviour, IButtonListener
     private Vector2 m_TargetPosition;
     private bool m_IsVisible = true;
     private bool m_IsMoves;
+    private bool m_Appeared;
     private string m_QuestId;
 
     public RectTransform rectTransform { get; private set; }
@@ -74,6 +75,12 @@ public class QuestPanelUILine : MonoBehaviour, IButtonListener
         {
             rectTransform.anchoredPosition = m_TargetPosition;
             m_IsMoves = false;
+            // only the line's first arrival is the quest appearing; later moves shift it in the list
+            if (m_Appeared)
+            {
+                return;
+            }
+            m_Appeared = true;
             if (m_QuestId == "Quest:IRIS816Flight:TryToFind")
             {
                 MindSystem.GetInstance().ShowMind("FindAirplaneTail", true, 100, 4.0f);

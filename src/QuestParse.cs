@@ -8,6 +8,7 @@
  */
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml;
 using UnityEngine;
 
@@ -59,9 +60,9 @@ public class QuestParse : Singleton<QuestParse>
                         break;
                     case "timer":
                         var timer = 0f;
-                        // Parsed with the current culture; an unreadable timer is skipped
-                        // silently, leaving 0, which means no delay.
-                        if (float.TryParse(attribute.Value, out timer))
+                        // Parsed with a dot decimal whatever the machine's culture; an unreadable
+                        // timer is skipped silently, leaving 0, which means no delay.
+                        if (float.TryParse(attribute.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out timer))
                         {
                             quest.timer = timer;
                         }
@@ -107,6 +108,11 @@ public class QuestParse : Singleton<QuestParse>
         var result = new List<QuestDependency>();
         foreach (XmlNode node in childNodes)
         {
+            // Comments and text between the dependencies carry none.
+            if (node.NodeType != XmlNodeType.Element)
+            {
+                continue;
+            }
             var type = QuestDependency.DependencyType.NONE;
             var value = string.Empty;
             foreach (XmlAttribute attribute in node.Attributes)

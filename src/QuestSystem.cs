@@ -116,9 +116,9 @@ public class QuestSystem : Singleton<QuestSystem>
             if (questActivated[i].CheckComplete(type, value))
             {
                 CompleteQuest(questActivated[i]);
-                // CompleteQuest removed it from questActivated, so the index steps back to the
-                // shifted element.
-                i--;
+                // CompleteQuest removed it from questActivated, and its cascade may have removed
+                // quests before it too, so the scan starts over; a rechecked quest stays unmet.
+                i = -1;
             }
         }
     }
@@ -210,6 +210,7 @@ public class QuestSystem : Singleton<QuestSystem>
                 if (quests[j].Id == l_CompletedQuestList[i].stringValue)
                 {
                     questCompleted.Add(quests[j]);
+                    questDangerous.Remove(quests[j]);
                     quests.Remove(quests[j]);
                     break;
                 }
@@ -239,8 +240,10 @@ public class QuestSystem : Singleton<QuestSystem>
                 if (quests[j].Id == l_EarlyCompletedQuestList[i].stringValue)
                 {
                     // The quest stays in quests, so when its activation conditions are met,
-                    // ActiveQuest finds it in questEarly and completes it.
-                    questEarly.Add(quests[j]);                    
+                    // ActiveQuest finds it in questEarly and completes it. Like a completed one,
+                    // it leaves the dangerous list, as it did when it was first finished.
+                    questEarly.Add(quests[j]);
+                    questDangerous.Remove(quests[j]);
                     break;
                 }
             }

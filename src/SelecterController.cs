@@ -42,7 +42,7 @@ public class SelecterController : MonoBehaviour
         }
         set
         {
-            if (!enabled)
+            if (!enabled || cursorRendererEnabled == value)
                 return;
 
             cursorRendererEnabled = value;
@@ -83,12 +83,15 @@ public class SelecterController : MonoBehaviour
     }
     public void OnDisable()
     {
+        StopAllCoroutines();
         Cursor.SetCursor(cursorDefault, Vector2.zero, CursorMode.Auto);
     }
 
     public void OnEnable()
     {
-        StartCoroutine(CursorUpdate());
+        // the first enabling comes before Start, which starts the cursor itself
+        if (thisTransform != null)
+            StartCoroutine(CursorUpdate());
     }
 
     public void SetTarget(GameObject target)

@@ -2,7 +2,8 @@
  * Makes a shelter object wobble briefly each time its CommunicationResourceSender raises
  * OnShakeEvent. MyComResSender must be assigned before Init, which subscribes to the event and
  * caches the transform; OnDestroy unsubscribes. Each event restarts a single coroutine that tilts
- * the object back and forth a few times on a randomly chosen axis.
+ * the object back and forth a few times on a randomly chosen axis; a restart first puts back the
+ * rotation the stopped tremor began from.
  */
 using UnityEngine;
 using System.Collections;
@@ -52,6 +53,8 @@ public class Shaker : MonoBehaviour {
 			// Stopping by name works only because the coroutine is started with the same string; a
 			// new event restarts the tremor instead of running a second one alongside it.
 			StopCoroutine("ShakeCoroutine");
+			// the stopped tremor leaves its tilt: back to where it began
+			myTransform.localRotation = Quaternion.Euler(myRotation);
 			shaking = false;
 		}
 		StartCoroutine("ShakeCoroutine");
@@ -59,6 +62,7 @@ public class Shaker : MonoBehaviour {
 
 	IEnumerator ShakeCoroutine(){
 		shaking = true;
+		myRotation = myTransform.localRotation.eulerAngles;
 		int myShakeCount = 0;
 		while(myShakeCount < shakeCount){
 			// The int overload of Random.Range excludes the upper bound, so 0 and 1 pick the X or

@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Reflection;
 using System.Xml;
 using Bson;
 using Craft;
@@ -147,6 +148,7 @@ namespace Tests
             QuestParse.ShutDown();
             QuestSystem.GetInstance().SetBsonData(SimpleBSON.Load(save));
             Game.Frames(1);
+            QuestSystem.GetInstance().NotifyEvent(QuestDependency.DependencyType.Kill, "Wolf"); // its quest is done already
 
             BSONObject loaded = QuestSystem.GetInstance().GetBsonData();
             Assert.Equal(new[] { "Quest:Tutorial:Gather" }, Strings(loaded["CompletedQuestList"]));
@@ -157,6 +159,42 @@ namespace Tests
             QuestSystem.GetInstance().NotifyEvent(QuestDependency.DependencyType.Research, "shelterLevel1");
             QuestSystem.GetInstance().NotifyEvent(QuestDependency.DependencyType.Research, "campfire");
             Assert.Equal(new[] { "Quest:IRIS816Flight:TryToFind" }, Strings(QuestSystem.GetInstance().GetBsonData()["ActivatedQuestList"]));
+        }
+
+        [Fact]
+        public void AQuestListWithCommentsAndDotTimersLoadsAndOneEventCompletesEveryQuestItMeets()
+        {
+            NewStats();
+            new GameObject("QuestPanel").AddComponent<QuestPanelUI>();
+            const string quest = "<Quest id='{0}' timer='{1}'><activedependency><d type='Start' value='{2}'/></activedependency>"
+                + "<completedependency><!-- {3} --><d type='{3}' value='{4}'/></completedependency></Quest>";
+            // B completes on A's completion, which the same kill brings before C is checked
+            WithData("Data/QuestList", "<Quests>" + string.Format(quest, "B", "0", "go", "CompleteQuest", "A") + string.Format(quest, "A", "0", "go", "Kill", "Wolf")
+                + string.Format(quest, "C", "0", "go", "Kill", "Wolf") + string.Format(quest, "D", "1.5", "later", "Kill", "Wolf") + "</Quests>", () =>
+            {
+                CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+                Assert.Equal(1.5f, new QuestParse().Parse().Last().timer);
+                CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+                QuestSystem.GetInstance().NotifyEvent(QuestDependency.DependencyType.Start, "go");
+                QuestSystem.GetInstance().NotifyEvent(QuestDependency.DependencyType.Kill, "Wolf");
+                Assert.Equal(new[] { "A", "B", "C" }, Strings(QuestSystem.GetInstance().GetBsonData()["CompletedQuestList"]));
+            });
+        }
+
+        /// <summary>Runs the code with the data file at that Resources path holding the given text; then the file and the systems read from it come back.</summary>
+        static void WithData(string path, string text, Action run)
+        {
+            var cache = (Dictionary<string, UnityEngine.Object>)typeof(Resources).GetField("s_Cache", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            cache["text:" + path] = new TextAsset(System.Text.Encoding.UTF8.GetBytes(text));
+            try { run(); }
+            finally
+            {
+                CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+                cache.Remove("text:" + path);
+                QuestSystem.ShutDown();
+                QuestParse.ShutDown();
+                MiniWindow.DialogSystem.ShutDown();
+            }
         }
 
         static IEnumerable<string> Strings(BSONValue array)
@@ -210,6 +248,8 @@ namespace Tests
                 Assert.Equal(new[] { "Maybe they left something useful.", "2/2" }, texts());
                 Game.Frames(80);
                 Assert.Null(UnityEngine.Object.FindObjectOfType<MiniWindow.Dialog>());
+                Assert.Equal(new[] { "Unknown attribute: voice" }, Game.Errors(() => WithData("Data/Dialogs",
+                    "<dialog_list><dialog id='2'><page id='0' text='Dialog:1_0' voice='Dialog:1_0'/></dialog></dialog_list>", () => { MiniWindow.DialogSystem.ShutDown(); MiniWindow.DialogSystem.GetInstance(); }), LogType.Warning));
             }
             // The canvas loaded the play scene's databases; the next play scene loads them anew.
             finally { InitializeScene.ShutDown(); }

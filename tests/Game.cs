@@ -116,11 +116,11 @@ namespace Tests
             return GUICanvasSoul.Instance.GUICanvasPlayerLogic;
         }
 
-        /// <summary>The errors the game logs while it runs the given code.</summary>
-        public static System.Collections.Generic.List<string> Errors(Action run)
+        /// <summary>The errors (or the messages of another type) the game logs while it runs the given code.</summary>
+        public static System.Collections.Generic.List<string> Errors(Action run, LogType of = LogType.Error)
         {
             var errors = new System.Collections.Generic.List<string>();
-            Application.LogCallback log = (text, stack, type) => { if (type == LogType.Error) errors.Add(text); };
+            Application.LogCallback log = (text, stack, type) => { if (type == of) errors.Add(text); };
             Application.logMessageReceived += log;
             try { run(); }
             finally { Application.logMessageReceived -= log; }

@@ -109,10 +109,24 @@ namespace Tests
             Game.Frames(20);
             Assert.Equal(new[] { "Move with W, A, S, D; the mouse turns you." }, Texts(Hud + "Messages"));
             Assert.Equal("Poison", Game.Find(Hud + "Effects/EffectIcon").GetComponent<Image>().sprite.name);
+            Host.Program.Run("hover " + Hud + "Effects/EffectIcon");
 
             Game.Frames(320);
             Assert.DoesNotContain("Move with W, A, S, D; the mouse turns you.", Texts(Hud + "Messages"));
             Assert.Null(GameObject.Find("EffectIcon(Clone)"));
+            // the pointed icon's tooltip went with it, and the canvas no longer calls it
+            Assert.Null(GameObject.Find("PopUpWindow(Clone)"));
+            Assert.Null(typeof(GUICanvasSoul).GetField("popUpInstantiationEvent", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(GUICanvasSoul.Instance));
+
+            // lines that rise into place: a new one pushes up the one still rising
+            MessagesPanel panel = GUICanvasSoul.Instance.GUICanvasMessagesPanel;
+            panel.startYOffset = 30f;
+            panel.InstLine("one");
+            Game.Frames(3);
+            panel.InstLine("two");
+            Game.Frames(30);
+            RectTransform[] lines = panel.GetComponentsInChildren<MessagesPanelLine>().Select(l => l.myRect).ToArray();
+            Assert.InRange(lines[0].localPosition.y - lines[1].localPosition.y, lines[1].sizeDelta.y + 2f, lines[1].sizeDelta.y + 6f);
         }
 
         [Fact]

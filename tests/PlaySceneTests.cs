@@ -60,6 +60,16 @@ namespace Tests
             Game.Frames(2);
             Assert.True(critical.States[0].activeSelf);
             Assert.InRange(Vector3.Distance(Camera.main.transform.forward, critical.transform.forward), 0f, 0.05f);
+
+            // the icons and the keyboard on an object with no player: each names what it misses; the icons go without a fault
+            var stray = new GameObject("Stray");
+            var errors = Game.Errors(() => { Object.Instantiate(critical.gameObject, stray.transform); Game.Frames(1); });
+            int faults = Engine.errorCount;
+            Object.Destroy(stray);
+            Game.Frames(1);
+            Assert.Equal(faults, Engine.errorCount);
+            errors.AddRange(Game.Errors(() => { Object.Destroy(new GameObject("Stray").AddComponent<KeyboardNavigation>().gameObject); Game.Frames(1); }));
+            Assert.Equal(new[] { "CriticalStateScript didn't find mainState", "ControlController didn't found. Please add ControlController component into the object." }, errors);
         }
 
         [Fact]

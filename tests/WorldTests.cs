@@ -81,6 +81,13 @@ namespace Tests
             Assert.False(stone.gameObject.activeSelf);
             Assert.False(tile.objectsData.ContainsKey(stone.name));
 
+            // a second blow while the tree still wobbles from the first: it ends standing as it stood
+            MiningLogic tree = Nearest(player, "Tree");
+            Quaternion upright = tree.transform.localRotation;
+            for (int i = 0; i < 2; i++, Game.Frames(1)) tree.Communication.ReceiveCommand(new Message(AttackMessageSystem.MessageName, "1", player.GetComponent<PlayerLogic>(), tree));
+            Game.Frames(20);
+            Assert.InRange(Vector3.Distance(upright * Vector3.up, tree.transform.localRotation * Vector3.up), 0f, 0.0001f);
+
             for (int i = 0; i < 4 && Count(player, "Item:Wood") < 15; i++) Mine(player, Nearest(player, "Tree"));
             Assert.True(Count(player, "Item:Wood") >= 15);
             Assert.Contains("Quest:Tutorial:Gather", Quests("CompletedQuestList"));
@@ -184,6 +191,16 @@ namespace Tests
                 names.Add(Cursor.current.name);
             }
             Assert.Equal(new[] { "cursorMiningStone", "cursorMiningWood", "cursorAttack", "cursorDefault" }, names);
+
+            // a disabled selector leaves the cursor alone until it is enabled again
+            SelecterController selector = Object.FindObjectOfType<SelecterController>();
+            selector.enabled = false;
+            Game.Aim(tree.transform.position + Vector3.up * 0.5f);
+            Game.Frames(10);
+            Assert.Equal("cursorDefault", Cursor.current.name);
+            selector.enabled = true;
+            Game.Frames(10);
+            Assert.Equal("cursorMiningWood", Cursor.current.name);
         }
 
         [Fact]

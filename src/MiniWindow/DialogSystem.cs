@@ -50,7 +50,7 @@ namespace MiniWindow
                                 dialogText.Text = attribute.Value;
                                 break;
                             default:
-                                Debug.LogWarning("Unknown attribute: " + attribute.Value);
+                                Debug.LogWarning("Unknown attribute: " + attribute.Name);
                                 break;
                         }
                     }
