@@ -40,7 +40,7 @@ public class GenerateTilePrefabs : MonoBehaviour
 	
 	void DestroyChildren(Transform p_ParentTransform)
 	{
-		Dictionary<string, GameObject> dictChild = new Dictionary<string, GameObject>();
+		List<GameObject> listChild = new List<GameObject>();
 		List<string> listChildName = new List<string>();
 		// first get all children and their names
 		foreach( Transform child in p_ParentTransform )
@@ -50,7 +50,7 @@ public class GenerateTilePrefabs : MonoBehaviour
 				foreach (Transform childchild in child) 
 				{
 					listChildName.Add(childchild.name);
-					dictChild.Add(childchild.name, childchild.gameObject);
+					listChild.Add(childchild.gameObject);
 				}
 			}
 		}
@@ -58,7 +58,7 @@ public class GenerateTilePrefabs : MonoBehaviour
 		// now destroy them
 		for (int i=0; i<listChildName.Count; i++)
 		{
-			DestroyImmediate(dictChild[listChildName[i]].gameObject);
+			DestroyImmediate(listChild[i]);
 		}
 	}
 }

@@ -18,11 +18,10 @@ public class InitializePullObjects : MonoBehaviour
 	public void Start () 
 	{
 		GameObject root = new GameObject("RootPullObjects");
-		GameObject.Instantiate(root);
 
 		for (int i = 0; i < 4000; i++) 
 		{
-			GameObject pol = GameObject.Instantiate(pullObject);
+			GameObject pol = GameObject.Instantiate(pullObject, root.transform);
 			pol.transform.localPosition = new Vector3(i, 0, 0);
 			listOfPullObjects.Add(pol);
 		}

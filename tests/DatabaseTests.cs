@@ -244,6 +244,23 @@ namespace Tests
         }
 
         [Fact]
+        public void ARegionWithAFixedDirectionIsPastedSoAndKeepsOthersOffOnEverySide()
+        {
+            Game.Start();
+            try
+            {
+                var world = new GameWorld(9, 9);
+                var region = new Region(new JSONObject("{\"id\":\"Camp\",\"type\":\"Simple\",\"pos\":{\"x\":0,\"y\":0},\"DistanceBetweenOtherType\":1,"
+                    + "\"DistanceBetweenEqualType\":2,\"Direction\":\"Up\",\"tiles\":[{\"id\":\"Forest\",\"pos\":{\"x\":1,\"y\":0}}]}"), world);
+                Assert.True(region.Paste(new Vector2i(4, 4)));
+                Assert.Equal(Region.Direction.Up, region.direction);
+                Vector2i at = region[0].Pos;
+                Assert.Equal(new[] { Region.RegionType.Simple, Region.RegionType.Simple }, new[] { world.GetMark(at.x + 2, at.y), world.GetMark(at.x, at.y + 2) });
+            }
+            finally { WorldTileSystem.ShutDown(); WorldEnvironmentSystem.ShutDown(); }
+        }
+
+        [Fact]
         public void EveryIdTheDataNamesResolves()
         {
             CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;

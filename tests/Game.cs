@@ -100,10 +100,12 @@ namespace Tests
             Host.Program.Run("type " + Console + "ConsoleWindow/Input " + text);
         }
 
-        /// <summary>SaveWorld in the console, quit to the main menu and Continue: the loaded player, stood up.</summary>
-        public static PlayerLogic SaveAndContinue()
+        /// <summary>SaveWorld in the console (then the given change to the saved world's folder), quit to the main menu and
+        /// Continue: the loaded player, stood up.</summary>
+        public static PlayerLogic SaveAndContinue(Action<string> changeWorld = null)
         {
             Command("SaveWorld");
+            if (changeWorld != null) changeWorld(Singleton<GameSaveSystem.SaveSystem>.GetInstance().Loading("Save1").gameWorldSavePath);
             Click(Console + "ConsoleWindow/Close");
             Host.Program.Run("press Escape");
             Click("Canvas/PauseMenu/Quit");

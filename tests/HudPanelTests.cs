@@ -77,6 +77,7 @@ namespace Tests
             var map = Game.Find(Hud + "map").GetComponent<Map.MapWindow>();
             Assert.NotNull(Game.Find(Hud + "map/MapScrollView/Content/Holder/20 - 20").GetComponent<Image>().sprite);
             Assert.NotNull(map.GetComponentsInChildren<Map.MapIcon>().SingleOrDefault(i => i.id == "player"));
+            Assert.Equal(Vector3.one, Game.Find(Hud + "map/Slider").transform.localScale);
             Assert.False(GUICanvasSoul.Instance.CanOpenWindow("map", 1));
 
             Game.Click(Hud + "map/SimpleButton");
@@ -86,6 +87,27 @@ namespace Tests
             Host.Program.Run("press Escape");
             Assert.Null(GameObject.Find("map"));
             Assert.False(GUICanvasSoul.Instance.gamePause);
+        }
+
+        [Fact]
+        public void AWorldWiderThanTallLoadsSoAndItsMapKeepsTheRowsAndFadesNewlyOpenedTilesIn()
+        {
+            Game.StartStanding();
+            Game.SaveAndContinue(world =>
+            {
+                Bson.BSONObject bounds = Bson.SimpleBSON.Load(System.IO.File.ReadAllBytes(world + "/Bounds.byte"));
+                bounds["verticalTileCount"] = 39;
+                System.IO.File.WriteAllBytes(world + "/Bounds.byte", Bson.SimpleBSON.Dump(bounds));
+            });
+            WorldGeneration.GameWorld loaded = AdapterWorldManager.GetInstance().gameWorld;
+            Assert.Equal(new[] { 40, 39 }, new[] { loaded.HorizontalCount, loaded.VerticialCount });
+
+            Game.Command("Open_Map");
+            Game.Click(Console + "ConsoleWindow/Close");
+            Host.Program.Run("press M");
+            Assert.Equal(40, Game.Find(Hud + "map/MapScrollView/Content/Holder").GetComponent<GridLayoutGroup>().constraintCount);
+            Game.Frames(30);
+            Assert.InRange(Game.Find(Hud + "map/MapScrollView/Content/Holder/0 - 0").GetComponent<Image>().color.a, 0.1f, 0.9f);
         }
 
         [Fact]

@@ -31,6 +31,20 @@ namespace Tests
         }
 
         [Fact]
+        public void ARegionOfAKindTheWorldDoesNotBuildYetLeavesTheNewWorldWhole()
+        {
+            Game.Start();
+            WorldRegionSystem.GetInstance().GetData()["Storage"] = new JSONObject("{\"id\":\"Storage\",\"type\":\"Storage\"}");
+            try
+            {
+                Game.Click("MainMenu/Lines/SingleGame");
+                Game.Frames(2);
+                Assert.DoesNotContain(null, Game.Tiles());
+            }
+            finally { WorldRegionSystem.ShutDown(); }
+        }
+
+        [Fact]
         public void TheControlsOverlayHoldsThePlayerUntilAKeyThenHeStandsUp()
         {
             Game.Start();

@@ -396,6 +396,58 @@ namespace Tests
         }
 
         [Fact]
+        public void AnObjectWhosePrefabIsGoneIsLeftOutWhenItsTileIsShownAndReloaded()
+        {
+            GameObject player = StartStanding();
+            GameWorld world = AdapterWorldManager.GetInstance().gameWorld;
+            TileSeed forest = Game.Tiles().Where(t => t.Id == "Forest" && t.worldTile == null && t.Pos.x < 30 && t.effectList.Count == 0
+                && world[t.Pos.x + 2, t.Pos.y].effectList.Count == 0).OrderByDescending(t => t.objectsData.Count).First();
+            var ghost = new Bson.BSONObject();
+            ghost["PrefabID"] = "Swamp01";
+            ghost["GameObjectName"] = "Ghost";
+            forest.AddNewObjectData("Ghost", ghost);
+            // and as many trees again, so that its objects take longer to go to the pool than the world takes to look again
+            string tree = forest.objectsData.Keys.First(k => k.StartsWith("Tree"));
+            for (int i = 0; i < 60; i++)
+            {
+                Bson.BSONObject copy = Bson.SimpleBSON.Load(Bson.SimpleBSON.Dump((Bson.BSONObject)forest.objectsData[tree]));
+                copy["GameObjectName"] = tree + i;
+                forest.AddNewObjectData(tree + i, copy);
+            }
+            player.transform.position = new Vector3(forest.Pos.x * 50f + 25f, 0f, forest.Pos.y * 50f + 25f);
+            Game.Frames(60);
+            Assert.Equal(s_Errors, Engine.errorCount);
+
+            // two tiles away and back while its objects are going to the pool: they come back
+            player.transform.position += new Vector3(100f, 0f, 0f);
+            for (int i = 0; i < 60 && !forest.worldTile.pushing; i++) Game.Frames(1);
+            player.transform.position -= new Vector3(100f, 0f, 0f);
+            Game.Frames(120);
+            Assert.Equal(WorldTile.GenerateOption.Slow, forest.worldTile.generateOption);
+            Assert.Equal(s_Errors, Engine.errorCount);
+        }
+
+        [Fact]
+        public void TheTilePrefabToolStripsSameNamedObjectsAndThePoolTestHangsItsObjectsUnderOneRoot()
+        {
+            Game.Start();
+            var tool = new GameObject("Tiles").AddComponent<GenerateTilePrefabs>();
+            var objects = new GameObject("Objects");
+            objects.transform.SetParent(new GameObject("Forest").transform);
+            objects.transform.parent.SetParent(tool.transform);
+            for (int i = 0; i < 2; i++) new GameObject("Tree").transform.SetParent(objects.transform);
+            tool.Generate();
+            Assert.Equal(0, tool.transform.Find("TilePrefabs").Find("Forest").Find("Objects").childCount);
+
+            var pool = new GameObject("Pool").AddComponent<InitializePullObjects>();
+            Host.Scenes.Set(pool, "pullObject", new GameObject("Snowball"));
+            Host.Scenes.Set(pool, "player", tool.gameObject);
+            Game.Frames(1);
+            Assert.Equal(4000, GameObject.Find("RootPullObjects").transform.childCount);
+            Assert.Null(GameObject.Find("RootPullObjects(Clone)"));
+        }
+
+        [Fact]
         public void TheNightChillsThePlayerAndTheNextDayWarmsHimAgain()
         {
             GameObject player = StartStanding();

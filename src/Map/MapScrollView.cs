@@ -161,7 +161,7 @@ namespace Map
                     m_CurrentAnimTiles.Add(findedTile);
                     s_ViewedTiles.Add(tiles[i]);
                 }
-                else
+                else if (!m_CurrentAnimTiles.Contains(findedTile))
                 {
                     findedTile.color = new Color(1, 1, 1, 1);
                 }
@@ -199,7 +199,7 @@ namespace Map
             itemsholder.holderRectTrans.sizeDelta = new Vector2(m_DefaultSizeTile.x * m_SizeTileMap.x, m_DefaultSizeTile.y * m_SizeTileMap.y);
             itemsholder.holderRectTrans.localScale = Vector2.one;
             itemsholder.grid.constraint = GridLayoutGroup.Constraint.FixedColumnCount;
-            itemsholder.grid.constraintCount = (int)m_SizeTileMap.y;
+            itemsholder.grid.constraintCount = (int)m_SizeTileMap.x;
             itemsholder.grid.childAlignment = TextAnchor.MiddleCenter;
             return itemsholder;
         }

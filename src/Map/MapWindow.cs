@@ -176,7 +176,7 @@ namespace Map
         {
             m_SliderScale = (Instantiate(Resources.Load("Prefabs/UI/MapWindow/Slider"), new Vector2(0f, 0f), Quaternion.identity) as GameObject).GetComponent<Slider>();
             m_SliderScale.transform.SetParent(m_Transform);
-            m_SliderScale.transform.localScale = Vector3.zero;
+            m_SliderScale.transform.localScale = Vector3.one;
 
             RectTransform rectTransform = m_SliderScale.GetComponent<RectTransform>();
             rectTransform.anchoredPosition = new Vector2(0, -380);

@@ -1,6 +1,6 @@
 /*
  * On Start, moves the ScrollRect content's pivot to its centre, then sets the content's anchored
- * position from the player object's world position. Update does nothing.
+ * position from the player's map position, so the view centres on him. Update does nothing.
  */
 using UnityEngine;
 using UnityEngine.UI;
@@ -35,8 +35,8 @@ namespace WildMap{
 			
 			Vector2 l_PlayerPos = l_IconsCreator.GetMapPosition(l_PlayerPosition);
 			
-			// The Vector3 is converted to a Vector2, which keeps x and y and drops z.
-			m_ScrollRect.content.anchoredPosition = l_PlayerPosition;
+			// The content moves by the centre (zero) less the player's map position, which brings him to the view's centre.
+			m_ScrollRect.content.anchoredPosition = Vector2.zero - l_PlayerPos;
 		}
 	}
 }

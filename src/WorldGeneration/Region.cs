@@ -182,6 +182,10 @@ namespace WorldGeneration
             {
                 ShuffleDirection();
             }
+            else
+            {
+                m_RandomDirections = new Direction[] { m_Direction };
+            }
 
             for(int i = 0; i < m_RandomDirections.Length; i++)
             {
@@ -250,9 +254,9 @@ namespace WorldGeneration
 		private void MarkingTiles(Vector2i pos)
 		{
 			// Создаем запретную область для плиток, чтобы туда не было запихнуто сразу несколько регионов
-			for(int x = pos.x - m_DistanceBetweenOtherType; x < pos.x + m_DistanceBetweenOtherType; x++)
+			for(int x = pos.x - m_DistanceBetweenOtherType; x <= pos.x + m_DistanceBetweenOtherType; x++)
 			{
-				for(int y = pos.y - m_DistanceBetweenOtherType; y < pos.y + m_DistanceBetweenOtherType; y++)
+				for(int y = pos.y - m_DistanceBetweenOtherType; y <= pos.y + m_DistanceBetweenOtherType; y++)
 				{
 					if(x < 0 || y < 0 || 
 						x >= m_GameWorld.HorizontalCount || y >= m_GameWorld.VerticialCount)
@@ -263,9 +267,9 @@ namespace WorldGeneration
 			}
 
 			// Отмечаем ряд одних и тех же регионов, чтобы далее действовать согласно правилу
-			for(int x = pos.x - m_DistanceBetweenEqualType; x < pos.x + m_DistanceBetweenEqualType; x++)
+			for(int x = pos.x - m_DistanceBetweenEqualType; x <= pos.x + m_DistanceBetweenEqualType; x++)
 			{
-				for(int y = pos.y - m_DistanceBetweenEqualType; y < pos.y + m_DistanceBetweenEqualType; y++)
+				for(int y = pos.y - m_DistanceBetweenEqualType; y <= pos.y + m_DistanceBetweenEqualType; y++)
 				{
 					if(x < 0 || y < 0 || 
 						x >= m_GameWorld.HorizontalCount || y >= m_GameWorld.VerticialCount)

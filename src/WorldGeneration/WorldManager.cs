@@ -201,7 +201,7 @@ namespace WorldGeneration
             int verticalTileCount = simpleBSON["verticalTileCount"].int32Value;
             int horizontalTileCount = simpleBSON["horizontalTileCount"].int32Value;
 
-            m_GameWorld = new GameWorld(verticalTileCount, horizontalTileCount);
+            m_GameWorld = new GameWorld(horizontalTileCount, verticalTileCount);
 
             simpleBSON.Clear();
             simpleBSON = null;
@@ -381,7 +381,8 @@ namespace WorldGeneration
                         break;
                 }
 
-                gameWorld.regions.Add(regionId, region);
+                if (region != null)
+                    gameWorld.regions.Add(regionId, region);
             }
 
             foreach (var regionId in gameWorld.regions.Keys)

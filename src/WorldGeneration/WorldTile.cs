@@ -80,6 +80,7 @@ namespace WorldGeneration
         foreach (string key in m_WorldObjectKeys){
             string l_PrefabID = (string)p_Data[key]["PrefabID"];
             UnityPoolObject l_NewObject = PopFromPool(l_PrefabID);
+            if (l_NewObject == null) continue;
 
             InitTileObject(l_NewObject, (BSONObject)p_Data[key]);
 
@@ -124,10 +125,12 @@ namespace WorldGeneration
             if (!m_TileObjects.ContainsKey(key)){
                 string l_PrefabID = (string)p_Data[key]["PrefabID"];
                 UnityPoolObject l_NewObject = PopFromPool(l_PrefabID);
+                if (l_NewObject == null) continue;
                 InitTileObject(l_NewObject, (BSONObject)p_Data[key]);
             } else if (m_TileObjects[key] == null){
                 string l_PrefabID = (string)p_Data[key]["PrefabID"];
                 UnityPoolObject l_NewObject = PopFromPool(l_PrefabID);
+                if (l_NewObject == null) continue;
                 ReloadTileObject(l_NewObject, (BSONObject)p_Data[key]);
                 m_TileObjects[key] = l_NewObject;
             }
