@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System;
+using System.Globalization;
 using System.Linq;
 
 public class BehaviorBase : IRestart
@@ -66,7 +67,7 @@ public class BehaviorBase : IRestart
     public virtual void SetValue(string value)
     {
         float v;
-        if (float.TryParse(value, out v))
+        if (float.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out v))
             this.value = v;
         else
             Debug.LogError("Can't convert value(" + value + ") to float");
@@ -74,7 +75,7 @@ public class BehaviorBase : IRestart
     public virtual void SetDuration(string duration)
     {
         float v;
-        if (float.TryParse(duration, out v))
+        if (float.TryParse(duration, NumberStyles.Float, CultureInfo.InvariantCulture, out v))
             this.duration = v;
         else
             Debug.LogError("Can't convert duration(" + duration + ") to float");
@@ -82,7 +83,7 @@ public class BehaviorBase : IRestart
     public virtual void SetFrequency(string frequency)
     {
         float v;
-        if (float.TryParse(frequency, out v))
+        if (float.TryParse(frequency, NumberStyles.Float, CultureInfo.InvariantCulture, out v))
             this.frequency = v;
         else
             Debug.LogError("Can't convert frequency(" + frequency + ") to float");
@@ -94,7 +95,7 @@ public class BehaviorBase : IRestart
     public virtual void SetDurationAfterStop(string durAfSt)
     {
         float v;
-        if (float.TryParse(durAfSt, out v))
+        if (float.TryParse(durAfSt, NumberStyles.Float, CultureInfo.InvariantCulture, out v))
             this.durationAfterStop = v;
         else
             Debug.LogError("Can't convert durationAfterStop(" + durAfSt + ") to float");
@@ -111,7 +112,7 @@ public class BehaviorBase : IRestart
         {
             Debug.LogError("Cannot convert");
         }
-        SetValue((value - ((value * pers) / 100)).ToString());
+        SetValue((value - ((value * pers) / 100)).ToString(CultureInfo.InvariantCulture));
     }
     public void Restart()
     {
@@ -132,7 +133,7 @@ public class DropChanger : BehaviorBase
         this.behaviorOverCallback = behaviorOverCallback;
         SetDuration(duration);
         float res;
-        if (float.TryParse(_chance, out res))
+        if (float.TryParse(_chance, NumberStyles.Float, CultureInfo.InvariantCulture, out res))
             chance = res;
     }
     public override void PerformBehavior(GameObject sender, GameObject target)

@@ -47,6 +47,9 @@ namespace Tests
             BehaviorBase behaviour = Assert.Single(bleeding.EffectBehaviors.Keys);
             Assert.Equal(-3f, behaviour.Value);
             Assert.Equal(-2f, EffectsSystem.GetInstance().CreateEffect("Eff_Bleeding").EffectBehaviors.Keys.Single().Value);
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE"); // the effects' data writes decimals with a point
+            Assert.Equal(0.1f, EffectsSystem.GetInstance().CreateEffect("Eff_BaseHealthEffect").EffectBehaviors.Keys.Single().Value);
+            CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
             Assert.False(items.IsThereItemToList("Item:Nope"));
         }
 
@@ -330,7 +333,7 @@ namespace Tests
                 Game.Frames(80);
                 Assert.Null(UnityEngine.Object.FindObjectOfType<MiniWindow.Dialog>());
                 Assert.Equal(new[] { "Unknown attribute: voice" }, Game.Errors(() => WithData("Data/Dialogs",
-                    "<dialog_list><dialog id='2'><page id='0' text='Dialog:1_0' voice='Dialog:1_0'/></dialog></dialog_list>", () => { MiniWindow.DialogSystem.ShutDown(); MiniWindow.DialogSystem.GetInstance(); }), LogType.Warning));
+                    "<dialog_list><!-- a --><dialog id='2'><!-- b --><page id='0' text='Dialog:1_0' voice='Dialog:1_0'/></dialog></dialog_list>", () => { MiniWindow.DialogSystem.ShutDown(); MiniWindow.DialogSystem.GetInstance(); }), LogType.Warning));
             }
             // The canvas loaded the play scene's databases; the next play scene loads them anew.
             finally { InitializeScene.ShutDown(); }

@@ -33,11 +33,20 @@ namespace MiniWindow
 
             foreach (XmlNode node in dialogsNode.ChildNodes)
             {
+                // Comments and text between the dialogs carry none.
+                if (node.NodeType != XmlNodeType.Element)
+                {
+                    continue;
+                }
                 DialogParams dialogParams = new DialogParams();
                 dialogParams.Id = node.Attributes[0].Value;
                 dialogParams.Texts = new List<DialogText>();
                 foreach (XmlNode textNode in node.ChildNodes)
                 {
+                    if (textNode.NodeType != XmlNodeType.Element)
+                    {
+                        continue;
+                    }
                     DialogText dialogText = new DialogText();
                     foreach (XmlAttribute attribute in textNode.Attributes)
                     {
