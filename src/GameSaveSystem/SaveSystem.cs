@@ -95,7 +95,7 @@ namespace GameSaveSystem
       Save save = new Save(m_SaveFileDirectoryPath + "/" + p_SaveName);
       save.Saving(p_SaveAttributes);
 
-      m_SaveList.Add(p_SaveName, m_SaveFileDirectoryPath + "/" + p_SaveName);
+      m_SaveList[p_SaveName] = m_SaveFileDirectoryPath + "/" + p_SaveName;
       m_IsHaveSave = true;
     }
   } 
