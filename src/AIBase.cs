@@ -215,13 +215,13 @@ public class AIBase : AIPath {
         }
 
 
-        Stat stat = message.Sender.Stat.Health;
+        Stat senderHealth = message.Sender.Stat.Health;
         
         
             
         // With max health 100 on both sides, own health 35 (≤ 40) and attacker health 70 (≥ 60)
         // call OnPreparingEscape; this only calls the hook and does not change CurrentState.
-        if (health.Value <= health.MaxValue * runThisHP && stat.Value >= stat.MaxValue * runPlayerHP)
+        if (health.Value <= health.MaxValue * runThisHP && senderHealth.Value >= senderHealth.MaxValue * runPlayerHP)
         {
             OnPreparingEscape();
         }
@@ -299,12 +299,12 @@ public class AIBase : AIPath {
     /// unchanged; -10 and 10 give a 20 by 20 square.
     /// </summary>
     protected Vector3 GetRandomCoordinate(float min, float max) {
-        Vector3 r = Vector3.zero;
-        r.x = UnityEngine.Random.Range(min, max);
-        r.z = UnityEngine.Random.Range(min, max);
-        Vector3 dist = transform.position;
-        dist += r;
-        return dist;
+        Vector3 offset = Vector3.zero;
+        offset.x = UnityEngine.Random.Range(min, max);
+        offset.z = UnityEngine.Random.Range(min, max);
+        Vector3 point = transform.position;
+        point += offset;
+        return point;
     }
 
     private float _runThisHP = 0.4f;
@@ -367,7 +367,7 @@ public class AIBase : AIPath {
                 {
                     m_stayTimer = 0;
                     // next target
-                    seeker.StartPath(GetFeetPosition(), GetRandomCoordinate(-1 * 10f, 10));
+                    seeker.StartPath(GetFeetPosition(), GetRandomCoordinate(-10f, 10));
                 }
             }
             else
@@ -384,7 +384,7 @@ public class AIBase : AIPath {
 
     protected bool IsVisibleTarget(Transform from, Transform target, LayerMask mask)
     {
-        bool _return = false;
+        bool visible = false;
         Vector3 dir = target.position - from.position;
         Ray ray = new Ray(from.position, dir);
         RaycastHit hit;
@@ -397,10 +397,10 @@ public class AIBase : AIPath {
                 // On success the hit point is also stored in targetDir, so this check changes the
                 // movement target.
                 targetDir = hit.point;
-                _return = true;
+                visible = true;
             }
         }
-        return _return;
+        return visible;
     }
 
     private IEnumerator CheckinGraph()
@@ -410,7 +410,7 @@ public class AIBase : AIPath {
         if (graph != null)
         {
 
-            CreatureLogic log = (CreatureLogic)Ccontroller.actorLogic;
+            CreatureLogic creatureLogic = (CreatureLogic)Ccontroller.actorLogic;
             while (true)
             {
                 if (!this.enabled)
@@ -419,16 +419,16 @@ public class AIBase : AIPath {
                 }
                 // The rectangle is centred on the graph centre and spans Width by Depth on the x-z
                 // plane; only x and z of the position are tested.
-                Rect _rect = new Rect(graph.center.x - graph.Width / 2, graph.center.z - graph.Depth / 2, graph.Width, graph.Depth);
+                Rect graphRect = new Rect(graph.center.x - graph.Width / 2, graph.center.z - graph.Depth / 2, graph.Width, graph.Depth);
 
-                if (_rect.Contains(new Vector2(tr.position.x, tr.position.z)))
+                if (graphRect.Contains(new Vector2(tr.position.x, tr.position.z)))
                 {
                     // In a networked session a disabled creature reports to CreatureManager
                     // instead of enabling itself here; otherwise IsEnabled is set to true again,
                     // which does nothing if it was already on.
                     if (!IsEnabled && NetworkManager.singleton != null)
                     {
-                        CreatureManager.GetManager().CreatureEnabled(log.CreatureID);
+                        CreatureManager.GetManager().CreatureEnabled(creatureLogic.CreatureID);
 
                     }
                     else
@@ -440,7 +440,7 @@ public class AIBase : AIPath {
                 {
                     if (IsEnabled && NetworkManager.singleton != null)
                     {
-                        CreatureManager.GetManager().CreatureDisabled(log.CreatureID);
+                        CreatureManager.GetManager().CreatureDisabled(creatureLogic.CreatureID);
                     }
                     // Outside the graph the speed intensity is zeroed before disabling, and the
                     // manager is told only if the AI was on.

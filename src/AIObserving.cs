@@ -44,7 +44,7 @@ public class AIObserving : NetworkBehaviour
     
     public void SetEnables(bool state)
     {
-		if ((NetworkManager.singleton.client.connection.playerControllers.Count > 0) == true)
+		if (NetworkManager.singleton.client.connection.playerControllers.Count > 0)
         {
             localPlayerId = NetworkManager.singleton.client.connection.playerControllers[0].unetView;
         }
