@@ -55,9 +55,9 @@ public class AmmoFlight : MonoBehaviour
 		if (tr.CompareTag("Vision"))
 			return;
 
-		MainLogic ml = (MainLogic)ComponentSeeker.FindComponentInGameObject(tr.gameObject, typeof(MainLogic), ComponentSeeker.SeekPriority.Child);
+		MainLogic hitLogic = (MainLogic)ComponentSeeker.FindComponentInGameObject(tr.gameObject, typeof(MainLogic), ComponentSeeker.SeekPriority.Child);
 
-		if (ml == sender)
+		if (hitLogic == sender)
 			return;
 
 		if (touched)

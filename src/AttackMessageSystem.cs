@@ -15,16 +15,16 @@ public class AttackMessageSystem : BaseMessageSystem
     public override Message GetGeneratedMessage(MainLogic target)
     {
         this._target = target;
-        AttackMessage attackMassage = new AttackMessage(GetDamageValue().ToString(), SenderLogic, target);
+        AttackMessage attackMessage = new AttackMessage(GetDamageValue().ToString(), SenderLogic, target);
         List<Effect> effectList = GetEffects();
         foreach (Effect effect in effectList)
         {
-            attackMassage.AddEffect(effect);
+            attackMessage.AddEffect(effect);
         }
-        attackMassage.WeaponType = GetWeaponType();   
-        attackMassage.IsCrit = isCrit;
+        attackMessage.WeaponType = GetWeaponType();   
+        attackMessage.IsCrit = isCrit;
         isCrit = false;
-        return attackMassage;
+        return attackMessage;
     }
 
     /// <summary>
@@ -42,7 +42,7 @@ public class AttackMessageSystem : BaseMessageSystem
             if (critChance != null)
             {
                 float critChanceValue = critChance.Value;
-                if (isBackstep(SenderLogic.transform, _target.transform))
+                if (isBackstab(SenderLogic.transform, _target.transform))
                     critChanceValue *= 2;
                 if (Random.Range(0, 100) < critChanceValue)
                 {
@@ -137,7 +137,7 @@ public class AttackMessageSystem : BaseMessageSystem
             return ItemSystem.WeaponType.Fist;
         }
     }
-    private bool isBackstep(Transform attacker, Transform target)
+    private bool isBackstab(Transform attacker, Transform target)
     {
         Vector3 targetDir = attacker.position - target.position;
         float angle = Mathf.Acos(Vector3.Dot(targetDir, -target.forward) / (targetDir.magnitude * target.forward.magnitude));

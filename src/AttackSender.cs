@@ -32,10 +32,10 @@ public class AttackSender : MonoBehaviour {
 		actorLogic.Attack (otherLogic);
 
         if(other.CompareTag("Player")){
-            StatSynchronization st = actorLogic.GetComponent<StatSynchronization>();
-            if(st) {
-                Stat st1 = otherLogic.Stat.GetStat("Health");
-                st.ForcedStatChanged(st1, otherLogic);
+            StatSynchronization statSync = actorLogic.GetComponent<StatSynchronization>();
+            if(statSync) {
+                Stat health = otherLogic.Stat.GetStat("Health");
+                statSync.ForcedStatChanged(health, otherLogic);
             }
         }
         else {

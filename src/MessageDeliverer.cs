@@ -45,10 +45,10 @@ public class MessageDeliverer : MonoBehaviour
             return;
         }
 
-        MainLogic sc = (MainLogic)ComponentSeeker.FindComponentInGameObject(tr.gameObject,
+        MainLogic targetLogic = (MainLogic)ComponentSeeker.FindComponentInGameObject(tr.gameObject,
             typeof(MainLogic), ComponentSeeker.SeekPriority.Child);
 
-        if (sender == sc)
+        if (sender == targetLogic)
         {
             return;
         }
@@ -56,9 +56,9 @@ public class MessageDeliverer : MonoBehaviour
         
         // If any of the three is null, nothing is delivered and the component stays, waiting for
         // another touch.
-        if (sc != null && sc.Communication != null && message != null)
+        if (targetLogic != null && targetLogic.Communication != null && message != null)
         {   
-            sc.Communication.ReceiveCommand(this.message);
+            targetLogic.Communication.ReceiveCommand(this.message);
             FindFloor();
             Destroy(this);
         }
@@ -70,19 +70,19 @@ public class MessageDeliverer : MonoBehaviour
         // Only Ground-layer colliders within 0.5 units are found, and the first one's tile is
         // used.
         LayerMask mask = 1 << LayerMask.NameToLayer("Ground");
-        Collider[] cs = Physics.OverlapSphere(
+        Collider[] grounds = Physics.OverlapSphere(
           transform.position, 0.5F, mask);
-        UnityPoolObject o = gameObject.GetComponent<UnityPoolObject>();
-        if (cs.Length > 0)
+        UnityPoolObject poolObject = gameObject.GetComponent<UnityPoolObject>();
+        if (grounds.Length > 0)
         {
             // A missing WorldTile or UnityPoolObject is logged rather than thrown, so the caller's
             // Destroy still runs.
             try
             {
                 WorldGeneration.TileSeed tile =
-                  cs[0].GetComponent<WorldGeneration.WorldTile>().tileSeed;
-                o.tileSeed.PopTileObject(o.name);
-                tile.MovingTileObject(o);
+                  grounds[0].GetComponent<WorldGeneration.WorldTile>().tileSeed;
+                poolObject.tileSeed.PopTileObject(poolObject.name);
+                tile.MovingTileObject(poolObject);
             }
             catch
             {

@@ -10,7 +10,7 @@ public class PlayerCommunicationComponent : ActorCommunicationComponent
     {
         base.Awake();
         CommunicationRecievers.Add(ResourceMessageSystem.MessageName, new List<ICommunicationReceiver>());
-        CommunicationResourceReciever poolReciever = new CommunicationResourceReciever(this);
-        CommunicationRecievers[ResourceMessageSystem.MessageName].Add(poolReciever);
+        CommunicationResourceReciever resourceReciever = new CommunicationResourceReciever(this);
+        CommunicationRecievers[ResourceMessageSystem.MessageName].Add(resourceReciever);
     }
 }

@@ -10,8 +10,7 @@ public class ResourceMessageSystem : BaseMessageSystem
     public static int sendValue = 10;
     public override Message GetGeneratedMessage(MainLogic target)
     {
-        ResourceMessage resourceMassage = new ResourceMessage(GetResourceName(), GetResourceCount().ToString(), SenderLogic, target);
-        return resourceMassage;
+        return new ResourceMessage(GetResourceName(), GetResourceCount().ToString(), SenderLogic, target);
     }
 
     private string GetResourceName()
@@ -19,8 +18,8 @@ public class ResourceMessageSystem : BaseMessageSystem
         string resName = string.Empty;
         if (SenderLogic != null && SenderLogic.Stat !=null)
         {
-            MiningStats res = (MiningStats)SenderLogic.Stat;
-            resName = res.MiningResName;
+            MiningStats miningStats = (MiningStats)SenderLogic.Stat;
+            resName = miningStats.MiningResName;
         }
         return resName;
     }
