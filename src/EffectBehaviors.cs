@@ -107,12 +107,12 @@ public class BehaviorBase : IRestart
 
     public virtual void ChangeDeltaValuePercent(string percent)
     {
-        int pers = 1;
-        if (!int.TryParse(percent, out pers))
+        int percentValue = 1;
+        if (!int.TryParse(percent, out percentValue))
         {
             Debug.LogError("Cannot convert");
         }
-        SetValue((value - ((value * pers) / 100)).ToString(CultureInfo.InvariantCulture));
+        SetValue((value - ((value * percentValue) / 100)).ToString(CultureInfo.InvariantCulture));
     }
     public void Restart()
     {
@@ -125,7 +125,7 @@ public class DropChanger : BehaviorBase
 {
     const BehaviorStartTimes startTime = BehaviorStartTimes.Beginning;
     string ItemID;
-    CreatureInventory CI;
+    CreatureInventory creatureInventory;
     float chance = 0;
     public DropChanger(string itemId, string _chance, string duration, BehaviorOverDelegate behaviorOverCallback) : base(itemId, BehaviorStartTimes.Beginning)
     {
@@ -139,11 +139,11 @@ public class DropChanger : BehaviorBase
     public override void PerformBehavior(GameObject sender, GameObject target)
     {
         Debug.Log("Dop drop");
-        CI = (CreatureInventory)ComponentSeeker.FindComponentInGameObject(target, typeof(CreatureInventory), ComponentSeeker.SeekPriority.Child);
-        if (CI != null)
+        creatureInventory = (CreatureInventory)ComponentSeeker.FindComponentInGameObject(target, typeof(CreatureInventory), ComponentSeeker.SeekPriority.Child);
+        if (creatureInventory != null)
         {
-            if (!CI.MayDropable.ContainsKey(ItemID))
-                CI.MayDropable.Add(ItemID, chance);
+            if (!creatureInventory.MayDropable.ContainsKey(ItemID))
+                creatureInventory.MayDropable.Add(ItemID, chance);
             if (Duration > 0)
                 JobMaker.jobMaker.StartCoroutine(ItemMayDrop(Duration));
         }
@@ -152,10 +152,10 @@ public class DropChanger : BehaviorBase
     IEnumerator ItemMayDrop(float dur)
     {
             yield return new WaitForSeconds(dur);
-            if (CI != null)
+            if (creatureInventory != null)
             {
-                if (CI.MayDropable.ContainsKey(ItemID))
-                    CI.MayDropable.Remove(ItemID);
+                if (creatureInventory.MayDropable.ContainsKey(ItemID))
+                    creatureInventory.MayDropable.Remove(ItemID);
             }
             BehaviorOver();
             Stop();
@@ -193,7 +193,7 @@ public class EffectBlocker : BehaviorBase
         MainStats stats = target.GetComponentInChildren<MainStats>();
         if (stats != null && targetEffectName != string.Empty)
         {
-            JobMaker.jobMaker.StartCoroutine(EB(stats.effectsController));
+            JobMaker.jobMaker.StartCoroutine(BlockTargetEffect(stats.effectsController));
             if (Duration > 0)
             {
                 JobMaker.jobMaker.StartCoroutine(DisableAfter(Duration));
@@ -201,7 +201,7 @@ public class EffectBlocker : BehaviorBase
         }
     }
 
-    IEnumerator EB(EffectsController effectsController)
+    IEnumerator BlockTargetEffect(EffectsController effectsController)
     {
         while (IsEnable)
         {
@@ -210,12 +210,12 @@ public class EffectBlocker : BehaviorBase
         }
         if (DurationAfterStop > 0)
         {
-            float tmpDur = DurationAfterStop;
+            float remainingTime = DurationAfterStop;
             do
             {
-                tmpDur -= Frequency;
+                remainingTime -= Frequency;
                 yield return new WaitForSeconds(Frequency);
-            } while (tmpDur > 0);
+            } while (remainingTime > 0);
         }
         effectsController.SetEffective(targetEffectName, true);
         BehaviorOver();
@@ -256,16 +256,16 @@ public class RunAction : BehaviorBase
     public override void PerformBehavior(GameObject sender, GameObject target)
     {
         Debug.Log("RunActionPerformactivated");
-        ControlController creatureInfoInterface = (ControlController)ComponentSeeker.FindComponentInGameObject(target, typeof(ControlController), ComponentSeeker.SeekPriority.Child);
-        Type t = creatureInfoInterface.GetType();
-        System.Reflection.MethodInfo method = t.GetMethod(actionName);
-        object[] pararmeters = new object[] { Duration, auraPath };
+        ControlController controller = (ControlController)ComponentSeeker.FindComponentInGameObject(target, typeof(ControlController), ComponentSeeker.SeekPriority.Child);
+        Type controllerType = controller.GetType();
+        System.Reflection.MethodInfo method = controllerType.GetMethod(actionName);
+        object[] parameters = new object[] { Duration, auraPath };
         if (Duration > 0)
-            JobMaker.jobMaker.StartCoroutine(RA(Duration));
-        method.Invoke(creatureInfoInterface, pararmeters);
+            JobMaker.jobMaker.StartCoroutine(FinishAfter(Duration));
+        method.Invoke(controller, parameters);
     }
 
-    IEnumerator RA(float dur)
+    IEnumerator FinishAfter(float dur)
     {
         yield return new WaitForSeconds(dur);
         BehaviorOver();
@@ -327,9 +327,9 @@ public class StatChange : StatChange_Base
             {
                 if (Duration > 0)
                 {
-                    JobMaker.jobMaker.StartCoroutine(SCBreaker(Duration));
+                    JobMaker.jobMaker.StartCoroutine(StopAfter(Duration));
                 }
-                JobMaker.jobMaker.StartCoroutine(SC(targetStat));
+                JobMaker.jobMaker.StartCoroutine(ChangeStat(targetStat));
             }
             else
             {
@@ -345,7 +345,7 @@ public class StatChange : StatChange_Base
 
 
     }
-    IEnumerator SC(Stat stat)
+    IEnumerator ChangeStat(Stat stat)
     {
 
         do
@@ -367,10 +367,10 @@ public class StatChange : StatChange_Base
 
         if (DurationAfterStop > 0)
         {
-            float tmpDur = DurationAfterStop;
+            float remainingTime = DurationAfterStop;
             do
             {
-                tmpDur -= Frequency;
+                remainingTime -= Frequency;
                 if (IsEffective)
                 {
                     if (isPercent)
@@ -383,12 +383,12 @@ public class StatChange : StatChange_Base
                     }
                 }
                 yield return new WaitForSeconds(Frequency);
-            } while (tmpDur > 0);
+            } while (remainingTime > 0);
         }
         BehaviorOver();
     }
 
-    IEnumerator SCBreaker(float duration)
+    IEnumerator StopAfter(float duration)
     {
         yield return new WaitForSeconds(duration);
         Stop();

@@ -42,10 +42,7 @@ public class EffectStackController
 
     private bool FindEffects(KeyValuePair<string,int> effect)
     {
-        bool res = effectController.GetActiveEffects(effect.Key) != null && effectController.GetActiveEffects(effect.Key).Count >= effect.Value;
-        if (res)
-            return true;
-        return false;
+        return effectController.GetActiveEffects(effect.Key) != null && effectController.GetActiveEffects(effect.Key).Count >= effect.Value;
     }
 
     private void CreateEffect(string currEffectID, EffectStackSystem.StackCondition condition)

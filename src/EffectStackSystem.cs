@@ -40,7 +40,7 @@ public class EffectStackSystem : Singleton<EffectStackSystem>
 		
 		string addedEffectID = string.Empty;
 		
-		Dictionary<string, List<StackCondition>> dd = new Dictionary<string, List<StackCondition>>();
+		Dictionary<string, List<StackCondition>> conditions = new Dictionary<string, List<StackCondition>>();
 		
 		foreach (XmlNode addedEffect in listOfConditionCase) 
 		{
@@ -56,10 +56,10 @@ public class EffectStackSystem : Singleton<EffectStackSystem>
 			
 			List<StackCondition> conditionList = ParseConditionList(addedEffect);
 			
-			dd.Add(addedEffectID, conditionList);
+			conditions.Add(addedEffectID, conditionList);
 		}
 		
-		return dd;
+		return conditions;
 	}
 	
 	List<StackCondition> ParseConditionList(XmlNode addedEffect)

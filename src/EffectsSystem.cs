@@ -120,17 +120,17 @@ public class EffectsSystem : Singleton<EffectsSystem>
                 }
 			}
 			
-			EffectInfo ea;
-			ea.id = effectID;
-			ea.overlayType = (EffectOverlayType)overlayType;
-			ea.stackableEffectID = stackableEffectID;
-			ea.stackableCount = stackableCount.ToString();
-			ea.behaviors = new Dictionary<string, List<object>>();
-			ea.auraPath = auraPath;
-			ea.texturePath = texturePath;
-			ea.type = type;
-			ea.visibleInPanel = visibleInPanel;
-            ea.popupInfo = popupInfo;
+			EffectInfo info;
+			info.id = effectID;
+			info.overlayType = (EffectOverlayType)overlayType;
+			info.stackableEffectID = stackableEffectID;
+			info.stackableCount = stackableCount.ToString();
+			info.behaviors = new Dictionary<string, List<object>>();
+			info.auraPath = auraPath;
+			info.texturePath = texturePath;
+			info.type = type;
+			info.visibleInPanel = visibleInPanel;
+            info.popupInfo = popupInfo;
             
 			foreach (XmlNode behavior in effect.ChildNodes) 
 			{
@@ -153,10 +153,10 @@ public class EffectsSystem : Singleton<EffectsSystem>
 					paramsForBehavior.Add(item.InnerText);
 				}
 				
-				ea.behaviors.Add(behaviorName, paramsForBehavior);
+				info.behaviors.Add(behaviorName, paramsForBehavior);
 			}
 			
-			effectsDictionary.Add(ea.id, ea);
+			effectsDictionary.Add(info.id, info);
 		}
 	}
 
@@ -167,28 +167,28 @@ public class EffectsSystem : Singleton<EffectsSystem>
 	public Effect CreateEffect(string id)
 	{
 		EffectInfo info = effectsDictionary[id];
-		Effect ab = new Effect(info.id, info.overlayType);
-		ab.EffectStackableID = info.stackableEffectID;
-		ab.EffectStackableCount = Convert.ToInt32(info.stackableCount);
-		ab.EffectTexturePath = info.texturePath;
-		ab.EffectAuraPath = info.auraPath;
-		ab.EffectIsVisibleInPanel = info.visibleInPanel;
-        ab.usePopupInfo = info.popupInfo;
+		Effect effect = new Effect(info.id, info.overlayType);
+		effect.EffectStackableID = info.stackableEffectID;
+		effect.EffectStackableCount = Convert.ToInt32(info.stackableCount);
+		effect.EffectTexturePath = info.texturePath;
+		effect.EffectAuraPath = info.auraPath;
+		effect.EffectIsVisibleInPanel = info.visibleInPanel;
+        effect.usePopupInfo = info.popupInfo;
 
 		foreach(KeyValuePair<string, List<object>> behavior in info.behaviors) 
 		{
-			BehaviorBase.BehaviorOverDelegate action = new BehaviorBase.BehaviorOverDelegate(ab.BehaviorOver);
+			BehaviorBase.BehaviorOverDelegate action = new BehaviorBase.BehaviorOverDelegate(effect.BehaviorOver);
             behavior.Value.Add(action);
 			
 			string behaviorId = behavior.Key;
 			if (behavior.Key.IndexOf('+') >= 0)
 				behaviorId = behavior.Key.Remove(behavior.Key.LastIndexOf('+'));
 
-			ab.AddBehavior((BehaviorBase)Activator.CreateInstance(System.Type.GetType(behaviorId), behavior.Value.ToArray()));
+			effect.AddBehavior((BehaviorBase)Activator.CreateInstance(System.Type.GetType(behaviorId), behavior.Value.ToArray()));
             behavior.Value.Remove(action);
 		}
 
-		return ab;
+		return effect;
 	}
 
 	public EffectInfo GetBalance(string id)

@@ -67,14 +67,14 @@ public class Stat
         // List.Remove drops only the first equal entry, so a colour added twice stays active until
         // it is removed twice; listeners then get the newest remaining colour or white.
         colors.Remove(color);
-        var getColor = Color.white;
+        var currentColor = Color.white;
         if (colors.Count > 0)
         {
-            getColor = colors[colors.Count - 1];
+            currentColor = colors[colors.Count - 1];
         }
         if (ColorChangeEvent != null)
         {
-            ColorChangeEvent(getColor);
+            ColorChangeEvent(currentColor);
         }
     }
 

@@ -194,13 +194,13 @@ public class StatTempChange : StatChange_Base
 			targetStat = targetStats.GetStat(statName);
 			
 			if (targetStat != null) 
-				JobMaker.jobMaker.StartCoroutine(STC(targetStat));
+				JobMaker.jobMaker.StartCoroutine(ChangeForDuration(targetStat));
 		}
 
 		base.PerformBehavior(sender, target);
 	}
 
-	IEnumerator STC(Stat stat)
+	IEnumerator ChangeForDuration(Stat stat)
 	{
 		float startValue = stat.Value;
 		addedValue = 0;
