@@ -579,9 +579,9 @@ public class ControlController : MonoBehaviour
             }
             else
             {
-                var creat = (CreatureLogic)actorLogic;
+                var creature = (CreatureLogic)actorLogic;
                 CreatureManager manager = CreatureManager.GetManager();
-                manager.ResetAnimationTrigger(creat.CreatureID, trigger);
+                manager.ResetAnimationTrigger(creature.CreatureID, trigger);
             }
         }
     }
@@ -612,9 +612,9 @@ public class ControlController : MonoBehaviour
             }
             else
             {
-                var creat = (CreatureLogic)actorLogic;
+                var creature = (CreatureLogic)actorLogic;
                 CreatureManager manager = CreatureManager.GetManager();
-                manager.SetAnimationTrigger(creat.CreatureID, trigger);
+                manager.SetAnimationTrigger(creature.CreatureID, trigger);
             }
         }
     }
@@ -642,9 +642,9 @@ public class ControlController : MonoBehaviour
             }
             else if (CreatureManager.GetManager())
             {
-                var creat = (CreatureLogic)actorLogic;
+                var creature = (CreatureLogic)actorLogic;
                 CreatureManager manager = CreatureManager.GetManager();
-                manager.SetAnimationFloat(creat.CreatureID, param, value);
+                manager.SetAnimationFloat(creature.CreatureID, param, value);
             }
         }
         else

@@ -131,8 +131,8 @@ public class CreatureLogic : ActorLogic
     {
         ShowProgressBarHealth(damage);
         base.GetDamage(sender, damage, weaponType);
-        bool showProgress = MindSystem.GetInstance().CanShow("Onepunchman");
-        if (showProgress)
+        bool canShowMind = MindSystem.GetInstance().CanShow("Onepunchman");
+        if (canShowMind)
         {
             if (sender.name == "PlayerPrefab" && ((PlayerLogic)sender).GetEquipment.equipments[ItemSystem.ItemType.Weapon] == null)
             {

@@ -90,7 +90,7 @@ public class KeyboardNavigation : MonoBehaviour
 
         for (int i = 0; i < 8; i++)
         {
-            inventorySlotCodes.Add((KeyCode)(49 + i));
+            inventorySlotCodes.Add(KeyCode.Alpha1 + i);
         }
 	}
 
@@ -197,14 +197,14 @@ public class KeyboardNavigation : MonoBehaviour
                             var usable =
                                 (Usable)ComponentSeeker.FindComponentInGameObject(hit.collider.gameObject, typeof(Usable), 
                                                                                    ComponentSeeker.SeekPriority.Child);
-                            usable.Use((MainLogic)controlController.actorLogic);
+                            usable.Use(controlController.actorLogic);
                         }
                         else if (Physics.Raycast(Camera.main.ScreenPointToRay(Input.mousePosition), out hit, 30, layerMask))
                         {
                             var usable =
                                 (Usable)ComponentSeeker.FindComponentInGameObject(hit.collider.gameObject, typeof(Usable),
                                                                                    ComponentSeeker.SeekPriority.Child);
-                            usable.Use((MainLogic)controlController.actorLogic);
+                            usable.Use(controlController.actorLogic);
                         }
                     }
                     else if (!rmPressed)
@@ -213,8 +213,8 @@ public class KeyboardNavigation : MonoBehaviour
                     }
                     else if (controlController.actorLogic.GetEquipment.GetWeaponBalance().range)
                     {
-                        int layerMask2 = LayerMask.GetMask("Ground");
-                        if (Physics.Raycast(Camera.main.ScreenPointToRay(Input.mousePosition), out hit, 30, layerMask2))
+                        int groundMask = LayerMask.GetMask("Ground");
+                        if (Physics.Raycast(Camera.main.ScreenPointToRay(Input.mousePosition), out hit, 30, groundMask))
                         {
                             controlController.Shoot(hit.point);
                         }

@@ -231,18 +231,18 @@ public class MainLogic : UnityPoolObject
             return null;
         }
 
-        var newObj1 = Singleton<UnityPoolManager>.GetInstance().PopOrCreate<UnityPoolObject>(ThrowItemPrefab.GetComponent<UnityPoolObject>());
-        var throwObj1 = newObj1.GetComponent<ThrowItemController>();
-        throwObj1.transform.position = transform.position + transform.up;
-        throwObj1.transform.rotation = Quaternion.Euler(Vector3.right * 90);
-        throwObj1.transform.LookAt(throwObj1.transform.position + transform.forward * 2f);
+        var pooledObject = Singleton<UnityPoolManager>.GetInstance().PopOrCreate<UnityPoolObject>(ThrowItemPrefab.GetComponent<UnityPoolObject>());
+        var thrownItem = pooledObject.GetComponent<ThrowItemController>();
+        thrownItem.transform.position = transform.position + transform.up;
+        thrownItem.transform.rotation = Quaternion.Euler(Vector3.right * 90);
+        thrownItem.transform.LookAt(thrownItem.transform.position + transform.forward * 2f);
 
-        throwObj1.SetItem(itemObj, forceVector);
-        throwObj1.SetForceCoeff(coeff);
-        throwObj1.GenerateMessage(this, false);
+        thrownItem.SetItem(itemObj, forceVector);
+        thrownItem.SetForceCoeff(coeff);
+        thrownItem.GenerateMessage(this, false);
 
         GetMainSound.PlaySound(MainSound.SoundType.Drop, true);
-        return throwObj1.gameObject;
+        return thrownItem.gameObject;
     }
 
     protected virtual void InitData()
@@ -290,14 +290,14 @@ public class MainLogic : UnityPoolObject
 
     public override Bson.BSONObject GetData()
     {
-        Bson.BSONObject bd = base.GetData();
-        bd["Stats"] = new Bson.BSONObject();
-        bd["Stats"].Add("Health", Stat.GetStat("Health").GetBSONObject());
+        Bson.BSONObject data = base.GetData();
+        data["Stats"] = new Bson.BSONObject();
+        data["Stats"].Add("Health", Stat.GetStat("Health").GetBSONObject());
         if (Inventory)
         {
-            bd.Add("Inventory", Inventory.GetBsonData());
+            data.Add("Inventory", Inventory.GetBsonData());
         }
-        return bd;
+        return data;
     }
     public override void SetData(Bson.BSONObject p_NewData)
     {

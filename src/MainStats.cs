@@ -41,7 +41,7 @@ public class MainStats : MonoBehaviour
     {
         // loading the serialized fields replaced the stat the constructor registered
         Stats[HealthStatName] = health;
-        SkillController lSkillController = Singleton<SkillController>.GetInstance();
+        Singleton<SkillController>.GetInstance();
     }
 
     protected virtual void Start()
@@ -169,8 +169,8 @@ public class MainStats : MonoBehaviour
                             switch (item.Key)
                             {
                                 case "skill_evasion":
-                                    ControlController cc = (ControlController)ComponentSeeker.FindComponentInGameObject(gameObject, typeof(ControlController), ComponentSeeker.SeekPriority.Parent);
-                                    cc.canDodge = true;
+                                    ControlController controlController = (ControlController)ComponentSeeker.FindComponentInGameObject(gameObject, typeof(ControlController), ComponentSeeker.SeekPriority.Parent);
+                                    controlController.canDodge = true;
                                     ShowCommandEvent(1, LocalizationSystem.GetInstance().GetText("Message:newability") + ": " + LocalizationSystem.GetInstance().GetText("Ability:dodge").ToUpper());
                                     break;
                             }

@@ -135,7 +135,7 @@ public class PlayerLogic : ActorLogic, IObservable
 		Control.Attack(false);
 		if (PlayerDeathEvent != null)
 			PlayerDeathEvent();
-		List<ItemObject> lst = (Inventory as PlayerInventory).DropItems();
+		List<ItemObject> droppedItems = (Inventory as PlayerInventory).DropItems();
 		NetworkIdentity networkID = GetComponent<NetworkIdentity>();
 		if (networkID)
 		{
@@ -144,9 +144,9 @@ public class PlayerLogic : ActorLogic, IObservable
 		}
 		AstarPath.active.astarData.gridGraph.Width = 1;
 		AstarPath.active.astarData.gridGraph.Depth = 1;
-		if(lst != null)
+		if(droppedItems != null)
 		{
-			StartCoroutine(DropAllItems(lst));
+			StartCoroutine(DropAllItems(droppedItems));
 		}
 		if(Singleton<GameSaveSystem.SaveSystem>.GetInstance() != null)
 		{
@@ -245,42 +245,42 @@ public class PlayerLogic : ActorLogic, IObservable
 			switch(target.tag)
 			{
 			case "Player":
-				ItemObject _temp = curInventory.GetPeekItem(curInventory.ActiveSlot);
-				if (_temp.Type == ItemSystem.ItemType.Food)
+				ItemObject activeItem = curInventory.GetPeekItem(curInventory.ActiveSlot);
+				if (activeItem.Type == ItemSystem.ItemType.Food)
 				{
-					foreach (Effect em in _temp.EffectList)
+					foreach (Effect effect in activeItem.EffectList)
 					{
-						Stat.effectsController.AddEffectFromItem(gameObject, em, _temp.Id);
+						Stat.effectsController.AddEffectFromItem(gameObject, effect, activeItem.Id);
 					}
 					GetMainSound.PlaySound(MainSound.SoundType.Eat);
 					Control.Eating();
 					curInventory.PopItem(curInventory.ActiveSlot);
 				}
-				else if(_temp.Type == ItemSystem.ItemType.Build)
+				else if(activeItem.Type == ItemSystem.ItemType.Build)
 				{
-					int buildLevel = _temp.additionInfo["BuildLevel"].int32Value;
-					if(_temp.additionInfo.ContainsKey("Inventory"))
+					int buildLevel = activeItem.additionInfo["BuildLevel"].int32Value;
+					if(activeItem.additionInfo.ContainsKey("Inventory"))
 					{
-						BSONObject inventory = (BSONObject)_temp.additionInfo["Inventory"];
-						buildConstruct.BuildObject(_temp.Id.Replace("Item:", string.Empty),buildLevel, this,inventory,_temp);
+						BSONObject inventory = (BSONObject)activeItem.additionInfo["Inventory"];
+						buildConstruct.BuildObject(activeItem.Id.Replace("Item:", string.Empty),buildLevel, this,inventory,activeItem);
 					}
 					else
 					{
-						buildConstruct.BuildObject(_temp.Id.Replace("Item:", string.Empty),buildLevel, this,null,_temp);
+						buildConstruct.BuildObject(activeItem.Id.Replace("Item:", string.Empty),buildLevel, this,null,activeItem);
 					}
 				}
-				if(Singleton<ItemSystem>.GetInstance().IsEquipment(_temp.Id) != -1 && Control.CanAttack)
+				if(Singleton<ItemSystem>.GetInstance().IsEquipment(activeItem.Id) != -1 && Control.CanAttack)
 				{
 					curInventory.PopItem(curInventory.ActiveSlot);
-					ItemObject old = GetEquipment.PopItemObject(Singleton<ItemSystem>.GetInstance().GetBalance(_temp.Id).type);
-					GetEquipment.EquiptItem(_temp);
+					ItemObject old = GetEquipment.PopItemObject(Singleton<ItemSystem>.GetInstance().GetBalance(activeItem.Id).type);
+					GetEquipment.EquiptItem(activeItem);
 					if(old != null)
 					{
 						curInventory.MoveItem(old,curInventory.ActiveSlot);
 					}
 					curInventory.ActiveSlot = curInventory.ActiveSlot;
 				}
-				Singleton<QuestSystem>.GetInstance().NotifyEvent(QuestDependency.DependencyType.Use, _temp.Id);
+				Singleton<QuestSystem>.GetInstance().NotifyEvent(QuestDependency.DependencyType.Use, activeItem.Id);
 				break;
 			case "Bonfire":
 				if(Singleton<ItemSystem>.GetInstance().GetBalance(curInventory.ActiveItemId).fireusable)
@@ -289,7 +289,7 @@ public class PlayerLogic : ActorLogic, IObservable
 						break;
 					if(target.GetComponent<BonfireLogic>().Roast(curInventory.ActiveItemId))
 					{
-						ItemObject Creating = curInventory.PopItem(curInventory.ActiveSlot);
+						curInventory.PopItem(curInventory.ActiveSlot);
 					}
 				}
 				break;
@@ -315,8 +315,8 @@ public class PlayerLogic : ActorLogic, IObservable
 		}
 		curInventory.PopItem(curInventory.ActiveSlot);
 		magn = (target - transform.position).magnitude;
-		UnityPoolObject _tmp = Singleton<UnityPoolManager>.GetInstance().PopOrCreate<UnityPoolObject>(ThrowItemPrefab.GetComponent<UnityPoolObject>());
-		ThrowItemController targetObject = _tmp.GetComponent<ThrowItemController>();
+		UnityPoolObject pooledObject = Singleton<UnityPoolManager>.GetInstance().PopOrCreate<UnityPoolObject>(ThrowItemPrefab.GetComponent<UnityPoolObject>());
+		ThrowItemController targetObject = pooledObject.GetComponent<ThrowItemController>();
 		targetObject.transform.position = GetEquipment.Palm1.transform.position + Vector3.up / 2;
 		targetObject.transform.rotation = transform.rotation;
 		targetObject.transform.LookAt(target);
@@ -337,24 +337,24 @@ public class PlayerLogic : ActorLogic, IObservable
 	/// <param name="withForce">Bool param</param>
 	public virtual void DropItem(bool withForce)
 	{
-		ItemObject _tmp = null;
+		ItemObject droppedItem = null;
 		int counCreatingItem = 1;
 		if (Inventory != null)
 		{
 			PlayerInventory newInv = (PlayerInventory)Inventory;
-			_tmp = newInv.PopItem(newInv.ActiveSlot);
-			if(_tmp != null)
+			droppedItem = newInv.PopItem(newInv.ActiveSlot);
+			if(droppedItem != null)
 			{
-				if(_tmp.Type == ItemSystem.ItemType.Resources)
+				if(droppedItem.Type == ItemSystem.ItemType.Resources)
 					counCreatingItem += newInv.RemoveItem(newInv.ActiveItemId, 7, true);
 			}
 		}
-		if (_tmp != null)
+		if (droppedItem != null)
 		{
 			if(NetworkManager.singleton)
 			{
-				UnityPoolObject _tmp1 = Singleton<UnityPoolManager>.GetInstance().PopOrCreate<UnityPoolObject>(ThrowItemPrefab.GetComponent<UnityPoolObject>());
-				ThrowItemController droppedObject = _tmp1.GetComponent<ThrowItemController>();
+				UnityPoolObject pooledObject = Singleton<UnityPoolManager>.GetInstance().PopOrCreate<UnityPoolObject>(ThrowItemPrefab.GetComponent<UnityPoolObject>());
+				ThrowItemController droppedObject = pooledObject.GetComponent<ThrowItemController>();
 				droppedObject.transform.position = GetEquipment.Palm2.transform.position;
 				droppedObject.transform.rotation = Quaternion.Euler(Vector3.right * 90f);
 				MainLogic.DropProperties dropEvent;
@@ -364,7 +364,7 @@ public class PlayerLogic : ActorLogic, IObservable
 				dropEvent.InstanceID = droppedObject.gameObject.GetInstanceID();
 				dropEvent.InstantiatePosition = GetEquipment.Palm2.transform.position;
 				dropEvent.ItemCount = counCreatingItem;
-				dropEvent.ItemID = _tmp.Id;
+				dropEvent.ItemID = droppedItem.Id;
 				dropEvent.LookAtVector = transform.forward;
 				dropEvent.WithForce = withForce;
 				CallDropEvent(dropEvent);
@@ -376,12 +376,12 @@ public class PlayerLogic : ActorLogic, IObservable
 				droppedObject.transform.position = GetEquipment.Palm2.transform.position;
 				droppedObject.transform.rotation = Quaternion.Euler(Vector3.right * 90f);
 				droppedObject.transform.LookAt(droppedObject.transform.position + transform.forward * 2);
-				_tmp.currentCount= counCreatingItem;
-				droppedObject.SetItem(_tmp, droppedObject.transform.forward);
+				droppedItem.currentCount= counCreatingItem;
+				droppedObject.SetItem(droppedItem, droppedObject.transform.forward);
 				GetMainSound.PlaySound(MainSound.SoundType.Drop);
 				if(withForce)
 					droppedObject.GenerateMessage(this, withForce);
-				Singleton<QuestSystem>.GetInstance().NotifyEvent(QuestDependency.DependencyType.Drop, _tmp.Id);
+				Singleton<QuestSystem>.GetInstance().NotifyEvent(QuestDependency.DependencyType.Drop, droppedItem.Id);
 			}
 		}
 	}
@@ -450,9 +450,9 @@ public class PlayerLogic : ActorLogic, IObservable
 		Stat.GetStat("CritChance").Init(Singleton<SceneObjectSystem>.GetInstance().GetData[ActorID]["Stats"]["CritChance"]);
 		Stat.GetStat("CritModifier").Init(Singleton<SceneObjectSystem>.GetInstance().GetData[ActorID]["Stats"]["CritModifier"]);
 		List<JSONObject> jsonEffectsList = Singleton<Profile>.GetInstance().Data.GetField("Player").GetField("BaseStartEffects").list;
-		foreach (JSONObject EffectName in jsonEffectsList)
+		foreach (JSONObject effectName in jsonEffectsList)
 		{
-			Stat.effectsController.AddEffect(gameObject, Singleton<EffectsSystem>.GetInstance().CreateEffect(EffectName.str) );
+			Stat.effectsController.AddEffect(gameObject, Singleton<EffectsSystem>.GetInstance().CreateEffect(effectName.str) );
 		}
 		if(!selector)
 			selector = FindObjectOfType<SelecterController>();
@@ -480,8 +480,7 @@ public class PlayerLogic : ActorLogic, IObservable
 	/// <returns>Данные для сохраниния.</returns>
 	public override BSONObject GetData()
 	{
-		BSONObject returnObject = new BSONObject();
-		returnObject = base.GetData();
+		BSONObject returnObject = base.GetData();
 		returnObject["Stats"].Add("Cold", Stat.GetStat("Cold").GetBSONObject()); ;
 		returnObject["Stats"].Add("Hunger", Stat.GetStat("Hunger").GetBSONObject());
 		returnObject.Add("AchievedSkills", Stat.GetBsonAchievedSkills());
