@@ -456,7 +456,7 @@ public class ControlController : MonoBehaviour
         {
             actorLogic.GetMainSound.PlaySound(MainSound.SoundType.Stun, false);
         }
-        var aura = (GameObject)Instantiate((GameObject)Resources.Load(auraPath));
+        var aura = Instantiate((GameObject)Resources.Load(auraPath));
         aura.transform.parent = gameObject.transform;
         aura.GetComponent<SetIEffectOverHead>().SetLifeTime(duration, StunOver);
     }

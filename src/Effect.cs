@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 public class Effect : IRestart, IStackableEffect
 {
-	public delegate void SimpleVoidDelegate(Effect ability);
+	public delegate void SimpleVoidDelegate(Effect effect);
 	public event SimpleVoidDelegate EffectOverEvent;
 
 	public bool usePopupInfo{get;set;}
