@@ -64,16 +64,16 @@ public class MultiplayerWindow : NetworkLobbyManager
 
     public int PlayersCount { get { return playerLobbyList.Count; } }
 	
-    private PlayerLobby localPlayer;
+    private PlayerLobby localLobbyPlayer;
     public PlayerLobby LocalLobbyPlayer
     {
         get
         {
-            return localPlayer;
+            return localLobbyPlayer;
         }
         set
         {
-            localPlayer = value;
+            localLobbyPlayer = value;
         }
     }
 
@@ -199,14 +199,14 @@ public class MultiplayerWindow : NetworkLobbyManager
         mpCreateGame.SetCreateGameToClose();
     }
 
-	public void OpenLobby(bool _isJoin)
+	public void OpenLobby(bool isJoin)
 	{
         ManageAssistanceWindow(0);
         
         serverBrowserButton.interactable = false;
         inServerText.color = headerPressedColor;
 
-		if(_isJoin)
+		if(isJoin)
 		{
 			inServerText.text = "Join Game".ToUpper();
 			mpLobby.SetLobbyToOpen(true);
@@ -217,12 +217,12 @@ public class MultiplayerWindow : NetworkLobbyManager
 		}
 	}
 	
-	public void CloseLobby(bool _isJoin)
+	public void CloseLobby(bool isJoin)
 	{
         serverBrowserButton.interactable = true;
         inServerText.color = Color.white;
 
-        if(_isJoin)
+        if(isJoin)
 		{
 			inServerText.text = "Host Game".ToUpper();
 			mpLobby.SetLobbyToClose(true);
@@ -233,26 +233,25 @@ public class MultiplayerWindow : NetworkLobbyManager
 		}
 	}
 
-	private void ManageAssistanceWindow(int _type) 
+	private void ManageAssistanceWindow(int type) 
 	{
 		if(MyAssistanceWindow != null)
 		{
 			MyAssistanceWindow.CloseWindow();
 		}
 
-		if(_type != 0)
+		if(type != 0)
 		{
-			GameObject _AssistanceWindow = Instantiate(MPAssistanceWindow, 
-			                                           this.gameObject.transform.position, 
-			                                           Quaternion.identity) as GameObject;
+			GameObject assistanceWindow = Instantiate(MPAssistanceWindow, 
+			                                          this.gameObject.transform.position, 
+			                                          Quaternion.identity);
 			
-			_AssistanceWindow.transform.SetParent(this.gameObject.transform, true);
-			_AssistanceWindow.transform.localScale = Vector3.one;
-			_AssistanceWindow.transform.localPosition = assistanceWindowInstVector;
+			assistanceWindow.transform.SetParent(this.gameObject.transform, true);
+			assistanceWindow.transform.localScale = Vector3.one;
+			assistanceWindow.transform.localPosition = assistanceWindowInstVector;
 			
-			MultiplayerAssistanceWindow _Manager = _AssistanceWindow.GetComponent<MultiplayerAssistanceWindow>();
-			MyAssistanceWindow = _Manager;
-			MyAssistanceWindow.SetInfo(_type);
+			MyAssistanceWindow = assistanceWindow.GetComponent<MultiplayerAssistanceWindow>();
+			MyAssistanceWindow.SetInfo(type);
 		}
 	}
 
@@ -349,7 +348,7 @@ public class MultiplayerWindow : NetworkLobbyManager
 
         LocalLobbyPlayer.CallCmd_CallLoadingScreen();
 
-        loadingController = Instantiate(loadingController) as LoadingController;
+        loadingController = Instantiate(loadingController);
         loadingController.SetLoadingScene(playScene);
     }
 
