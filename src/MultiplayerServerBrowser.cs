@@ -198,40 +198,40 @@ public class MultiplayerServerBrowser : MonoBehaviour
 			{
 				string[] matchInfo = otherMatches.matches[i].name.Split('!');
 
-				MultiplayerServerListLine _newLine = Instantiate(mpServerListLine, serverListRect.position,
-				                                                 Quaternion.identity) as MultiplayerServerListLine;
-				_newLine.thisMatch = otherMatches.matches[i];
-				_newLine.transform.SetParent(serverListRect, true);
-				_newLine.transform.localScale = Vector3.one;
-				_newLine.transform.localPosition = Vector3.zero;
+				MultiplayerServerListLine newLine = Instantiate(mpServerListLine, serverListRect.position,
+				                                                Quaternion.identity);
+				newLine.thisMatch = otherMatches.matches[i];
+				newLine.transform.SetParent(serverListRect, true);
+				newLine.transform.localScale = Vector3.one;
+				newLine.transform.localPosition = Vector3.zero;
 
-				serverListLineObjects.Add(_newLine.gameObject);
+				serverListLineObjects.Add(newLine.gameObject);
 
-				RectTransform myRect = (RectTransform)_newLine.transform;
-				myRect.localPosition = matchPosVector;
+				RectTransform lineRect = (RectTransform)newLine.transform;
+				lineRect.localPosition = matchPosVector;
 
 				// settings server connection level
-				_newLine.connectionLevel.sprite = _newLine.connectionLevelIcons[2];
+				newLine.connectionLevel.sprite = newLine.connectionLevelIcons[2];
 
 				// settings server name
-				_newLine.serverNameText.text = matchInfo[0];
+				newLine.serverNameText.text = matchInfo[0];
 
 				// settings server ip address
-				_newLine.ipAddressText.text = matchInfo[3];
+				newLine.ipAddressText.text = matchInfo[3];
 
 				// settings server ping
-				_newLine.pingText.text = "lolo";
+				newLine.pingText.text = "lolo";
 
 				// settings server players count
-				_newLine.playersCountText.text = otherMatches.matches[i].currentSize + "/" + otherMatches.matches[i].maxSize;
+				newLine.playersCountText.text = otherMatches.matches[i].currentSize + "/" + otherMatches.matches[i].maxSize;
 
 				// settings server password protection
-				_newLine.passwordIcon.enabled = matchInfo[2] == "1" ? true : false;
+				newLine.passwordIcon.enabled = matchInfo[2] == "1";
 
 				// settings server pvp text
-				_newLine.pvpText.text = matchInfo[1] == "1" ? "YES" : "NO";
+				newLine.pvpText.text = matchInfo[1] == "1" ? "YES" : "NO";
 
-				matchPosVector.y -= myRect.sizeDelta.y;
+				matchPosVector.y -= lineRect.sizeDelta.y;
 			}
 		}
 	}
