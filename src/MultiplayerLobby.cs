@@ -27,7 +27,7 @@ public class MultiplayerLobby : MonoBehaviour
 		gameObject.SetActive(false);
 	}
 
-	public GameObject LobbyConnectionLine()
+	public GameObject CreateLobbyPlayer()
 	{
 		byte slot = 0;
 		while (MultiplayerWindow.instance.playerLobbyList.Exists(p => p.SlotID == slot))

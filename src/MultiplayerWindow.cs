@@ -298,7 +298,7 @@ public class MultiplayerWindow : NetworkLobbyManager
 
     public override GameObject OnLobbyServerCreateLobbyPlayer (NetworkConnection conn, short playerControllerId)
     {
-        return mpLobby.LobbyConnectionLine ();
+        return mpLobby.CreateLobbyPlayer ();
     }
 
     public void CancelGame_server()
