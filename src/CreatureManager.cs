@@ -134,8 +134,8 @@ public class CreatureManager : NetworkBehaviour
         {
             if ( !Creatures.ContainsKey( name ) )
             {
-                string [] name_splited = name.Split( '!' );
-                Singleton<AdapterWorldManager>.GetInstance().gameWorld [tilePos.x, tilePos.y].UpdateTransform(name_splited[0], pos);
+                string [] nameParts = name.Split( '!' );
+                Singleton<AdapterWorldManager>.GetInstance().gameWorld [tilePos.x, tilePos.y].UpdateTransform(nameParts[0], pos);
                 return;
             }
             Creatures [name].Positions.Add( pos );
@@ -236,8 +236,8 @@ public class CreatureManager : NetworkBehaviour
         if ( !NetworkManager.singleton)
             return;
         AttackMessage attack = ( AttackMessage )message;
-        MainLogic plControllerScript = ClientScene.objects [localPlayerId].GetComponent<MainLogic>();
-        if(plControllerScript != attack.Sender)
+        MainLogic localPlayerLogic = ClientScene.objects [localPlayerId].GetComponent<MainLogic>();
+        if(localPlayerLogic != attack.Sender)
             return;
             
 
@@ -265,10 +265,10 @@ public class CreatureManager : NetworkBehaviour
             return;
         if ( !Creatures.ContainsKey( name ) )
         {
-            string [] name_splited = name.Split( '!' );
+            string [] nameParts = name.Split( '!' );
             TileSeed tile = Singleton<AdapterWorldManager>.GetInstance().gameWorld [tilePos.x, tilePos.y];
-            Bson.BSONValue health = tile.objectsData[name_splited[0]]["Stats"]["Health"];
-            tile.ChangeStat(name_splited[0], "Health", (float)(health["BaseValue"].doubleValue + health["AdditionalValue"].doubleValue) - damageValue);
+            Bson.BSONValue health = tile.objectsData[nameParts[0]]["Stats"]["Health"];
+            tile.ChangeStat(nameParts[0], "Health", (float)(health["BaseValue"].doubleValue + health["AdditionalValue"].doubleValue) - damageValue);
             return;
         }
         if ( localPlayerId == sender )

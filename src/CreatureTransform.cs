@@ -74,7 +74,7 @@ public class CreatureTransform : MonoBehaviour
 
     IEnumerator SendPos()
     {
-        CreatureLogic log = (CreatureLogic) AiBase.Ccontroller.actorLogic;
+        CreatureLogic creatureLogic = (CreatureLogic) AiBase.Ccontroller.actorLogic;
         while ( true )
         {
             if ( !AiBase.IsEnabled )
@@ -84,14 +84,14 @@ public class CreatureTransform : MonoBehaviour
             }
             if ( ( tr.position - lastPos ).sqrMagnitude > treshold * treshold )
             {
-                CreatureManager.GetManager( ).SetPositions( log.CreatureID, tr.position, AiBase.Ccontroller.actorLogic.tileSeed.Pos );
+                CreatureManager.GetManager( ).SetPositions( creatureLogic.CreatureID, tr.position, AiBase.Ccontroller.actorLogic.tileSeed.Pos );
                 lastPos = tr.position;
             }
 
             if ( Mathf.Abs( tr.localEulerAngles.y - lastRot ) > rotationTreshold )
             {
                 lastRot = tr.localEulerAngles.y;
-                CreatureManager.GetManager( ).SetRotation( log.CreatureID, lastRot );
+                CreatureManager.GetManager( ).SetRotation( creatureLogic.CreatureID, lastRot );
             }
             yield return new WaitForEndOfFrame( );
         }
