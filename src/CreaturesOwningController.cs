@@ -19,8 +19,6 @@ public class CreaturesOwningController : NetworkBehaviour
         }
     }
 
-    #region things
-
     [Command]
     public void Cmd_SetRotation(string name, float angle, NetworkInstanceId sender)
     {
@@ -59,8 +57,6 @@ public class CreaturesOwningController : NetworkBehaviour
     {
         return connectionToClient.playerControllers[0].unetView.netId;
     }
-
-    #endregion
 
     [Command]
     public void Cmd_TryOwnCreature(string name)
