@@ -4,10 +4,9 @@ public class DestroyObject : MonoBehaviour
 {
     public void DestroyObj()
     {
-        UnityPoolObject pair;
-        pair = gameObject.GetComponent<UnityPoolObject>();
-        if (pair != null)
-            pair.RemoveFromWorldTile();
+        UnityPoolObject poolObject = gameObject.GetComponent<UnityPoolObject>();
+        if (poolObject != null)
+            poolObject.RemoveFromWorldTile();
         else
             Destroy(gameObject);
     }
