@@ -18,19 +18,19 @@ public class WorldBridge : NetworkBehaviour {
 
     public List<WorldManager.TileConfig[]> SplitArray(WorldManager.TileConfig[] fullArray){
         List<WorldManager.TileConfig[]> result = new List<WorldManager.TileConfig[]>(); 
-        List<WorldManager.TileConfig> parted1 = new List<WorldManager.TileConfig>();
-        List<WorldManager.TileConfig> parted2 = new List<WorldManager.TileConfig>();
+        List<WorldManager.TileConfig> firstHalf = new List<WorldManager.TileConfig>();
+        List<WorldManager.TileConfig> secondHalf = new List<WorldManager.TileConfig>();
 
         for (int i = 0; i < fullArray.Length; i++)
         {
             if(i < fullArray.Length / 2)
-                parted1.Add(fullArray[i]);   
+                firstHalf.Add(fullArray[i]);   
             else
-                parted2.Add(fullArray[i]);
+                secondHalf.Add(fullArray[i]);
         }
 
-        result.Add(parted1.ToArray());
-        result.Add(parted2.ToArray());
+        result.Add(firstHalf.ToArray());
+        result.Add(secondHalf.ToArray());
         return result;
     }
 
@@ -88,14 +88,14 @@ public class WorldBridge : NetworkBehaviour {
     }
         
     [ClientRpc]
-    public void Rpc_AcceptWorld(int number, WorldManager.TileConfig[] tileConfig, Vector2i worldBounds){
+    public void Rpc_AcceptWorld(int part, WorldManager.TileConfig[] tileConfig, Vector2i worldBounds){
         if(isServer){
             return;
         }
 
         fullWorld.AddRange(tileConfig);
 
-        if(number == 2){
+        if(part == 2){
             worldManager.SetMultiplayerGameworld(worldBounds.x, worldBounds.y, fullWorld.ToArray(), GenerateEnded);
         }
     }
