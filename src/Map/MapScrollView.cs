@@ -208,10 +208,10 @@ namespace Map
         {
             if (m_IsScaling)
             {
-                Vector3 value = new Vector3(m_MoveScale, m_MoveScale);
+                Vector3 targetScale = new Vector3(m_MoveScale, m_MoveScale);
 
-                content.transform.localScale = Vector2.Lerp(content.transform.localScale, value, Time.deltaTime * 2);
-                if ((content.transform.localScale - value).sqrMagnitude < 0.001f)
+                content.transform.localScale = Vector2.Lerp(content.transform.localScale, targetScale, Time.deltaTime * 2);
+                if ((content.transform.localScale - targetScale).sqrMagnitude < 0.001f)
                 {
                     m_IsScaling = false;
                 }

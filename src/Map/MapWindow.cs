@@ -37,8 +37,7 @@ namespace Map
             titleText.name = "titleText";
             titleText.font = Resources.Load<Font>("Fonts/Brandon_reg");
 
-            Image bg_img = null;
-            bg_img = UITools.CreateImage(m_Transform, new Rect(0, -49f, 945, 572));
+            Image bg_img = UITools.CreateImage(m_Transform, new Rect(0, -49f, 945, 572));
             bg_img.name = "bg_img";
             bg_img.color = new Color(0, 0, 0, 0.8f);
 
@@ -73,12 +72,11 @@ namespace Map
             {
                 if (data.id != "campfire")
                 {
-                    MapIcon campfireImg = new GameObject("IconBuild").AddComponent<MapIcon>();
-                    campfireImg.Init("Building:" + data.id.ToLower());
-                    campfireImg.CreateIcon("Textures/Interface/MapWindow/Icons/" + data.id);
-                    campfireImg.name = data.id;
-                    Vector2 pos = new Vector2(data.position.x, data.position.z);
-                    CreateIconBuild(campfireImg, data);
+                    MapIcon buildIcon = new GameObject("IconBuild").AddComponent<MapIcon>();
+                    buildIcon.Init("Building:" + data.id.ToLower());
+                    buildIcon.CreateIcon("Textures/Interface/MapWindow/Icons/" + data.id);
+                    buildIcon.name = data.id;
+                    CreateIconBuild(buildIcon, data);
                 }
 
             }
@@ -128,7 +126,7 @@ namespace Map
             Vector3 tilePos = m_AdapterWorld.gameWorld[(int)tileGridPosition.x, (int)tileGridPosition.y].worldTile.transform.position;
             Vector2 tilePosV2 = new Vector2(tilePos.x, tilePos.z);
             Vector2 diff = tilePosV2 - worldPosition;
-            Vector2 localPosition = new Vector2(diff.x / (float)m_AdapterWorld.tileWidth, diff.y / (float)m_AdapterWorld.tileHeight);
+            Vector2 localPosition = new Vector2(diff.x / m_AdapterWorld.tileWidth, diff.y / m_AdapterWorld.tileHeight);
             Vector2 iconLocalPosition = new Vector2(-m_MapScrollView.defaultSizeTile.x * localPosition.x, -m_MapScrollView.defaultSizeTile.x * localPosition.y);
 
             m_MapScrollView.AddIcon(img, tileGridPosition, iconLocalPosition);
@@ -139,8 +137,8 @@ namespace Map
             Vector2 tilePosV2 = new Vector2(data.worldTilePos.x, data.worldTilePos.z);
             Vector2 worldPosV2 = new Vector2(data.position.x, data.position.z);
             Vector2 diff = tilePosV2 - worldPosV2;
-            Vector2 localPosition = new Vector2(diff.x / (float)m_AdapterWorld.tileWidth, 
-                diff.y / (float)m_AdapterWorld.tileHeight);
+            Vector2 localPosition = new Vector2(diff.x / m_AdapterWorld.tileWidth, 
+                diff.y / m_AdapterWorld.tileHeight);
             Vector2 iconLocalPosition = new Vector2(-m_MapScrollView.defaultSizeTile.x * localPosition.x, 
                 -m_MapScrollView.defaultSizeTile.x * localPosition.y);
 
@@ -152,7 +150,7 @@ namespace Map
             Vector3 tilePos = m_AdapterWorld.gameWorld[(int)tileGridPosition.x, (int)tileGridPosition.y].worldTile.transform.position;
             Vector2 tilePosV2 = new Vector2(tilePos.x, tilePos.z);
             Vector2 diff = tilePosV2 - worldPosition;
-            Vector2 localPosition = new Vector2(diff.x / (float)m_AdapterWorld.tileWidth, diff.y / (float)m_AdapterWorld.tileHeight);
+            Vector2 localPosition = new Vector2(diff.x / m_AdapterWorld.tileWidth, diff.y / m_AdapterWorld.tileHeight);
             Vector2 iconLocalPosition = new Vector2(-m_MapScrollView.defaultSizeTile.x * localPosition.x, -m_MapScrollView.defaultSizeTile.x * localPosition.y);
 
             m_MapScrollView.IconUpdatePosition(iconId, tileGridPosition, iconLocalPosition);
