@@ -30,13 +30,13 @@ namespace WildMap{
 		
 		private void Start () {
 			
-			CreatePlayaIcons();
+			CreatePlayerIcons();
 		
 		}
 		
-		private Vector3 l_PlayerPos;
+		private Vector3 m_PlayerPos;
 		
-		public void CreatePlayaIcons() {
+		public void CreatePlayerIcons() {
 			
 			
 			Sprite l_PlayerSprite = MapSpritesData.GetInstance().playerSprite;

@@ -15,7 +15,7 @@ namespace WildMap{
 	    // Use this for initialization
 	    void Start () {
 
-			GameObject l_MapControllerObject = Instantiate(m_MapController, Vector3.zero, Quaternion.identity) as GameObject;
+			GameObject l_MapControllerObject = Instantiate(m_MapController, Vector3.zero, Quaternion.identity);
 			// SetParent keeps the world position, so the instance stays at the origin after
 			// reparenting.
 			l_MapControllerObject.transform.SetParent(m_Holder.transform);

@@ -11,7 +11,7 @@ namespace WildMap{
 	public class MapController : MonoBehaviour {
 		
 		
-		private Vector3 l_PlayerPos;
+		private Vector3 m_PlayerPos;
 
 
 		// Use this for initialization
@@ -36,14 +36,14 @@ namespace WildMap{
 			
 			IconsCreator l_IconsCreator = Env.GetInstance().iconsCreator;
 			
-			l_PlayerPos = GUICanvasSoul.Instance.PlayerObject.transform.position;
+			m_PlayerPos = GUICanvasSoul.Instance.PlayerObject.transform.position;
 			
-			// Takes the first icon as the player marker, which holds because CreatePlayaIcons adds
+			// Takes the first icon as the player marker, which holds because CreatePlayerIcons adds
 			// the player icon first.
 			GameObject l_Player = l_IconsCreator.tObjects[0].mapObject;
 			
 			RectTransform l_RTransform = l_Player.GetComponent<RectTransform>();
-			l_RTransform.transform.localPosition = l_IconsCreator.GetMapPosition(l_PlayerPos);
+			l_RTransform.transform.localPosition = l_IconsCreator.GetMapPosition(m_PlayerPos);
 
 		}
 		

@@ -28,13 +28,13 @@ namespace WildMap
 
             MapCreator mapCreator = Singleton<Env>.GetInstance().mapCreator;
 
-            float this_mapWidth = mapCreator.width;
-            float this_mapHeight = mapCreator.height;
+            float l_MapWidth = mapCreator.width;
+            float l_MapHeight = mapCreator.height;
 
-            Vector2 mappedPosition = new Vector2(position.x / l_WorldWidth * this_mapWidth, position.z / l_WorldHeight*this_mapHeight);
+            Vector2 mappedPosition = new Vector2(position.x / l_WorldWidth * l_MapWidth, position.z / l_WorldHeight*l_MapHeight);
 
-            mappedPosition.x -= this_mapWidth / 2f;
-            mappedPosition.y -= this_mapHeight / 2f;
+            mappedPosition.x -= l_MapWidth / 2f;
+            mappedPosition.y -= l_MapHeight / 2f;
             
             return mappedPosition;
         }
