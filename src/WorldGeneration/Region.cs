@@ -143,7 +143,7 @@ namespace WorldGeneration
 
 		}
 
-		protected virtual bool CheckDependiens(Vector2i pos)
+		protected virtual bool CanPlaceTile(Vector2i pos)
 		{
 			int x = pos.x;
 			int y = pos.y;
@@ -170,9 +170,9 @@ namespace WorldGeneration
         {
             for (int i = 0; i < UnityEngine.Random.Range(0, 5); i++)
             {
-                int l_Cache = (int)m_RandomDirections[m_RandomDirections.Length - 1];
+                Direction l_Cache = m_RandomDirections[m_RandomDirections.Length - 1];
                 m_RandomDirections[m_RandomDirections.Length - 1] = m_RandomDirections[0];
-                m_RandomDirections[0] = (Direction)l_Cache;
+                m_RandomDirections[0] = l_Cache;
             }
         }
 
@@ -196,7 +196,7 @@ namespace WorldGeneration
                     // Чекаем по плитке от помера
                     Vector2i l_TilePos = GetTilePos(m_Tiles[j].Pos, m_RandomDirections[i]) + pos;
 
-                    if( !CheckDependiens(l_TilePos) )
+                    if( !CanPlaceTile(l_TilePos) )
                     {
                         l_IsPastable = false;
                         break;
@@ -205,7 +205,7 @@ namespace WorldGeneration
 
                 if( l_IsPastable )
                 {
-                    Print(pos, m_RandomDirections[i]);
+                    PlaceTiles(pos, m_RandomDirections[i]);
                     return m_IsPasted = true;
                 }
             }
@@ -223,7 +223,7 @@ namespace WorldGeneration
             return new Vector2i(l_Vector.x, l_Vector.z);
         }
 
-		private void Print(Vector2i p_Pos, Direction direction)
+		private void PlaceTiles(Vector2i p_Pos, Direction direction)
 		{
             Debug.Log("Region: " + id + " direction: " + direction);
             m_Direction = direction;

@@ -19,7 +19,7 @@ namespace WorldGeneration
 		private WorldTile.GenerateOption m_GenerateOption = WorldTile.GenerateOption.Slow;
 		private Coroutine m_SlowPush = null;
 		private bool m_UniqNameGenerated = false;
-		private AnimalSeed l_AnimalSeed = null;
+		private AnimalSeed m_AnimalSeed = null;
 		List<string> m_EffectList = new List<string>();
 
 		public TileSeed( string id, Vector2i pos )
@@ -194,15 +194,15 @@ namespace WorldGeneration
 			}
 		}
 		
-		public void RefreshData(UnityPoolObject l_WorldObject)
+		public void RefreshData(UnityPoolObject p_WorldObject)
 		{
 			try
 			{
-				m_ObjectsData[l_WorldObject.name] = l_WorldObject.GetData();
+				m_ObjectsData[p_WorldObject.name] = p_WorldObject.GetData();
 			}
 			catch
 			{
-				Debug.LogError("Cannot refresh data for object: " + l_WorldObject.name);
+				Debug.LogError("Cannot refresh data for object: " + p_WorldObject.name);
 			}
 		}
 
@@ -310,8 +310,8 @@ namespace WorldGeneration
 
 		public void GenerateCreatures()
 		{
-			l_AnimalSeed = new AnimalSeed(m_Id, m_Pos);
-			List<Creature> l_Creatures = l_AnimalSeed.Generate();
+			m_AnimalSeed = new AnimalSeed(m_Id, m_Pos);
+			List<Creature> l_Creatures = m_AnimalSeed.Generate();
 			for(int i = 0; i < l_Creatures.Count; i++)
 			{
 				Creature l_Creature = l_Creatures[i];
