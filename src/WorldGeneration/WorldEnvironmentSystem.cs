@@ -7,7 +7,7 @@ namespace WorldGeneration
 	{
 		private const string pathFile = "Data/WorldGeneration/EnvironmentPrefabs";
 
-		private Dictionary<string, UnityPoolObject> balance = new Dictionary<string, UnityPoolObject>();
+		private Dictionary<string, UnityPoolObject> prefabs = new Dictionary<string, UnityPoolObject>();
 
 		private Dictionary<string, string> iconsPath = new Dictionary<string, string>();
 
@@ -43,7 +43,7 @@ namespace WorldGeneration
 					id = jSONObject[i].GetField("id").str;
 					UnityPoolObject prefab = Resources.Load<UnityPoolObject>(jSONObject[i].GetField("path").str);
 
-					balance.Add(id, prefab);
+					prefabs.Add(id, prefab);
 
 					if (jSONObject[i].HasField("icon"))
 						iconsPath.Add(id, jSONObject[i].GetField("icon").str);
@@ -77,8 +77,8 @@ namespace WorldGeneration
 
 		public UnityPoolObject GetPrefabObject(string id)
 		{
-			if( balance.ContainsKey(id) )
-				return balance[id];
+			if( prefabs.ContainsKey(id) )
+				return prefabs[id];
 
 			Debug.LogError("Cannot find prefab: " + id);
 			return null;

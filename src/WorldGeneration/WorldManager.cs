@@ -216,8 +216,7 @@ namespace WorldGeneration
                         string id = (string)tile["Id"];
                         Region.Direction direction = (Region.Direction)tile["Direction"].int32Value;
                         Vector2i pos = new Vector2i(i, j);
-                        BSONObject data = tile;
-                        m_GameWorld[i, j] = TileSeed.CreateTileSeed(id, pos, data, direction);
+                        m_GameWorld[i, j] = TileSeed.CreateTileSeed(id, pos, tile, direction);
                     }
                     catch
                     {
@@ -260,7 +259,7 @@ namespace WorldGeneration
 
             GC.Collect(); GC.WaitForPendingFinalizers();
 
-            Debug.Log("World LOADED, time:" + ((TimeSpan)(DateTime.Now - time)).TotalSeconds);
+            Debug.Log("World LOADED, time:" + (DateTime.Now - time).TotalSeconds);
         }
 
         #endregion
@@ -286,7 +285,7 @@ namespace WorldGeneration
             GC.Collect();
             GC.WaitForPendingFinalizers();
 
-            Debug.Log("World GENERATED, time:" + ((TimeSpan)(DateTime.Now - time)).TotalSeconds);
+            Debug.Log("World GENERATED, time:" + (DateTime.Now - time).TotalSeconds);
         }
 
         private void InitWorldBounds()
@@ -487,7 +486,7 @@ namespace WorldGeneration
 
         #region Tiles
 
-        private float GetDistance(Vector2 p_Point1, Vector2 p_Point2)
+        private float GetSqrDistance(Vector2 p_Point1, Vector2 p_Point2)
         {
             float x1 = p_Point1.x;
             float y1 = p_Point1.y;
@@ -512,10 +511,10 @@ namespace WorldGeneration
                 Vector2 l_TileRightBottomPos = new Vector2(currTilePos.x * tileWidth + tileWidth, currTilePos.y * tileHeight);
 
                 // определение расстояния до вершин для определения ближайшей
-                float l_LeftTopDistance = GetDistance(l_TileLeftTopPos, l_PlayerPos);
-                float l_LeftBottomDistance = GetDistance(l_TileLeftBottomPos, l_PlayerPos);
-                float l_RightTopDistance = GetDistance(l_TileRightTopPos, l_PlayerPos);
-                float l_RightBottomDistance = GetDistance(l_TileRightBottomPos, l_PlayerPos);
+                float l_LeftTopDistance = GetSqrDistance(l_TileLeftTopPos, l_PlayerPos);
+                float l_LeftBottomDistance = GetSqrDistance(l_TileLeftBottomPos, l_PlayerPos);
+                float l_RightTopDistance = GetSqrDistance(l_TileRightTopPos, l_PlayerPos);
+                float l_RightBottomDistance = GetSqrDistance(l_TileRightBottomPos, l_PlayerPos);
                 
                 // находим расстояние и ее тип
                 float[] distances = new float[] { l_LeftTopDistance, l_LeftBottomDistance, l_RightTopDistance, l_RightBottomDistance };
@@ -532,7 +531,7 @@ namespace WorldGeneration
 
                 // опредление индексов необходимых для отображения тайлов, (базируется на том в какую ближайщую вершину мы угодили)
                 // например, если мы на 0 индексе, то нам надо отобразить левые тайлы и ближайший - верхний левый
-                List<Vector2i> l_AddedTiles = GetTileIndex(l_MinIndex, currTilePos);
+                List<Vector2i> l_AddedTiles = GetNeighbourTiles(l_MinIndex, currTilePos);
                 l_AddedTiles.Add(currTilePos); // также добавлем тот тайл в котором мы находимся
 
                 // удаляем ненужные тайлы
@@ -577,7 +576,7 @@ namespace WorldGeneration
             }
         }
 
-        private List<Vector2i> GetTileIndex(int p_MinDistanceType, Vector2i p_CurTilePos)
+        private List<Vector2i> GetNeighbourTiles(int p_MinDistanceType, Vector2i p_CurTilePos)
         {
             Vector2i l_Index1 = Vector2i.zero;
             Vector2i l_Index2 = Vector2i.zero;

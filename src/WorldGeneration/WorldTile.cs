@@ -8,7 +8,7 @@ namespace WorldGeneration
     public class WorldTile :  UnityPoolObject {
 
         public enum GenerateOption{Fast, Slow, Reload};
-        private const float m_GenerationSpeed = 0.03f;
+        private const float m_GenerationDelay = 0.03f;
         private const int   m_PoolingCapacity = 2;
 
         [SerializeField]
@@ -86,7 +86,7 @@ namespace WorldGeneration
 
             l_PoolingCapacityCounter ++;
             if (l_PoolingCapacityCounter >= m_PoolingCapacity){
-                yield return new WaitForSeconds(m_GenerationSpeed);
+                yield return new WaitForSeconds(m_GenerationDelay);
                 l_PoolingCapacityCounter = 0;
             }
         }
@@ -111,7 +111,7 @@ namespace WorldGeneration
 
                 l_PoolingCapacityCounter ++;
                 if (l_PoolingCapacityCounter >= m_PoolingCapacity){
-                    yield return new WaitForSeconds(m_GenerationSpeed);
+                    yield return new WaitForSeconds(m_GenerationDelay);
                     l_PoolingCapacityCounter = 0;
                 }
                 }
@@ -135,7 +135,7 @@ namespace WorldGeneration
                 m_TileObjects[key] = l_NewObject;
             }
 
-            yield return new WaitForSeconds(m_GenerationSpeed);
+            yield return new WaitForSeconds(m_GenerationDelay);
         }
          tileSeed.generateOption = WorldTile.GenerateOption.Slow;
          generateOption = WorldTile.GenerateOption.Slow;
@@ -190,7 +190,7 @@ namespace WorldGeneration
         p_NewTileObject.myTransform.SetParent(m_DynamicObjects);
         p_NewTileObject.tileSeed = tileSeed;
 
-        m_Data.Add(p_NewTileObject.name, (BSONValue)p_NewTileObject.GetData());
+        m_Data.Add(p_NewTileObject.name, p_NewTileObject.GetData());
     }
 
     public void RemoveTileObject(string p_TileObjectName){
