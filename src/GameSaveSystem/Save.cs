@@ -32,16 +32,16 @@ namespace GameSaveSystem {
         /// before use.
         /// </summary>
         public LoadAttributes Loading() {
-            byte[] buffer1;
-            byte[] buffer2;
-            byte[] buffer3;
+            byte[] playerBuffer;
+            byte[] questBuffer;
+            byte[] tutorialBuffer;
 
             // All three reads share one try block, so a single missing file stops the load before
             // any parsing starts.
             try {
-                buffer1 = File.ReadAllBytes(m_SaveFilePath + "/Player.byte");
-                buffer2 = File.ReadAllBytes(m_SaveFilePath + "/Quest.byte");
-                buffer3 = File.ReadAllBytes(m_SaveFilePath + "/Tutorial.byte");
+                playerBuffer = File.ReadAllBytes(m_SaveFilePath + "/Player.byte");
+                questBuffer = File.ReadAllBytes(m_SaveFilePath + "/Quest.byte");
+                tutorialBuffer = File.ReadAllBytes(m_SaveFilePath + "/Tutorial.byte");
             }
             catch
             {
@@ -51,10 +51,10 @@ namespace GameSaveSystem {
 
             return new LoadAttributes() 
             {
-                profile = SimpleBSON.Load(buffer1),
-                questData = SimpleBSON.Load(buffer2),
+                profile = SimpleBSON.Load(playerBuffer),
+                questData = SimpleBSON.Load(questBuffer),
                 gameWorldSavePath = m_SaveFilePath + "/World",
-                tutorialData = SimpleBSON.Load(buffer3)
+                tutorialData = SimpleBSON.Load(tutorialBuffer)
             };
         }
 
@@ -79,30 +79,30 @@ namespace GameSaveSystem {
             Directory.CreateDirectory(_savePath);
 
             // This one variable is reused as a fresh object for each file written below.
-            BSONObject _worldBoundsObject = new BSONObject();
-            _worldBoundsObject["verticalTileCount"] = p_GameWorld.VerticialCount;
-            _worldBoundsObject["horizontalTileCount"] = p_GameWorld.HorizontalCount;
+            BSONObject _fileObject = new BSONObject();
+            _fileObject["verticalTileCount"] = p_GameWorld.VerticialCount;
+            _fileObject["horizontalTileCount"] = p_GameWorld.HorizontalCount;
 
-            File.WriteAllBytes(_savePath + "/Bounds.byte", SimpleBSON.Dump(_worldBoundsObject));
+            File.WriteAllBytes(_savePath + "/Bounds.byte", SimpleBSON.Dump(_fileObject));
 
-            _worldBoundsObject = new BSONObject();
+            _fileObject = new BSONObject();
             BSONArray _regionsArray = new BSONArray();
             foreach (string _key in p_GameWorld.regions.Keys)
                 _regionsArray.Add(p_GameWorld.regions[_key].GetData());
 
-            _worldBoundsObject["Regions"] = _regionsArray;
+            _fileObject["Regions"] = _regionsArray;
 
-            File.WriteAllBytes(_savePath + "/Regions.byte", SimpleBSON.Dump(_worldBoundsObject));
+            File.WriteAllBytes(_savePath + "/Regions.byte", SimpleBSON.Dump(_fileObject));
 
-            _worldBoundsObject = new BSONObject();
+            _fileObject = new BSONObject();
             // Keys take the form "x-y", so tile (3,7) is stored under "3-7"; a repeated position
             // overwrites the same key.
             for (int i = 0; i < p_ActiveTiles.Count; i ++) 
-                _worldBoundsObject[p_ActiveTiles[i].x + "-" + p_ActiveTiles[i].y] = BSONTemplates.FromVector2i(p_ActiveTiles[i]);
+                _fileObject[p_ActiveTiles[i].x + "-" + p_ActiveTiles[i].y] = BSONTemplates.FromVector2i(p_ActiveTiles[i]);
 
-            File.WriteAllBytes(_savePath + "/ActiveTiles.byte", SimpleBSON.Dump(_worldBoundsObject));
+            File.WriteAllBytes(_savePath + "/ActiveTiles.byte", SimpleBSON.Dump(_fileObject));
 
-            _worldBoundsObject = new BSONObject();
+            _fileObject = new BSONObject();
             BSONArray _playerOpenTilesArray = new BSONArray();
             // Open tiles come from the AdapterWorldManager singleton rather than from the method's
             // parameters.
@@ -110,8 +110,8 @@ namespace GameSaveSystem {
             for (int i = 0; i < _openPlayerTiles.Count; i ++)
                 _playerOpenTilesArray.Add(BSONTemplates.FromVector2i(_openPlayerTiles[i]));
 
-            _worldBoundsObject["OpenTiles"] = _playerOpenTilesArray;
-            File.WriteAllBytes(_savePath + "/Map.byte", SimpleBSON.Dump(_worldBoundsObject));
+            _fileObject["OpenTiles"] = _playerOpenTilesArray;
+            File.WriteAllBytes(_savePath + "/Map.byte", SimpleBSON.Dump(_fileObject));
 
             for (int horizontal = 0; horizontal < p_GameWorld.HorizontalCount; horizontal ++) {
                 for (int vertical = 0; vertical < p_GameWorld.VerticialCount; vertical ++) {
@@ -120,12 +120,12 @@ namespace GameSaveSystem {
                     // Called before GetData, so the stored data is read after the refresh.
                     p_GameWorld[horizontal, vertical].RefreshAllObjectsData();
 
-                    _worldBoundsObject = new BSONObject();
-                    _worldBoundsObject[horizontal + "-" + vertical] = p_GameWorld[horizontal, vertical].GetData();
+                    _fileObject = new BSONObject();
+                    _fileObject[horizontal + "-" + vertical] = p_GameWorld[horizontal, vertical].GetData();
 
                     // Each file holds one entry keyed like its name; for example, Tiles/2-5.byte
                     // holds key "2-5".
-                    File.WriteAllBytes(_savePath + "/Tiles/" + horizontal + "-" + vertical + ".byte", SimpleBSON.Dump(_worldBoundsObject));
+                    File.WriteAllBytes(_savePath + "/Tiles/" + horizontal + "-" + vertical + ".byte", SimpleBSON.Dump(_fileObject));
                 }
             }
         }

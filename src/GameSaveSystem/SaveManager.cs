@@ -76,14 +76,14 @@ namespace GameSaveSystem
     {
       // Each part goes to its owner: profile to the player, quests to the quest system, the world
       // path to WorldManager, and tutorial data last.
-      LoadAttributes loadAtributes = Singleton<SaveSystem>.GetInstance().Loading(p_SaveName);
+      LoadAttributes loadAttributes = Singleton<SaveSystem>.GetInstance().Loading(p_SaveName);
 
-      m_PlayerLogic.SetData(loadAtributes.profile);
-      m_QuestSystem.SetBsonData(loadAtributes.questData);
+      m_PlayerLogic.SetData(loadAttributes.profile);
+      m_QuestSystem.SetBsonData(loadAttributes.questData);
 
-      m_WorldManager.Loading(loadAtributes.gameWorldSavePath);
+      m_WorldManager.Loading(loadAttributes.gameWorldSavePath);
 
-      Singleton<TutorialSystem>.GetInstance().SetData(loadAtributes.tutorialData);
+      Singleton<TutorialSystem>.GetInstance().SetData(loadAttributes.tutorialData);
     }
 
     public void Saving(string p_SaveName = "Save1")
