@@ -18,10 +18,10 @@ public class AddingObjectsToPool : MonoBehaviour {
                 var poolObject = gameObject.transform.GetChild(i).GetComponent<UnityPoolObject>();
                 // The child's parent is this object, so every child gets this object's name as its
                 // pool ID.
-                var newName = poolObject.transform.parent.name;                
-                poolObject.ID = newName;
+                var poolId = poolObject.transform.parent.name;                
+                poolObject.ID = poolId;
                 poolObject.parentTransform = gameObject.transform;
-                Singleton<UnityPoolManager>.GetInstance().Push(newName, poolObject);
+                Singleton<UnityPoolManager>.GetInstance().Push(poolId, poolObject);
             }
             catch
             {

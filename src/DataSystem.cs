@@ -12,10 +12,10 @@ public class BaseDataSystem<T> : Singleton<T> where T : new()
 {
     protected string pathFile;
 
-    private JSONObject l_Data;
+    private JSONObject m_Data;
     public JSONObject Data
     {
-        get { return l_Data; }
+        get { return m_Data; }
     }
 
     protected void Parse()
@@ -30,7 +30,7 @@ public class BaseDataSystem<T> : Singleton<T> where T : new()
         {
             Debug.LogError("CANNOT READ FOR " + GetType());
         }
-        l_Data = new JSONObject(str, -2);
+        m_Data = new JSONObject(str, -2);
     }
 }
 public class MiningDataSystem : BaseDataSystem<MiningDataSystem>

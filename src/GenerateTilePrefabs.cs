@@ -47,10 +47,10 @@ public class GenerateTilePrefabs : MonoBehaviour
 		{	
 			if (child.name != "Environment") 
 			{
-				foreach (Transform childchild in child) 
+				foreach (Transform grandChild in child) 
 				{
-					listChildName.Add(childchild.name);
-					listChild.Add(childchild.gameObject);
+					listChildName.Add(grandChild.name);
+					listChild.Add(grandChild.gameObject);
 				}
 			}
 		}

@@ -21,9 +21,9 @@ public class InitializePullObjects : MonoBehaviour
 
 		for (int i = 0; i < 4000; i++) 
 		{
-			GameObject pol = GameObject.Instantiate(pullObject, root.transform);
-			pol.transform.localPosition = new Vector3(i, 0, 0);
-			listOfPullObjects.Add(pol);
+			GameObject instance = GameObject.Instantiate(pullObject, root.transform);
+			instance.transform.localPosition = new Vector3(i, 0, 0);
+			listOfPullObjects.Add(instance);
 		}
 
 	}
@@ -33,15 +33,15 @@ public class InitializePullObjects : MonoBehaviour
 		for (int i = 0; i < listOfPullObjects.Count; i++) 
 		{
 			float distance = 0;
-			float j1, j2;
-			float k1, k2;
-			k1 = listOfPullObjects[i].transform.localPosition.x;
-			k2 = listOfPullObjects[i].transform.localPosition.y;
+			float playerX, playerY;
+			float objectX, objectY;
+			objectX = listOfPullObjects[i].transform.localPosition.x;
+			objectY = listOfPullObjects[i].transform.localPosition.y;
 			
-			j1 = player.transform.localPosition.x;
-			j2 = player.transform.localPosition.y;
+			playerX = player.transform.localPosition.x;
+			playerY = player.transform.localPosition.y;
 			
-			distance = (j1 - k1) * (j1 - k1) + (j2 - k2) * (j2 - k2);
+			distance = (playerX - objectX) * (playerX - objectX) + (playerY - objectY) * (playerY - objectY);
 		}
 	}
 }

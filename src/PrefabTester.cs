@@ -11,7 +11,7 @@ public class PrefabTester : MonoBehaviour, IPointerDownHandler
 
     public void OnPointerDown(PointerEventData eventData)
     {
-        GameObject thisObject = Instantiate(prefab, position, Quaternion.identity) as GameObject;
+        GameObject thisObject = Instantiate(prefab, position, Quaternion.identity);
         thisObject.transform.SetParent(GUICanvasSoul.Instance.gameInterface.transform, true);
 
         thisObject.transform.localScale = Vector3.one;

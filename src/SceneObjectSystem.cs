@@ -18,21 +18,21 @@ public class SceneObjectSystem : Singleton<SceneObjectSystem>
     {
         Data = new Dictionary<string, JSONObject>();
 
-        var d = ActorsDataSystem.GetInstance().Data;
-        for (int i = 0; i < d.Count; i++)
+        var actorsData = ActorsDataSystem.GetInstance().Data;
+        for (int i = 0; i < actorsData.Count; i++)
         {
-            Data.Add(d.keys[i], d.list[i]);
+            Data.Add(actorsData.keys[i], actorsData.list[i]);
         }
-        var m = MiningDataSystem.GetInstance().Data;
-        for (int i = 0; i < m.Count; i++)
+        var miningData = MiningDataSystem.GetInstance().Data;
+        for (int i = 0; i < miningData.Count; i++)
         {
-            Data.Add(m.keys[i], m.list[i]);
+            Data.Add(miningData.keys[i], miningData.list[i]);
         }
 
-        var b = BuildSystem.GetInstance().Data;
-        for (int i = 0; i < b.Count; i++)
+        var buildData = BuildSystem.GetInstance().Data;
+        for (int i = 0; i < buildData.Count; i++)
         {
-            Data.Add(b.keys[i], b.list[i]);
+            Data.Add(buildData.keys[i], buildData.list[i]);
         }
 
         Data.Add("Player", Profile.GetInstance().Data.list[0]);

@@ -11,7 +11,7 @@ public class ScriptsEnabler : MonoBehaviour
 	private MonoBehaviour[] scripts;
 	private Collider[] colliders;
 	
-	private List<Collider> tmp = new List<Collider> ();
+	private List<Collider> collectedColliders = new List<Collider> ();
 
 	protected virtual void Awake()
 	{
@@ -51,7 +51,7 @@ public class ScriptsEnabler : MonoBehaviour
 	{
 		if(colliders == null){
 			GetColliders(transform.parent);
-			colliders = tmp.ToArray();
+			colliders = collectedColliders.ToArray();
 		}
 		foreach(var coll in colliders){
 			coll.enabled = state;
@@ -60,7 +60,7 @@ public class ScriptsEnabler : MonoBehaviour
 	
 	private void GetColliders(Transform root)
 	{
-		tmp.AddRange(root.GetComponents<Collider>());
+		collectedColliders.AddRange(root.GetComponents<Collider>());
 		foreach(Transform leaf in root){
 			GetColliders(leaf);
 		}
