@@ -47,7 +47,7 @@ public class DayNightControl : MonoBehaviour
     private Effect cold;
     public PlayerStats stat;
 
-    private WeatherController wc;
+    private WeatherController weatherController;
 
     private bool m_NightScream = false;
 
@@ -86,7 +86,7 @@ public class DayNightControl : MonoBehaviour
     {
         Initialize();
         stat = FindObjectOfType<PlayerStats>();
-        wc = FindObjectOfType<WeatherController>();
+        weatherController = FindObjectOfType<WeatherController>();
         UpdateWorldTime();
     }
 
@@ -239,10 +239,10 @@ public class DayNightControl : MonoBehaviour
     private void UpdateWorldTime()
     {
         worldTimeHour = (int)((Mathf.Ceil(currentCycleTime / dayCycleLength * hoursPerDay) + dawnTimeOffset) % hoursPerDay);
-        float div = dayCycleLength / wc.ChangeWeatherCount;
+        float div = dayCycleLength / weatherController.ChangeWeatherCount;
         if (DayCount > 1 && (int)currentCycleTime % div == 0)
         {
-            wc.ChangeWeather(stat, (int)dayCycleLength / (int)hoursPerDay);
+            weatherController.ChangeWeather(stat, (int)dayCycleLength / (int)hoursPerDay);
         }
         if ((!m_NightScream) && DayCount == 1 && worldTimeHour == 3)
         {

@@ -21,7 +21,7 @@ public class DayNightCycle : MonoBehaviour
     public int DayCount { get { return dayCount; } }
 
     private PlayerStats stat;
-    private WeatherController wc;
+    private WeatherController weatherController;
 
     [SerializeField]
     private MainSound mainSound;
@@ -42,7 +42,7 @@ public class DayNightCycle : MonoBehaviour
 
         sunriseColor.a = 1f;
         defSunColor.a = 1f;
-        wc = FindObjectOfType<WeatherController>();
+        weatherController = FindObjectOfType<WeatherController>();
         stat = FindObjectOfType<PlayerStats>();
         sun = GetComponent<Light>();
         StartCoroutine(MovingSun());
@@ -101,10 +101,10 @@ public class DayNightCycle : MonoBehaviour
     {
 
         sun.transform.localRotation = Quaternion.Euler((currentTimeOfDay * 360f) - 90f, 170f, 0);
-        float div = 24f / wc.ChangeWeatherCount;
+        float div = 24f / weatherController.ChangeWeatherCount;
         if (Math.Round(currentTime, 2) % div == 0)
         {
-            wc.ChangeWeather(stat, realSecondsInOneGameHour);
+            weatherController.ChangeWeather(stat, realSecondsInOneGameHour);
         }
 
         if (currentTimeOfDay <= 0.23f || currentTimeOfDay >= 0.75f)
