@@ -97,8 +97,7 @@ namespace GameSaveSystem
       saveAttributes.profile = m_PlayerLogic.GetData();
       saveAttributes.tutorialData = Singleton<TutorialSystem>.GetInstance().GetData();
 
-      // The old save is deleted first because SaveSystem.Saving registers the name with
-      // Dictionary.Add, which throws if the name is still listed.
+      // The old save's folder is deleted first, so no file of it is left beside the new save.
       Singleton<SaveSystem>.GetInstance().DeleteSave(p_SaveName);
       Singleton<SaveSystem>.GetInstance().Saving(p_SaveName, saveAttributes);
     }
