@@ -53,7 +53,7 @@ public class BuildConstruct : MonoBehaviour
 			owner.CallBuildEvent(prefab, position, rotation, buildId, level);
 			return;
 		}
-		BuildObject build = ((GameObject)Instantiate(prefab, position, Quaternion.Euler(rotation))).GetComponent<BuildObject>();
+		BuildObject build = Instantiate(prefab, position, Quaternion.Euler(rotation)).GetComponent<BuildObject>();
 		build.BuildID = buildId;
 		build.BuildLevel = level;
 		AddBuild(buildId, build);

@@ -42,7 +42,7 @@ public class BuildIcon : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, 
 	{
 		if (active && GUICanvasSoul.Instance.CanOpenWindow(myWindowID, 1))
 		{
-			GameObject window = Instantiate(buildWindow, Vector3.zero, Quaternion.identity) as GameObject;
+			GameObject window = Instantiate(buildWindow, Vector3.zero, Quaternion.identity);
 			window.transform.SetParent(GUICanvasSoul.Instance.gameInterface.transform, false);
 			window.transform.localScale = Vector3.one;
 		}

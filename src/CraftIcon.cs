@@ -50,7 +50,7 @@ public class CraftIcon : MonoBehaviour,IPointerDownHandler,IPointerUpHandler,IPo
         {
             if (GUICanvasSoul.Instance.CanOpenWindow(myWindowID, 1))
             {
-                GameObject window = Instantiate(craftWindow, Vector3.zero, Quaternion.identity) as GameObject;
+                GameObject window = Instantiate(craftWindow, Vector3.zero, Quaternion.identity);
                 window.transform.SetParent(GUICanvasSoul.Instance.gameInterface.transform, false);
                 window.transform.localScale = Vector3.one;
             }

@@ -117,7 +117,7 @@ public class CraftWindow : MonoBehaviour
             foreach (KeyValuePair<string, CraftMainItem> line in receipts)
             {
                 instVector.y = listLineOffset * receiptsLength;
-                GameObject listLineInstance = Instantiate(listLineObject, listField.position, Quaternion.identity) as GameObject;
+                GameObject listLineInstance = Instantiate(listLineObject, listField.position, Quaternion.identity);
                 listLinesActive.Add(line.Key, listLineInstance);
                 listLineInstance.transform.SetParent(listField, true);
                 listLineInstance.transform.localScale = Vector3.one;

@@ -48,7 +48,7 @@ public class EquipmentIcon : MonoBehaviour, IPointerDownHandler, IPointerUpHandl
 	{
 		if(active && GUICanvasSoul.Instance.CanOpenWindow(myWindowID, 1))
 		{
-			GameObject EqWindow = Instantiate(equipmentWindow, Vector3.zero, Quaternion.identity) as GameObject;
+			GameObject EqWindow = Instantiate(equipmentWindow, Vector3.zero, Quaternion.identity);
 			EqWindow.transform.SetParent (GUICanvasSoul.Instance.gameInterface.transform, false);
 			EqWindow.transform.localScale = Vector3.one;
 

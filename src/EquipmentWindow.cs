@@ -74,7 +74,7 @@ public class EquipmentWindow : MonoBehaviour, IBeginDragHandler, IDragHandler , 
 		{
 			int j = (int)i - (int)ItemSystem.ItemType.Head; // integer for equipment index
 
-			EquipmentSlot _slot = equipmentSlots[j].GetComponent<EquipmentSlot>() as EquipmentSlot;
+			EquipmentSlot _slot = equipmentSlots[j].GetComponent<EquipmentSlot>();
 			_slot.CurrentItemType = i;
 
 			EquipmentItem _item = equipmentSlots[j].transform.GetChild(0).GetComponent<EquipmentItem>();

@@ -153,7 +153,7 @@ public class MainEquipment : MonoBehaviour
         if (item.MeshPath != string.Empty)
         {
             GameObject itemGo = Resources.Load(item.MeshPath) as GameObject;
-            GameObject newGo = Instantiate(itemGo, new Vector3(0f,-100f,0f), Quaternion.identity) as GameObject;
+            GameObject newGo = Instantiate(itemGo, new Vector3(0f,-100f,0f), Quaternion.identity);
             SwitchEquipment swEquip = new SwitchEquipment(newGo, transform, Singleton<ItemSystem>.GetInstance().GetBalance(item.Id).type);
             swEquip.AddEquipment(GetEquippedObject);
             Destroy(newGo);

@@ -83,8 +83,8 @@ public class ShelterWindow : MonoBehaviour, ButtonExtended.IButtonListener
         BuildConstruct canvassoulBuildConstruct = canvassoul.PlayerObject.GetComponent<BuildConstruct>();
         BuildObject myBuild = canvassoulBuildConstruct.BuildedBuilds[module];
         GameObject throwItemObj = Resources.Load<GameObject>("Prefabs/Items/ThrowItem");
-        ThrowItemController throwItemController = (Instantiate(throwItemObj, 
-            myBuild.transform.position + new Vector3(0, 2f, 0), myBuild.transform.rotation) as GameObject).GetComponent<ThrowItemController>();
+        ThrowItemController throwItemController = Instantiate(throwItemObj, 
+            myBuild.transform.position + new Vector3(0, 2f, 0), myBuild.transform.rotation).GetComponent<ThrowItemController>();
 
         if (!MultiplayerWindow.instance)
         {

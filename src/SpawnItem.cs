@@ -36,7 +36,7 @@ public class SpawnItem : NetworkBehaviour {
         var prefabs = NetworkManager.singleton.spawnPrefabs;
         if (obj < 0 || obj >= prefabs.Count || prefabs[obj] == null)
             return;
-        GameObject go = (GameObject)Instantiate(prefabs[obj], pos, Quaternion.Euler(rot));
+        GameObject go = Instantiate(prefabs[obj], pos, Quaternion.Euler(rot));
         NetworkServer.SpawnWithClientAuthority(go, connectionToClient);
         Rpc_Rotate(clientId, go.GetComponent<NetworkIdentity>().netId, rot, id, level);
     }
