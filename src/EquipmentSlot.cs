@@ -60,14 +60,14 @@ public class EquipmentSlot : BaseUI_Slot , IPointerEnterHandler, IPointerExitHan
 
 		while(true)
 		{
-			ItemObject replacement = playerEquipment.PopItemObject(CurrentItemType);
+			ItemObject removed = playerEquipment.PopItemObject(CurrentItemType);
 
-			if(replacement == null)
+			if(removed == null)
 			{
 				break;
 			}
 
-			output.Push(replacement);
+			output.Push(removed);
 		}
 		
 		while(itemObjectStack.Count > 0)

@@ -155,7 +155,7 @@ public class MainEquipment : MonoBehaviour
             GameObject itemGo = Resources.Load(item.MeshPath) as GameObject;
             GameObject newGo = Instantiate(itemGo, new Vector3(0f,-100f,0f), Quaternion.identity);
             SwitchEquipment swEquip = new SwitchEquipment(newGo, transform, Singleton<ItemSystem>.GetInstance().GetBalance(item.Id).type);
-            swEquip.AddEquipment(GetEquippedObject);
+            swEquip.AddEquipment(SetEquippedObject);
             Destroy(newGo);
         }
         else
@@ -163,22 +163,22 @@ public class MainEquipment : MonoBehaviour
             Debug.LogError("Cannot find mesh for item " + item.Id);
         }
     }
-    void GetEquippedObject(ItemSystem.ItemType type, GameObject obj)
+    void SetEquippedObject(ItemSystem.ItemType type, GameObject obj)
     {
         EquipObjects[type] = obj;
     }
 
     public ItemObject PopItemObject(ItemSystem.ItemType type)
     {
-        var newEquipment = equipments[type];
+        var removed = equipments[type];
         equipments[type] = null;
-        if (newEquipment == null)
+        if (removed == null)
         {
             return null;
         }
-        foreach (var effect in newEquipment.EffectList)
+        foreach (var effect in removed.EffectList)
         {
-            if (Singleton<ItemSystem>.GetInstance().GetBalance(newEquipment.Id).effects[effect.EffectName].usableOnEquipment)
+            if (Singleton<ItemSystem>.GetInstance().GetBalance(removed.Id).effects[effect.EffectName].usableOnEquipment)
                 Inventory.mainLogic.Stat.effectsController.RemoveEffect(effect.EffectName);
         }
 
@@ -195,7 +195,7 @@ public class MainEquipment : MonoBehaviour
 			}
 		}
 
-        return newEquipment;
+        return removed;
     }
 
     public void SetBsonData(Bson.BSONObject p_BsonData)
