@@ -12,13 +12,13 @@ public class ThrowMessageSystem : BaseMessageSystem
     public virtual Message GetGeneratedMessage(MainLogic target,ItemObject throwItemObject)
     {
         this.throwItemObject = throwItemObject; 
-        ThrowMessage attackMassage = new ThrowMessage(GetDamageValue().ToString(), SenderLogic, target);
+        ThrowMessage throwMessage = new ThrowMessage(GetDamageValue().ToString(), SenderLogic, target);
         List<Effect> effectList = GetEffects();
         foreach (Effect effect in effectList)
         {
-            attackMassage.AddEffect(effect);
+            throwMessage.AddEffect(effect);
         }
-        return attackMassage;
+        return throwMessage;
     }
 
     /// <summary>
