@@ -32,11 +32,11 @@ public class SpawnItem : NetworkBehaviour {
     }
 
     [Command]
-    private void Cmd_SpawnBuild(NetworkInstanceId clientId, int obj, Vector3 pos, Vector3 rot, string id, int level) {
+    private void Cmd_SpawnBuild(NetworkInstanceId clientId, int prefabIndex, Vector3 pos, Vector3 rot, string id, int level) {
         var prefabs = NetworkManager.singleton.spawnPrefabs;
-        if (obj < 0 || obj >= prefabs.Count || prefabs[obj] == null)
+        if (prefabIndex < 0 || prefabIndex >= prefabs.Count || prefabs[prefabIndex] == null)
             return;
-        GameObject go = Instantiate(prefabs[obj], pos, Quaternion.Euler(rot));
+        GameObject go = Instantiate(prefabs[prefabIndex], pos, Quaternion.Euler(rot));
         NetworkServer.SpawnWithClientAuthority(go, connectionToClient);
         Rpc_Rotate(clientId, go.GetComponent<NetworkIdentity>().netId, rot, id, level);
     }
