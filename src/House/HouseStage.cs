@@ -74,11 +74,11 @@ namespace House
 				
 				var item = ItemSystem.GetInstance().CreateObject(itemSettings.Id);
 				
-				GameObject itemPrefab = Instantiate(Resources.Load(item.PrefabPath)) as GameObject;
+				GameObject itemInstance = Instantiate(Resources.Load(item.PrefabPath)) as GameObject;
 				
-				itemPrefab.transform.parent = itemHolder;
-				itemPrefab.transform.localPosition = itemSettings.Position;
-				items.Add(itemPrefab);
+				itemInstance.transform.parent = itemHolder;
+				itemInstance.transform.localPosition = itemSettings.Position;
+				items.Add(itemInstance);
 			}
 		}
 
