@@ -110,9 +110,9 @@ public class CraftButton : MonoBehaviour,IPointerDownHandler,IPointerUpHandler,I
         yield break;
     }
 
-    public void CanCraft(bool _can, int _text)
+    public void CanCraft(bool _can, int _label)
     {
-        switch (_text)
+        switch (_label)
         {
             case 0:
                 craftButtonText.text = "Craft".ToUpper();
