@@ -173,11 +173,11 @@ public class PlayerInventory : MainInventory
 	/// <returns>Возвращает результат проверки.</returns>
 	public bool CanPaste(string itemID)
 	{
-		ItemSystem.ItemBalance res = Singleton<ItemSystem>.GetInstance().GetBalance (itemID);
+		ItemSystem.ItemBalance balance = Singleton<ItemSystem>.GetInstance().GetBalance (itemID);
 		for (int i = 0; i < m_Items.Count; ++i)
 		{
 			if (m_Items[i].Count == 0 ||
-			   (m_Items[i].Count > 0 && res.id == m_Items[i][0].Id && res.stackCount > m_Items[i].Count))
+			   (m_Items[i].Count > 0 && balance.id == m_Items[i][0].Id && balance.stackCount > m_Items[i].Count))
 			{
 				return true;
 			}
