@@ -27,7 +27,7 @@ public class EmissionMaterialBlink : UsableBehaviors
 
     private MainSound mSound;
 
-    private IEnumerator p_MainFlick;
+    private IEnumerator m_MainFlick;
 
 
     // Use this for initialization
@@ -40,13 +40,13 @@ public class EmissionMaterialBlink : UsableBehaviors
 
     void OnEnable()
     {
-        p_MainFlick = MainFlick();
-        this.StartCoroutine(p_MainFlick);
+        m_MainFlick = MainFlick();
+        this.StartCoroutine(m_MainFlick);
     }
 
     void OnDisable()
     {
-        this.StopCoroutine(p_MainFlick);
+        this.StopCoroutine(m_MainFlick);
     }    
 
 	//method to achieve aim on the console in the secret room!!!
