@@ -65,19 +65,19 @@ namespace Craft
 
         private Dictionary<string, CraftMainItem> GetCanCraftItems(CraftType p_ItemType, MainStats p_Stat)
         {
-            Dictionary<string, CraftMainItem> returnArray = new Dictionary<string, CraftMainItem>();
+            Dictionary<string, CraftMainItem> canCraftItems = new Dictionary<string, CraftMainItem>();
 
             foreach (CraftMainItem item in m_MainItemsTypeDictionary[p_ItemType])
             {
                 if (p_Stat.UnlockedCraftItems.ContainsKey(item.itemId))
                 {
-                    returnArray.Add(item.itemId, item);
+                    canCraftItems.Add(item.itemId, item);
                 }
             }
 
-            if (returnArray.Count > 0)
+            if (canCraftItems.Count > 0)
             {
-                return returnArray;
+                return canCraftItems;
             }
 
 
