@@ -151,15 +151,15 @@ public class MainInventory : MonoBehaviour
         int countRemoved = 0;
         for (int p = 0; p < p_Count; p++)
         {
-            int minSlot = 999;
+            int minCount = 999;
             int minSlotIndex = 0;
             if (!removeInCurrentSlot)
             {
                 for (int i = m_Items.Count - 1; i >= 0; i--)
                 {
-                    if (m_Items[i].Count > 0 && m_Items[i][0].Id == p_ItemID && minSlot > m_Items[i].Count)
+                    if (m_Items[i].Count > 0 && m_Items[i][0].Id == p_ItemID && minCount > m_Items[i].Count)
                     {
-                        minSlot = m_Items[i].Count;
+                        minCount = m_Items[i].Count;
                         minSlotIndex = i;
                     }
                 }
