@@ -21,9 +21,9 @@ namespace House
 			xml.XmlResolver = null;
 			xml.LoadXml(textAsset.text);
 
-			XmlNodeList xmlRootNode = xml.SelectSingleNode("houses").ChildNodes;
+			XmlNodeList houseNodes = xml.SelectSingleNode("houses").ChildNodes;
 
-			foreach (XmlNode houseNode in xmlRootNode) {
+			foreach (XmlNode houseNode in houseNodes) {
 				var parameter = ParseHouseParams(houseNode);
 				housesParameter.Add(parameter.Id, parameter);
 			}
