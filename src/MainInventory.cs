@@ -266,8 +266,7 @@ public class MainInventory : MonoBehaviour
         int itemCount = 0;
         for (int i = 0; i < m_Items.Count; i++)
         {
-            bool condition = ((m_Items[i].Count > 0) && (m_Items[i][0].Id == itemID));
-            if (condition)
+            if ((m_Items[i].Count > 0) && (m_Items[i][0].Id == itemID))
             {
                 itemCount += m_Items[i].Count;
             }
