@@ -89,11 +89,10 @@ public class ShelterWindow : MonoBehaviour, ButtonExtended.IButtonListener
         if (!MultiplayerWindow.instance)
         {
             ItemObject obj = Singleton<ItemSystem>.GetInstance().CreateObject("Item:" + myBuild.BuildID);
-            BuildObject _build = canvassoulBuildConstruct.BuildedBuilds[module];
-            obj.additionInfo["BuildLevel"] = _build.BuildLevel;
+            obj.additionInfo["BuildLevel"] = myBuild.BuildLevel;
             if (module == "shelter")
             {
-                obj.additionInfo["Inventory"] = _build.logic.Inventory.GetBsonData();
+                obj.additionInfo["Inventory"] = myBuild.logic.Inventory.GetBsonData();
             }
             throwItemController.SetItem(obj, Vector3.zero);
             throwItemController.SetForceCoeff(0f);
