@@ -82,7 +82,7 @@ namespace House
 					m_Door.SetDoorRotation(90);
 				}
 				foreach (var stage in stages) {
-					var stageViewed = p_NewData[$"stage_{stage.Id}"].stringValue == "true" ? true : false;
+					var stageViewed = p_NewData[$"stage_{stage.Id}"].stringValue == "true";
 					stage.SetView(stageViewed);
 				}
 			}

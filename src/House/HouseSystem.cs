@@ -144,8 +144,7 @@ namespace House
 		public HouseObject CreateHouse(int theId)
 		{
 			GameObject prefab = Resources.Load(housesParameter[theId].PrefabPath) as GameObject;
-			HouseObject house = Object.Instantiate(prefab).GetComponent<HouseObject>();
-			return house;
+			return Object.Instantiate(prefab).GetComponent<HouseObject>();
 		}
 
 		public HouseParameter GetHouseParameters(int idHouse)
