@@ -13,8 +13,7 @@ public class ThrowMessageSystem : BaseMessageSystem
     {
         this.throwItemObject = throwItemObject; 
         ThrowMessage throwMessage = new ThrowMessage(GetDamageValue().ToString(), SenderLogic, target);
-        List<Effect> effectList = GetEffects();
-        foreach (Effect effect in effectList)
+        foreach (Effect effect in GetEffects())
         {
             throwMessage.AddEffect(effect);
         }
@@ -27,7 +26,6 @@ public class ThrowMessageSystem : BaseMessageSystem
     /// <returns></returns>
     private float GetDamageValue()
     {
-        float damage = 0;
         string id = throwItemObject.Id;
         if (throwItemObject.ParentId != string.Empty)
         {
@@ -35,8 +33,7 @@ public class ThrowMessageSystem : BaseMessageSystem
         }
         float damageMin = WeaponSystem.GetInstance().GetBalance(id).minValue;
         float damageMax = WeaponSystem.GetInstance().GetBalance(id).maxValue;
-        damage = Random.Range(damageMin, damageMax);
-        return damage;
+        return Random.Range(damageMin, damageMax);
     }
 
     /// <summary>
