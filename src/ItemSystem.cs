@@ -269,14 +269,12 @@ public class ItemSystem : Singleton<ItemSystem>
 
     foreach (XmlNode node in targetsListNode)
     {
-      string tagStr = string.Empty;
       foreach (XmlAttribute attrib in node.Attributes)
       {
         switch (attrib.Name.ToLower())
         {
           case "tag":
-            tagStr = attrib.Value;
-            targetTagList.Add(tagStr);
+            targetTagList.Add(attrib.Value);
             break;
         }
       }
