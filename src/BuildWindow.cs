@@ -23,7 +23,7 @@ public class BuildWindow : MonoBehaviour
 			if (!IsUnlocked(info.id))
 				continue;
 
-			GameObject line = Instantiate(buildingIconObject) as GameObject;
+			GameObject line = Instantiate(buildingIconObject);
 			line.transform.SetParent(listField, false);
 			BuildingIcon icon = line.GetComponent<BuildingIcon>();
 			icon.Id = info.id;
