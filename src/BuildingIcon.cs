@@ -15,10 +15,10 @@ public class BuildingIcon : MonoBehaviour,IPointerDownHandler,IPointerUpHandler 
     public string Id { get; set; }
     public UIHint hint { get; set; }
 
-    bool wEnough;
-    bool sEnough;
-    bool lEnough;
-    bool iEnough;
+    bool woodEnough;
+    bool stoneEnough;
+    bool leatherEnough;
+    bool ironEnough;
 
     bool active;
 
@@ -53,30 +53,30 @@ public class BuildingIcon : MonoBehaviour,IPointerDownHandler,IPointerUpHandler 
                 case ResourceTypes.Wood:
                     if (value.Value <= playerStats.mainLogic.Inventory.GetItemCount("Item:Wood"))
                     {
-                        wEnough = true;
+                        woodEnough = true;
                     }
                     break;
                 case ResourceTypes.Stone:
                     if (value.Value <= playerStats.mainLogic.Inventory.GetItemCount("Item:Stone"))
                     {
-                        sEnough = true;
+                        stoneEnough = true;
                     }
                     break;
                 case ResourceTypes.Leather:
                     if (value.Value <= playerStats.mainLogic.Inventory.GetItemCount("Item:Leather"))
                     {
-                        lEnough = true;
+                        leatherEnough = true;
                     }
                     break;
                 case ResourceTypes.Iron:
                     if (value.Value <= playerStats.mainLogic.Inventory.GetItemCount("Item:Iron"))
                     {
-                        iEnough = true;
+                        ironEnough = true;
                     }
                     break;
             }
         }
-        if (wEnough&&sEnough&&lEnough&&iEnough)
+        if (woodEnough&&stoneEnough&&leatherEnough&&ironEnough)
         {
             SetMeActive(true);
         }
@@ -85,7 +85,7 @@ public class BuildingIcon : MonoBehaviour,IPointerDownHandler,IPointerUpHandler 
             SetMeActive(false);
         }
 
-        wEnough = sEnough = lEnough = iEnough = false;
+        woodEnough = stoneEnough = leatherEnough = ironEnough = false;
     }
 
     void SetMeActive(bool _isActive)
