@@ -119,16 +119,16 @@ public class PlayerInventory : MainInventory
 	/// <returns>Список оставшихся вещей.</returns>
 	public List<ItemObject> DropItems()
 	{
-		List<ItemObject> n_ItemList = new List<ItemObject>();
+		List<ItemObject> droppedItems = new List<ItemObject>();
 		for (int i = 0; i < m_Items.Count; ++i)
 		{
 			if (m_Items[i].Count >= 1)
 			{
 				m_Items[i][0].currentCount = m_Items[i].Count;
-				n_ItemList.Add(m_Items[i][0]);
+				droppedItems.Add(m_Items[i][0]);
 			}
 		}
-		return n_ItemList;
+		return droppedItems;
 	}
 
 	/// <summary>
