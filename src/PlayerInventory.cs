@@ -119,16 +119,16 @@ public class PlayerInventory : MainInventory
 	/// <returns>Список оставшихся вещей.</returns>
 	public List<ItemObject> DropItems()
 	{
-		List<ItemObject> n_ItemList = new List<ItemObject>();
+		List<ItemObject> droppedItems = new List<ItemObject>();
 		for (int i = 0; i < m_Items.Count; ++i)
 		{
 			if (m_Items[i].Count >= 1)
 			{
 				m_Items[i][0].currentCount = m_Items[i].Count;
-				n_ItemList.Add(m_Items[i][0]);
+				droppedItems.Add(m_Items[i][0]);
 			}
 		}
-		return n_ItemList;
+		return droppedItems;
 	}
 
 	/// <summary>
@@ -173,11 +173,11 @@ public class PlayerInventory : MainInventory
 	/// <returns>Возвращает результат проверки.</returns>
 	public bool CanPaste(string itemID)
 	{
-		ItemSystem.ItemBalance res = Singleton<ItemSystem>.GetInstance().GetBalance (itemID);
+		ItemSystem.ItemBalance balance = Singleton<ItemSystem>.GetInstance().GetBalance (itemID);
 		for (int i = 0; i < m_Items.Count; ++i)
 		{
 			if (m_Items[i].Count == 0 ||
-			   (m_Items[i].Count > 0 && res.id == m_Items[i][0].Id && res.stackCount > m_Items[i].Count))
+			   (m_Items[i].Count > 0 && balance.id == m_Items[i][0].Id && balance.stackCount > m_Items[i].Count))
 			{
 				return true;
 			}

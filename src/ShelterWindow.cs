@@ -83,17 +83,16 @@ public class ShelterWindow : MonoBehaviour, ButtonExtended.IButtonListener
         BuildConstruct canvassoulBuildConstruct = canvassoul.PlayerObject.GetComponent<BuildConstruct>();
         BuildObject myBuild = canvassoulBuildConstruct.BuildedBuilds[module];
         GameObject throwItemObj = Resources.Load<GameObject>("Prefabs/Items/ThrowItem");
-        ThrowItemController throwItemController = (Instantiate(throwItemObj, 
-            myBuild.transform.position + new Vector3(0, 2f, 0), myBuild.transform.rotation) as GameObject).GetComponent<ThrowItemController>();
+        ThrowItemController throwItemController = Instantiate(throwItemObj, 
+            myBuild.transform.position + new Vector3(0, 2f, 0), myBuild.transform.rotation).GetComponent<ThrowItemController>();
 
         if (!MultiplayerWindow.instance)
         {
             ItemObject obj = Singleton<ItemSystem>.GetInstance().CreateObject("Item:" + myBuild.BuildID);
-            BuildObject _build = canvassoulBuildConstruct.BuildedBuilds[module];
-            obj.additionInfo["BuildLevel"] = _build.BuildLevel;
+            obj.additionInfo["BuildLevel"] = myBuild.BuildLevel;
             if (module == "shelter")
             {
-                obj.additionInfo["Inventory"] = _build.logic.Inventory.GetBsonData();
+                obj.additionInfo["Inventory"] = myBuild.logic.Inventory.GetBsonData();
             }
             throwItemController.SetItem(obj, Vector3.zero);
             throwItemController.SetForceCoeff(0f);

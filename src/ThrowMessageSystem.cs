@@ -12,13 +12,12 @@ public class ThrowMessageSystem : BaseMessageSystem
     public virtual Message GetGeneratedMessage(MainLogic target,ItemObject throwItemObject)
     {
         this.throwItemObject = throwItemObject; 
-        ThrowMessage attackMassage = new ThrowMessage(GetDamageValue().ToString(), SenderLogic, target);
-        List<Effect> effectList = GetEffects();
-        foreach (Effect effect in effectList)
+        ThrowMessage throwMessage = new ThrowMessage(GetDamageValue().ToString(), SenderLogic, target);
+        foreach (Effect effect in GetEffects())
         {
-            attackMassage.AddEffect(effect);
+            throwMessage.AddEffect(effect);
         }
-        return attackMassage;
+        return throwMessage;
     }
 
     /// <summary>
@@ -27,7 +26,6 @@ public class ThrowMessageSystem : BaseMessageSystem
     /// <returns></returns>
     private float GetDamageValue()
     {
-        float damage = 0;
         string id = throwItemObject.Id;
         if (throwItemObject.ParentId != string.Empty)
         {
@@ -35,8 +33,7 @@ public class ThrowMessageSystem : BaseMessageSystem
         }
         float damageMin = WeaponSystem.GetInstance().GetBalance(id).minValue;
         float damageMax = WeaponSystem.GetInstance().GetBalance(id).maxValue;
-        damage = Random.Range(damageMin, damageMax);
-        return damage;
+        return Random.Range(damageMin, damageMax);
     }
 
     /// <summary>

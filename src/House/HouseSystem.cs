@@ -21,9 +21,9 @@ namespace House
 			xml.XmlResolver = null;
 			xml.LoadXml(textAsset.text);
 
-			XmlNodeList xmlRootNode = xml.SelectSingleNode("houses").ChildNodes;
+			XmlNodeList houseNodes = xml.SelectSingleNode("houses").ChildNodes;
 
-			foreach (XmlNode houseNode in xmlRootNode) {
+			foreach (XmlNode houseNode in houseNodes) {
 				var parameter = ParseHouseParams(houseNode);
 				housesParameter.Add(parameter.Id, parameter);
 			}
@@ -144,8 +144,7 @@ namespace House
 		public HouseObject CreateHouse(int theId)
 		{
 			GameObject prefab = Resources.Load(housesParameter[theId].PrefabPath) as GameObject;
-			HouseObject house = Object.Instantiate(prefab).GetComponent<HouseObject>();
-			return house;
+			return Object.Instantiate(prefab).GetComponent<HouseObject>();
 		}
 
 		public HouseParameter GetHouseParameters(int idHouse)
