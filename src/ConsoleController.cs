@@ -28,7 +28,7 @@ public class ConsoleController : MonoBehaviour {
             if (!canvassoul.consoleOpen)
             {
                 canvassoul.consoleOpen = true;
-                console = Instantiate(consoleWindow, transform.position, Quaternion.identity) as GameObject;
+                console = Instantiate(consoleWindow, transform.position, Quaternion.identity);
                 console.transform.SetParent(gameObject.transform, true);
                 console.transform.localScale = Vector3.one;
                 console.transform.localPosition = instPosition;

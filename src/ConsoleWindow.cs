@@ -23,7 +23,7 @@ public class ConsoleWindow : MonoBehaviour {
 
     public void InstLine(string _text)
     {
-        GameObject lineObject = Instantiate(consoleMessage, logRect.position, Quaternion.identity) as GameObject;
+        GameObject lineObject = Instantiate(consoleMessage, logRect.position, Quaternion.identity);
         lineObject.transform.SetParent(logRect, true);
         lineObject.transform.localScale = Vector3.one;
         RectTransform lineRect = lineObject.GetComponent<RectTransform>();

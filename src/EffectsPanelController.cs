@@ -37,7 +37,7 @@ public class EffectsPanelController : EffectsController
 		{
 			EffectIDs.Add(effect.EffectName);
 			InstVector.x = transform.position.x + BorderOffset + IconOffset*(EffectIDs.Count - 1);
-			GameObject EffectIconObject = Instantiate (EffectObject, transform.position, Quaternion.identity) as GameObject;
+			GameObject EffectIconObject = Instantiate (EffectObject, transform.position, Quaternion.identity);
 			EffectIconObject.transform.SetParent (gameObject.transform, true);
 			EffectIconObject.transform.localScale = Vector3.one;
 			EffectIconObject.transform.localPosition = InstVector;

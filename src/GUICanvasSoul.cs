@@ -207,7 +207,7 @@ public class GUICanvasSoul : MonoBehaviour
 		Time.timeScale = pause ? 0f : 1f;
 		if (pause)
 		{
-			m_PauseMenu = Instantiate(pauseMenu) as GameObject;
+			m_PauseMenu = Instantiate(pauseMenu);
 			m_PauseMenu.transform.SetParent(transform, false);
 		}
 		else
@@ -230,7 +230,7 @@ public class GUICanvasSoul : MonoBehaviour
 	{
 		if (show)
 		{
-			m_ShuteyeWindow = Instantiate(shuteyeWindow) as GameObject;
+			m_ShuteyeWindow = Instantiate(shuteyeWindow);
 			m_ShuteyeWindow.transform.SetParent(gameInterface.transform, false);
 		}
 		else
@@ -241,7 +241,7 @@ public class GUICanvasSoul : MonoBehaviour
 
 	public void InstEndScreen()
 	{
-		GameObject screen = Instantiate(endScreen) as GameObject;
+		GameObject screen = Instantiate(endScreen);
 		screen.transform.SetParent(transform, false);
 	}
 
@@ -268,7 +268,7 @@ public class GUICanvasSoul : MonoBehaviour
 	private void PlayerDeath()
 	{
 		playerIsDead = true;
-		GameObject death = Instantiate(deathMessage) as GameObject;
+		GameObject death = Instantiate(deathMessage);
 		death.transform.SetParent(transform, false);
 	}
 
@@ -285,7 +285,7 @@ public class GUICanvasSoul : MonoBehaviour
 
 		if (CanOpenWindow(shelterWindow.GetComponent<ShelterWindow>().myID, 1))
 		{
-			GameObject window = Instantiate(shelterWindow) as GameObject;
+			GameObject window = Instantiate(shelterWindow);
 			window.transform.SetParent(gameInterface.transform, false);
 			ShelterWindow shelter = window.GetComponent<ShelterWindow>();
 			shelter.SetModule(buildId);

@@ -27,7 +27,7 @@ public class MainMenuCanvasSoul : MonoBehaviour
 			menuLines.SetActive(!value);
 			MainMenuLine.clickable = !value;
 			if (value && MPWindow == null)
-				(Instantiate(multiplayerWindow) as GameObject).transform.SetParent(transform, false);
+				Instantiate(multiplayerWindow).transform.SetParent(transform, false);
 		}
 	}
 }

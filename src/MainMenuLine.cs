@@ -51,7 +51,7 @@ public class MainMenuLine : MonoBehaviour, IPointerClickHandler, IPointerEnterHa
 				if (Singleton<SaveSystem>.GetInstance().isHaveSave)
 				{
 					clickable = false;
-					GameObject window = Instantiate(continueWindow) as GameObject;
+					GameObject window = Instantiate(continueWindow);
 					window.transform.SetParent(GetComponentInParent<MainMenuCanvasSoul>().transform, false);
 					window.GetComponent<ContinueWindow>().mainMenuLine = this;
 				}

@@ -24,7 +24,7 @@ public class MessagesPanel : MonoBehaviour
     public void InstLine(string _text)
     {
         //InstLine
-        GameObject newLine = Instantiate(lineObject, transform.position, Quaternion.identity) as GameObject;
+        GameObject newLine = Instantiate(lineObject, transform.position, Quaternion.identity);
         newLine.transform.SetParent(gameObject.transform, true);
         newLine.transform.localScale = Vector3.one;
         //Set Values and queue it

@@ -14,7 +14,7 @@ public class PlayVideo : MonoBehaviour {
 
 	// Use this for initialization
 	void Start () {
-        GetComponent<RawImage>().texture = movie as MovieTexture;
+        GetComponent<RawImage>().texture = movie;
         GetComponent<AudioSource>().clip = movie.audioClip;
 	}
 	

@@ -69,7 +69,7 @@ public class PopUpController : MonoBehaviour,
 	{
 		canvassoul.CloseExistingPopUp();
 		canvassoul.popUpInstantiationEvent += ClosePopUp;
-		GameObject instPopUp = Instantiate(canvassoul.popUpWindow, Input.mousePosition + PopUpDistance, Quaternion.identity) as GameObject;
+		GameObject instPopUp = Instantiate(canvassoul.popUpWindow, Input.mousePosition + PopUpDistance, Quaternion.identity);
 		PopUpUIWindow popWindow = instPopUp.GetComponent<PopUpUIWindow>();
 		myPopUp = instPopUp;
 		instPopUp.transform.SetParent(canvassoul.gameInterface.transform, true);

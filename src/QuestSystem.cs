@@ -186,9 +186,9 @@ public class QuestSystem : Singleton<QuestSystem>
             l_EarlyCompletedQuestList.Add(questEarly[i].Id);
         }
 
-        l_BsonData["CompletedQuestList"] = (Bson.BSONValue)l_CompletedQuestList;
-        l_BsonData["ActivatedQuestList"] = (Bson.BSONValue)l_ActivatedQuestList;
-        l_BsonData["EarlyCompletedQuestList"] = (Bson.BSONValue)l_EarlyCompletedQuestList;
+        l_BsonData["CompletedQuestList"] = l_CompletedQuestList;
+        l_BsonData["ActivatedQuestList"] = l_ActivatedQuestList;
+        l_BsonData["EarlyCompletedQuestList"] = l_EarlyCompletedQuestList;
 
         return l_BsonData;
     }

@@ -146,7 +146,7 @@ public class SkillTreeBuilder : MonoBehaviour
 		//Âűâîäčě ńîîáůĺíčĺ
 		if(buildID == "workshop" && Singleton<SkillController>.GetInstance().ShelterLevel == 1)
 		{
-			GameObject hint = (GameObject)Instantiate(hintObject, transform.position, Quaternion.identity);
+			GameObject hint = Instantiate(hintObject, transform.position, Quaternion.identity);
 			skillTreeParts.Add(hint);
 			hint.transform.SetParent(bgRect, true);
 			hint.transform.localScale = Vector3.one;
@@ -164,7 +164,7 @@ public class SkillTreeBuilder : MonoBehaviour
 			
 			instVector.x = iconWidth.x/2;
 			
-			GameObject catName = (GameObject)Instantiate(categoryName, categoryObjects[i].transform.position, Quaternion.identity);
+			GameObject catName = Instantiate(categoryName, categoryObjects[i].transform.position, Quaternion.identity);
 			
 			skillTreeParts.Add(catName);
 			
@@ -187,7 +187,7 @@ public class SkillTreeBuilder : MonoBehaviour
 				
 				lineWidth.x = categoryStartDistance;
 				
-				GameObject line = (GameObject)Instantiate(lineObject, categoryObjects[i].transform.position, Quaternion.identity);
+				GameObject line = Instantiate(lineObject, categoryObjects[i].transform.position, Quaternion.identity);
 				
 				skillTreeParts.Add(line);
 				
@@ -269,7 +269,7 @@ public class SkillTreeBuilder : MonoBehaviour
 		
 		lineWidth.x = basicLineDistance + iconWidth.x;
 		
-		GameObject iconLine = (GameObject)Instantiate(lineObject, categoryObjects[_curCat].transform.position, Quaternion.identity);
+		GameObject iconLine = Instantiate(lineObject, categoryObjects[_curCat].transform.position, Quaternion.identity);
 		
 		skillTreeParts.Add(iconLine);
 		
@@ -313,7 +313,7 @@ public class SkillTreeBuilder : MonoBehaviour
 		
 		lineWidth.x = basicLineDistance;
 		
-		GameObject iconLine = (GameObject)Instantiate(lineObject, categoryObjects[_curCat].transform.position, Quaternion.identity);
+		GameObject iconLine = Instantiate(lineObject, categoryObjects[_curCat].transform.position, Quaternion.identity);
 		
 		skillTreeParts.Add(iconLine);
 		
@@ -327,7 +327,7 @@ public class SkillTreeBuilder : MonoBehaviour
 		
 		instVector.x += basicLineDistance + iconWidth.x/2;
 		
-		GameObject newIcon = (GameObject)Instantiate(skillIcon, categoryObjects[_curCat].transform.position, Quaternion.identity);
+		GameObject newIcon = Instantiate(skillIcon, categoryObjects[_curCat].transform.position, Quaternion.identity);
 		
 		skillTreeParts.Add(newIcon);
 		
