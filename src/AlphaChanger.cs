@@ -20,7 +20,6 @@ public class AlphaChanger : MonoBehaviour
 
 	IEnumerator ChangeAlpha()
 	{
-		Color tmpC = Color.white;
 		while(true)
 		{
 			group.alpha = Mathf.Lerp(group.alpha, 1f, Time.deltaTime*1.2f);

@@ -73,7 +73,6 @@ public class ConsoleWindow : MonoBehaviour {
             inventory = FindObjectOfType<PlayerInventory>();
             player = FindObjectOfType<PlayerStats>();
         }
-        WorldManager wMan = FindObjectOfType<WorldManager>();
         try
         {
             switch (message[0])

@@ -24,7 +24,6 @@ public class PopUpController : MonoBehaviour,
 	GameObject myPopUp;
 	GUICanvasSoul canvassoul;
 	PlayerLogic playerLogic;
-	private static Dictionary<string, int> akh;
 	Color redColor = Color.white;
 
 	void Awake ()
