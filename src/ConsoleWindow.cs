@@ -60,7 +60,7 @@ public class ConsoleWindow : MonoBehaviour {
     {
         consoleController.consoleHistory.Add(_text);
         string[] message = _text.Split(new[] { "_" }, System.StringSplitOptions.None);
-        bool any = true;
+        bool known = true;
         PlayerInventory inventory;
         PlayerStats player;
         if (MultiplayerWindow.instance)
@@ -112,8 +112,8 @@ public class ConsoleWindow : MonoBehaviour {
                     };
                     for (int i = 0; i < statsArray.Length; i++)
                     {
-                        Stat __stat = player.GetStat(statsArray[i]);
-                        __stat.Value = 100;
+                        Stat regenStat = player.GetStat(statsArray[i]);
+                        regenStat.Value = 100;
                     }
                     break;
                 case "effect":
@@ -145,16 +145,16 @@ public class ConsoleWindow : MonoBehaviour {
                     inventory.AddItem("Item:Stone", 256);
                     break;
                 default:
-                    any = false;
+                    known = false;
                     break;
 
             }
         }
         catch
         {
-            any = false;
+            known = false;
         }
-        _text = any ? _text : "Error: command is not correct";
+        _text = known ? _text : "Error: command is not correct";
         InstLine(_text);
     }
 
