@@ -44,18 +44,18 @@ public class MessagesPanel : MonoBehaviour
         // destroy by limit
         if (linesQueue.Count > maxElements)
         {
-            GameObject tmpObj = (GameObject)linesQueue.Peek();
-            tmpObj.GetComponent<MessagesPanelLine>().DestroyLine();
+            GameObject oldestLine = (GameObject)linesQueue.Peek();
+            oldestLine.GetComponent<MessagesPanelLine>().DestroyLine();
         }
 
         // update line positions
         if (linesQueue.Count != 0)
         {
-            int tmpCounter = 0;
+            int lineNumber = 0;
             foreach (GameObject obj in linesQueue)
             {
-                tmpCounter++;
-                if (tmpCounter != linesQueue.Count)
+                lineNumber++;
+                if (lineNumber != linesQueue.Count)
                 {
                     tmpVector = obj.transform.localPosition;
                     tmpVector.y = tmpVector.y + (mpl.myRect.sizeDelta.y + offsetY);

@@ -39,8 +39,7 @@ public class PopUpWorldTextController : UnityPoolObject
     {
         UnityPoolObject prefabObject = Singleton<WorldGeneration.WorldEnvironmentSystem>.GetInstance().GetPrefabObject("PopUpWorldText");
 
-        PopUpWorldTextController PopUpText = null;
-        PopUpText = UnityPoolManager.GetInstance().PopOrCreate(prefabObject) as PopUpWorldTextController;
+        PopUpWorldTextController PopUpText = UnityPoolManager.GetInstance().PopOrCreate(prefabObject) as PopUpWorldTextController;
 
         PopUpText.myTransform.position = position;
         PopUpText.myTransform.rotation = Quaternion.identity;
