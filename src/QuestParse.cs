@@ -2,7 +2,7 @@
  * Loads the quest list from the XML text asset at Data/QuestList and builds a Quest for every
  * Quest element. It reads the id, once, timer and hintid attributes case-insensitively, and turns
  * the activedependency and completedependency children into QuestDependency lists. Quests whose
- * once attribute parses as true are also collected in a second list that GetDangerousQuests hands
+ * once attribute parses as true are also collected in a second list that GetOnceQuests hands
  * out; QuestSystem reads that list right after Parse. Each call to Parse appends to that list
  * again.
  */
@@ -22,7 +22,7 @@ public class QuestParse : Singleton<QuestParse>
     /// Filled only by Parse and returned by reference, so callers share it and their changes show
     /// here.
     /// </summary>
-    private List<Quest> dangerousQuestList = new List<Quest>();
+    private List<Quest> onceQuestList = new List<Quest>();
 
     /// <summary>
     /// Читает задания из файла ресурсов
@@ -42,7 +42,7 @@ public class QuestParse : Singleton<QuestParse>
         foreach (XmlNode questNode in questNodes)
         {
             var quest = new Quest();
-            var isDangerous = false;
+            var isOnce = false;
             foreach (XmlAttribute attribute in questNode.Attributes)
             {
                 switch (attribute.Name.ToLower())
@@ -51,9 +51,9 @@ public class QuestParse : Singleton<QuestParse>
                         quest.Id = attribute.Value;
                         break;
                     case "once":
-                        // A value other than true or false, in any letter case, leaves isDangerous
+                        // A value other than true or false, in any letter case, leaves isOnce
                         // false and logs an error.
-                        if (!bool.TryParse(attribute.Value, out isDangerous))
+                        if (!bool.TryParse(attribute.Value, out isOnce))
                         {
                             Debug.LogError("Cannot parse");
                         }
@@ -90,17 +90,17 @@ public class QuestParse : Singleton<QuestParse>
                 }
             }
             result.Add(quest);
-            if (isDangerous)
+            if (isOnce)
             {
-                dangerousQuestList.Add(quest);
+                onceQuestList.Add(quest);
             }
         }
         return result;
     }
 
-    public List<Quest> GetDangerousQuests()
+    public List<Quest> GetOnceQuests()
     {
-        return dangerousQuestList;
+        return onceQuestList;
     }
 
     private List<QuestDependency> ParseDependency(XmlNodeList childNodes)

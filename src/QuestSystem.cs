@@ -21,11 +21,11 @@ public class QuestSystem : Singleton<QuestSystem>
     private List<Quest> quests;
     private List<Quest> questCompleted;
     /// <summary>
-    /// The parser's own dangerous list, so removals here also change what QuestParse hands out.
+    /// The parser's own once list, so removals here also change what QuestParse hands out.
     /// </summary>
-    private List<Quest> questDangerous;
+    private List<Quest> questOnce;
     /// <summary>
-    /// Dangerous quests whose completion conditions were met before they were activated.
+    /// Once quests whose completion conditions were met before they were activated.
     /// </summary>
     private List<Quest> questEarly;
 
@@ -35,7 +35,7 @@ public class QuestSystem : Singleton<QuestSystem>
         questActivated = new List<Quest>();
         questCompleted = new List<Quest>();
         questEarly = new List<Quest>();
-        questDangerous = Singleton<QuestParse>.GetInstance().GetDangerousQuests();
+        questOnce = Singleton<QuestParse>.GetInstance().GetOnceQuests();
     }
 
     /// <summary>
@@ -61,14 +61,14 @@ public class QuestSystem : Singleton<QuestSystem>
     /// <param name="value">название события</param>
     public void NotifyEvent(QuestDependency.DependencyType type, string value)
     {
-        // Dangerous quests are checked first, whatever their state; i-- after RemoveAt stops the
+        // Once quests are checked first, whatever their state; i-- after RemoveAt stops the
         // next quest from being skipped.
-        for (var i = 0; i < questDangerous.Count; i++)
+        for (var i = 0; i < questOnce.Count; i++)
         {
-            if (questDangerous[i].CheckComplete(type, value))
+            if (questOnce[i].CheckComplete(type, value))
             {
-                questEarly.Add(questDangerous[i]);
-                questDangerous.RemoveAt(i);
+                questEarly.Add(questOnce[i]);
+                questOnce.RemoveAt(i);
                 i--;
             }
         }
@@ -210,7 +210,7 @@ public class QuestSystem : Singleton<QuestSystem>
                 if (quests[j].Id == l_CompletedQuestList[i].stringValue)
                 {
                     questCompleted.Add(quests[j]);
-                    questDangerous.Remove(quests[j]);
+                    questOnce.Remove(quests[j]);
                     quests.Remove(quests[j]);
                     break;
                 }
@@ -241,9 +241,9 @@ public class QuestSystem : Singleton<QuestSystem>
                 {
                     // The quest stays in quests, so when its activation conditions are met,
                     // ActiveQuest finds it in questEarly and completes it. Like a completed one,
-                    // it leaves the dangerous list, as it did when it was first finished.
+                    // it leaves the once list, as it did when it was first finished.
                     questEarly.Add(quests[j]);
-                    questDangerous.Remove(quests[j]);
+                    questOnce.Remove(quests[j]);
                     break;
                 }
             }
