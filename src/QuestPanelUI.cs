@@ -37,12 +37,12 @@ public class QuestPanelUI : MonoBehaviour
     private void QuestAppear(string questId)
     {
         GameObject questObj = new GameObject("QuestInfo");
-        QuestPanelUILine QuestControllerScript = questObj.AddComponent<QuestPanelUILine>();
-        QuestControllerScript.rectTransform.SetParent(transform);
-        QuestControllerScript.rectTransform.localScale = Vector2.one;
-        QuestControllerScript.SetText(questId);
-        QuestControllerScript.rectTransform.anchoredPosition = new Vector2(0.0f, m_HeightQuestPanel);
-        m_QuestsLines.Add(questId, QuestControllerScript);
+        QuestPanelUILine questLine = questObj.AddComponent<QuestPanelUILine>();
+        questLine.rectTransform.SetParent(transform);
+        questLine.rectTransform.localScale = Vector2.one;
+        questLine.SetText(questId);
+        questLine.rectTransform.anchoredPosition = new Vector2(0.0f, m_HeightQuestPanel);
+        m_QuestsLines.Add(questId, questLine);
         RefreshPositionIcons();
     }
 
