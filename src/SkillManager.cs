@@ -71,11 +71,11 @@ public class SkillController : Singleton<SkillController> {
 			id = skill.Attributes["id"].Value;
 			// Category and build ids come from the parent and grandparent elements, so the XML
 			// must nest Skill inside category inside build.
-			XmlNode node = skill.ParentNode;
-			category = node.Attributes["id"].Value;
+			XmlNode categoryNode = skill.ParentNode;
+			category = categoryNode.Attributes["id"].Value;
 
-			XmlNode node1 = node.ParentNode;
-			build = node1.Attributes["id"].Value;
+			XmlNode buildNode = categoryNode.ParentNode;
+			build = buildNode.Attributes["id"].Value;
 
 			if(!BuildList.ContainsKey(build)){
 				BuildList.Add(build,new List<string>());
@@ -146,18 +146,18 @@ public class SkillController : Singleton<SkillController> {
 		// Each match overwrites the previous one, so the last learnable skill in category order is
 		// returned: not yet achieved, shelter level at most ShelterLevel, required skill achieved.
 		// With no match, id stays unset and null is returned.
-		SkillInfo AvSkill = new SkillInfo ();
+		SkillInfo availableSkill = new SkillInfo ();
 		
 		List<string> skills = CategoryList [category];
 		
 		foreach (string skillId in skills) {
 			SkillInfo skill = SkillList[skillId];
 			if(!stats.AchievedSkills.ContainsKey(skill.id) && skill.ReqShelterLevel<= ShelterLevel && stats.AchievedSkills.ContainsKey(skill.ReqSkill)){
-				AvSkill = skill;
+				availableSkill = skill;
 			}
 		}
-		if (AvSkill.id != string.Empty) {
-			return AvSkill;
+		if (availableSkill.id != string.Empty) {
+			return availableSkill;
 		} else {
 			return null;
 		}
@@ -183,22 +183,22 @@ public class SkillController : Singleton<SkillController> {
 	}
 
 	public Dictionary<int, int> SkillCountInCategoryLevel(string category){
-		Dictionary<int, int> cats = new Dictionary<int, int> ();
+		Dictionary<int, int> countByLevel = new Dictionary<int, int> ();
 
 		List<string> skills = CategoryList [category];
 
 		// Only levels 1 and 2 are seeded; any other ReqShelterLevel makes the indexer below throw.
 		// Levels 1, 1, 2 give {1: 2, 2: 1}.
 		for (int i =0; i<2; i++) {
-			cats.Add (i+1, 0);
+			countByLevel.Add (i+1, 0);
 		}
 
 		foreach (string skillid in skills) {
 			SkillInfo skill = SkillList[skillid];
-			cats[skill.ReqShelterLevel] = cats[skill.ReqShelterLevel] +1;
+			countByLevel[skill.ReqShelterLevel] = countByLevel[skill.ReqShelterLevel] +1;
 		}
 
-		return cats;
+		return countByLevel;
 	}
 		
 	/// <summary>
@@ -206,31 +206,30 @@ public class SkillController : Singleton<SkillController> {
 	/// </summary>
 	public SkillInfo CheckForModuleUpgrade(MainStats stat, string buildId)
 	{
-		SkillInfo AvFastSkill = new SkillInfo ();
+		SkillInfo upgrade = new SkillInfo ();
 
-		List<SkillInfo> tempFastSkills = new List<SkillInfo>();
+		List<SkillInfo> achievedSkills = new List<SkillInfo>();
 
 		List<string> cats = BuildList[buildId];
 
 		// Counts only the skills at the current shelter level but collects achieved skills from
 		// every level, skipping cat_shelterUpgrade in both.
-		int AllSkillCount = 0;
+		int levelSkillCount = 0;
 		foreach (string c in cats) {
 			if(c!="cat_shelterUpgrade"){
-				int tempCount = (SkillCountInCategoryLevel(c)[this.ShelterLevel]);
-				AllSkillCount += tempCount;
+				levelSkillCount += SkillCountInCategoryLevel(c)[this.ShelterLevel];
 				List<SkillInfo> catSkills = this.GetAchievedSkillsInCategory(stat, c);
 				if(catSkills!=null){
-					tempFastSkills.AddRange(catSkills.ToArray());
+					achievedSkills.AddRange(catSkills.ToArray());
 				}
 			}
 		}
 
-		int fastSkillCount = tempFastSkills.Count;
-		if (fastSkillCount > 0) {
+		int achievedCount = achievedSkills.Count;
+		if (achievedCount > 0) {
 			// Integer division sets the threshold: 6 or 7 skills at this level both need at
 			// least 4 achieved, and fewer return null.
-			if(fastSkillCount >= ((AllSkillCount/2)+1)){
+			if(achievedCount >= ((levelSkillCount/2)+1)){
 
 				// Offers the first unachieved skill of the build's first listed category; if all
 				// are achieved, ReqResources stays null and null is returned.
@@ -238,13 +237,13 @@ public class SkillController : Singleton<SkillController> {
 				
 				for (int i =0; i<this.CategoryList[catid].Count; i++) {
 					if(!stat.AchievedSkills.ContainsKey(this.CategoryList[catid][i])){
-						AvFastSkill = this.SkillList[this.CategoryList[catid][i]];
+						upgrade = this.SkillList[this.CategoryList[catid][i]];
 						break;
 					}
 				}
 
-				if(AvFastSkill.ReqResources!=null){
-					return AvFastSkill;
+				if(upgrade.ReqResources!=null){
+					return upgrade;
 				}else{
 					return null;
 				}
