@@ -110,11 +110,11 @@ public class SkillTreeBuilder : MonoBehaviour
 		
 		for (int i = 0; i < categoryMatrix.Count; i++) 
 		{
-			foreach (var key in categoryMatrix[i]) 
+			foreach (var levelCount in categoryMatrix[i]) 
 			{
-				if(key.Value > maxSkillsInLevel[key.Key-1])
+				if(levelCount.Value > maxSkillsInLevel[levelCount.Key-1])
 				{
-					maxSkillsInLevel[key.Key-1] = key.Value;
+					maxSkillsInLevel[levelCount.Key-1] = levelCount.Value;
 				}
 			}
 		}
