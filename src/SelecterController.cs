@@ -134,7 +134,7 @@ public class SelecterController : MonoBehaviour
 
     public void ClearTarget()
     {
-        gameObject.transform.localScale = new Vector3(1f, 1f, 1f);
+        gameObject.transform.localScale = Vector3.one;
         m_SelectorProjector.enabled = false;
         thisTransform.SetParent(null);
         thisTransform.position = Vector3.zero;

@@ -202,7 +202,7 @@ public class SkillIcon : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, 
 		cooldownImage.sprite = achievedSprite;
 		cooldownImage.rectTransform.anchoredPosition = new Vector2(-35f, -35f);
 		cooldownImage.rectTransform.sizeDelta = new Vector2(0f, 70f);
-		cooldownImage.rectTransform.pivot = new Vector2(0f, 0f);
+		cooldownImage.rectTransform.pivot = Vector2.zero;
 		
 		m_IsCooldownAnimating = true;
 		StartCoroutine(CooldownAnimate(cooldownImage));

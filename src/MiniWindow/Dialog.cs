@@ -16,7 +16,7 @@ namespace MiniWindow
         {
             m_DialogParams = dialogParams;
             m_PageText = UITools.CreateLabel(transform,new Rect(80,-80,100,100),string.Empty,22);
-            m_PageText.color = new Color(0,0,0,1);
+            m_PageText.color = Color.black;
             RefreshPage();
         }
 

@@ -35,7 +35,7 @@ namespace MiniWindow
             background.sprite = Resources.Load<Sprite>("Textures/Interface/popup_bg_48");
             m_DescriptionText = UITools.CreateLabel(m_RectTransform, new Rect(0, 0, 160, 100), string.Empty, 17);
             m_DescriptionText.font = Resources.Load<Font>("Fonts/Brandon_reg");
-            m_DescriptionText.color = new Color(1, 1, 1, 1);
+            m_DescriptionText.color = Color.white;
 
             Image head = UITools.CreateImage(transform, new Rect(0, 29f, 160, 5));
             head.sprite = Resources.Load<Sprite>("Textures/Interface/popup_head");
