@@ -51,11 +51,11 @@ namespace MindClasses
             }
         }
 
-        public void ShowMind(string p_MindId, bool p_Once = true, int p_Shance = 100, float p_Delay = 4)
+        public void ShowMind(string p_MindId, bool p_Once = true, int p_Chance = 100, float p_Delay = 4)
         {
-            int p = Random.Range(0, 100);
+            int roll = Random.Range(0, 100);
 
-            if ((p < p_Shance)
+            if ((roll < p_Chance)
                 && (m_OnceMindList[p_MindId] == false)
                 && (GUICanvasSoul.Instance.playerIsDead == false))
             {
