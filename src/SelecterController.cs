@@ -101,7 +101,7 @@ public class SelecterController : MonoBehaviour
         thisTransform.localPosition = new Vector3(0f, thisTransform.localPosition.y, 0f);
         m_SelectorProjector.enabled = true;
 
-        ColibrateSelectSize(targetTransform.gameObject);
+        CalibrateSelectSize(targetTransform.gameObject);
     }
 
     /// <summary>The object under the pointer, made the target, when it bears one of the selectable tags; otherwise null.</summary>
@@ -113,7 +113,7 @@ public class SelecterController : MonoBehaviour
         return targetTransform.gameObject;
     }
 
-    private void ColibrateSelectSize(GameObject targetObject)
+    private void CalibrateSelectSize(GameObject targetObject)
     {
         float xMax = 1f;
         float yMax = 1f;
@@ -154,12 +154,12 @@ public class SelecterController : MonoBehaviour
             {
                 if (hit.collider.gameObject.CompareTag("QuestUsable") && m_DialogWindow == null)
                 {
-                    IObjectPopWindow QuestUsableHit = hit.collider.GetComponent<IObjectPopWindow>();
-                    if (QuestUsableHit.isPopWindowActive)
+                    IObjectPopWindow questUsable = hit.collider.GetComponent<IObjectPopWindow>();
+                    if (questUsable.isPopWindowActive)
                     {
                         m_DialogWindow = new GameObject("DialogWindow").AddComponent<Window>();
-                        m_DialogWindow.SetWorldPosition(QuestUsableHit.infoPosition);
-                        m_DialogWindow.text = LocalizationSystem.GetInstance().GetText(QuestUsableHit.idString);
+                        m_DialogWindow.SetWorldPosition(questUsable.infoPosition);
+                        m_DialogWindow.text = LocalizationSystem.GetInstance().GetText(questUsable.idString);
                     }
                 }
 
