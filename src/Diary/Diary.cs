@@ -25,13 +25,13 @@ namespace Diary
             {
                 Properies prop = new Properies();
                 List<string> texts = new List<string>();
-                JSONObject infoPropperty = j[i];
-                List<JSONObject> textsJson = infoPropperty.GetField("texts").list;
+                JSONObject diaryJson = j[i];
+                List<JSONObject> textsJson = diaryJson.GetField("texts").list;
                 for (int ti = 0; ti < textsJson.Count; ti++)
                 {
                     texts.Add(textsJson[ti].str);
                 }
-                prop.id = (int)infoPropperty.GetField("id").i;
+                prop.id = (int)diaryJson.GetField("id").i;
                 prop.texts = texts.ToArray();
                 diariesProperty.Add(prop.id, prop);
             }
