@@ -4,7 +4,7 @@ using UnityEngine.EventSystems;
 public class SimpleAtRotBlocker : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler
 {
 	GUICanvasSoul canvassoul;
-	bool setted;
+	bool blocked;
 	
 	private void Awake()
 	{
@@ -20,7 +20,7 @@ public class SimpleAtRotBlocker : MonoBehaviour, IPointerEnterHandler, IPointerE
 			canvassoul.GUICanvasControlController.SetBlockAttackAndRotation(true);
 			canvassoul.GUICanvasPlayerLogic.Selector.CursorRendererEnabled = false;
 
-			setted = true;
+			blocked = true;
 		}
 		canvassoul.isMouseEnteredGUI = true;
 		
@@ -37,7 +37,7 @@ public class SimpleAtRotBlocker : MonoBehaviour, IPointerEnterHandler, IPointerE
 			canvassoul.GUICanvasControlController.SetBlockAttackAndRotation(false);
 			canvassoul.GUICanvasPlayerLogic.Selector.CursorRendererEnabled = true;
 
-			setted = false;
+			blocked = false;
 		}
 		canvassoul.isMouseEnteredGUI = false;
 	}
@@ -46,7 +46,7 @@ public class SimpleAtRotBlocker : MonoBehaviour, IPointerEnterHandler, IPointerE
 
 	private void OnDestroy()
 	{
-		if (setted)
+		if (blocked)
 		{
 			canvassoul.GUICanvasControlController.SetBlockAttackAndRotation(false);
 			canvassoul.GUICanvasPlayerLogic.Selector.CursorRendererEnabled = true;
