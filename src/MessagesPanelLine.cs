@@ -15,7 +15,7 @@ public class MessagesPanelLine : MonoBehaviour {
     public float myStartYOffset;
     // internal
     private bool timeout = false;
-    private bool coolAnimate = false;
+    private bool slideIn = false;
     public bool appearEnd = false;
     public bool disappearEnd = false;
     // cache
@@ -26,13 +26,13 @@ public class MessagesPanelLine : MonoBehaviour {
     void Start()
     {
         // cache
-        Color colExit = myText.color;
+        Color color = myText.color;
         // main
-        colExit.a = 0;
-        myText.color = colExit;
+        color.a = 0;
+        myText.color = color;
         if (myStartYOffset != 0f)
         {
-            coolAnimate = true;
+            slideIn = true;
         }
         StartCoroutine(Appear());
     }
@@ -43,7 +43,7 @@ public class MessagesPanelLine : MonoBehaviour {
         yield return new WaitForSeconds(myDelayTime);
         myAnimator.SetInteger("State", 1);
 
-        if (coolAnimate)
+        if (slideIn)
         {
             _elapsedTime = 0f;
             startVector = myRect.localPosition;
@@ -55,7 +55,7 @@ public class MessagesPanelLine : MonoBehaviour {
 
         while (!appearEnd)
         {
-            if (coolAnimate)
+            if (slideIn)
             {
                 // a newer line pushed this one up since the last step: its target moves up with it
                 moveVector += myRect.localPosition - startVector;
