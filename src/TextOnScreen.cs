@@ -21,9 +21,9 @@ public class TextOnScreen : MonoBehaviour
     {
         textComponent = GetComponentInChildren<Text>();
 
-        Color alpha = textComponent.color;
-        alpha.a = 0;
-        textComponent.color = alpha;
+        Color color = textComponent.color;
+        color.a = 0;
+        textComponent.color = color;
     }
 
     private void Start()
