@@ -16,9 +16,9 @@ public class EffectIcon : MonoBehaviour
         myname = MyEffect.EffectName.ToString();
     }
 
-    public void Expire(bool yes)
+    public void Expire(bool expiring)
     {
-        if (yes)
+        if (expiring)
         {
             Expiring = true;
             thisAnimator.SetBool("Expiring", true);
