@@ -10,9 +10,9 @@ public class CriticalStateScript : MonoBehaviour
     private bool[] StatesActive;
     private int statesActiveLength;
     private bool statesActiveExist;
-    private bool savedValue;
+    private bool wasActive;
     private bool valuesChanged;
-    private Vector3 vectordefault = Vector3.zero;
+    private Vector3 statePosition = Vector3.zero;
     public float offsetDistance;
 
     private PlayerStats playerStat;
@@ -50,7 +50,7 @@ public class CriticalStateScript : MonoBehaviour
             switch (sender.name)
             {
                 case "Health":
-                    savedValue = States[0].activeInHierarchy;
+                    wasActive = States[0].activeInHierarchy;
                     if (sender.criticalPercent * sender.MaxValue > value)
                     {
                         States[0].SetActive(true);
@@ -60,13 +60,13 @@ public class CriticalStateScript : MonoBehaviour
                         States[0].SetActive(false);
                     }
 
-                    if (States[0].activeInHierarchy != savedValue)
+                    if (States[0].activeInHierarchy != wasActive)
                     {
                         this.valuesChanged = true;
                     }
                     break;
                 case "Hunger":
-                    savedValue = States[1].activeInHierarchy;
+                    wasActive = States[1].activeInHierarchy;
                     if (sender.criticalPercent * sender.MaxValue > value)
                     {
                         States[1].SetActive(true);
@@ -75,13 +75,13 @@ public class CriticalStateScript : MonoBehaviour
                     {
                         States[1].SetActive(false);
                     }
-                    if (States[1].activeInHierarchy != savedValue)
+                    if (States[1].activeInHierarchy != wasActive)
                     {
                         this.valuesChanged = true;
                     }
                     break;
                 case "Cold":
-                    savedValue = States[2].activeInHierarchy;
+                    wasActive = States[2].activeInHierarchy;
                     if (sender.criticalPercent * sender.MaxValue > value)
                     {
                         States[2].SetActive(true);
@@ -90,7 +90,7 @@ public class CriticalStateScript : MonoBehaviour
                     {
                         States[2].SetActive(false);
                     }
-                    if (States[2].activeInHierarchy != savedValue)
+                    if (States[2].activeInHierarchy != wasActive)
                     {
                         this.valuesChanged = true;
                     }
@@ -140,30 +140,30 @@ public class CriticalStateScript : MonoBehaviour
             //if all staties show and centered
             if (StatesActive[0] && StatesActive[1] && StatesActive[2])
             {
-                vectordefault.x = 0 - offsetDistance;
-                StatesPos[0].localPosition = vectordefault;
+                statePosition.x = 0 - offsetDistance;
+                StatesPos[0].localPosition = statePosition;
 
-                vectordefault.x = 0f;
-                StatesPos[1].localPosition = vectordefault;
+                statePosition.x = 0f;
+                StatesPos[1].localPosition = statePosition;
 
-                vectordefault.x = 0 + offsetDistance;
-                StatesPos[2].localPosition = vectordefault;
+                statePosition.x = 0 + offsetDistance;
+                StatesPos[2].localPosition = statePosition;
             }
             //if health shows
             else if (StatesActive[0])
             {
-                vectordefault.x = 0 - offsetDistance / 2;
-                StatesPos[0].localPosition = vectordefault;
+                statePosition.x = 0 - offsetDistance / 2;
+                StatesPos[0].localPosition = statePosition;
 
                 if (StatesActive[1])
                 {
-                    vectordefault.x = 0 + offsetDistance / 2;
-                    StatesPos[1].localPosition = vectordefault;
+                    statePosition.x = 0 + offsetDistance / 2;
+                    StatesPos[1].localPosition = statePosition;
                 }
                 else
                 {
-                    vectordefault.x = 0 + offsetDistance / 2;
-                    StatesPos[2].localPosition = vectordefault;
+                    statePosition.x = 0 + offsetDistance / 2;
+                    StatesPos[2].localPosition = statePosition;
                 }
             }
             //if health doesnt
@@ -171,20 +171,20 @@ public class CriticalStateScript : MonoBehaviour
             {
                 if (StatesActive[1] && StatesActive[2])
                 {
-                    vectordefault.x = 0 - offsetDistance / 2;
-                    StatesPos[1].localPosition = vectordefault;
-                    vectordefault.x = 0 + offsetDistance / 2;
-                    StatesPos[2].localPosition = vectordefault;
+                    statePosition.x = 0 - offsetDistance / 2;
+                    StatesPos[1].localPosition = statePosition;
+                    statePosition.x = 0 + offsetDistance / 2;
+                    StatesPos[2].localPosition = statePosition;
                 }
                 else if (StatesActive[1])
                 {
-                    vectordefault.x = 0;
-                    StatesPos[1].localPosition = vectordefault;
+                    statePosition.x = 0;
+                    StatesPos[1].localPosition = statePosition;
                 }
                 else
                 {
-                    vectordefault.x = 0;
-                    StatesPos[2].localPosition = vectordefault;
+                    statePosition.x = 0;
+                    StatesPos[2].localPosition = statePosition;
                 }
             }
         }
