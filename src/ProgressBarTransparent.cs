@@ -48,10 +48,10 @@ public class ProgressBarTransparent : MonoBehaviour
         GameObject newObj = new GameObject("Image(ProgressBar)");
         Image newImage = newObj.AddComponent<Image>();
 
-        RectTransform t = newObj.GetComponent<RectTransform>();
-        t.SetParent(m_RectTrans);
-        t.localPosition = Vector3.zero;
-        t.localScale = Vector3.one;
+        RectTransform rect = newObj.GetComponent<RectTransform>();
+        rect.SetParent(m_RectTrans);
+        rect.localPosition = Vector3.zero;
+        rect.localScale = Vector3.one;
 
         return newImage;
     }

@@ -64,9 +64,9 @@ public class ProgressBarTransparentChanger : ProgressBarChanger
 
                 for (int i = 0; i < images.Length; i++)
                 {
-                    Color tmpColor = images[i].color;
-                    tmpColor.a = alpha;
-                    images[i].color = tmpColor;
+                    Color color = images[i].color;
+                    color.a = alpha;
+                    images[i].color = color;
                 }
 
                 yield return new WaitForEndOfFrame();
@@ -79,10 +79,10 @@ public class ProgressBarTransparentChanger : ProgressBarChanger
 
     private void SetActive(bool active)
     {
-        foreach (Image i in images)
+        foreach (Image image in images)
         {
-            i.gameObject.SetActive(active);
+            image.gameObject.SetActive(active);
         }
-        foreach (MonoBehaviour i in disablingScripts) i.enabled = active;
+        foreach (MonoBehaviour script in disablingScripts) script.enabled = active;
     }
 }
