@@ -33,12 +33,12 @@ public class ConsoleController : MonoBehaviour {
                 console.transform.localScale = Vector3.one;
                 console.transform.localPosition = instPosition;
 
-                ConsoleWindow con = console.GetComponent<ConsoleWindow>();
-                con.consoleController = this;
-                con.OffsetX = lineOffsetX;
-                foreach (string c in consoleHistory)
+                ConsoleWindow window = console.GetComponent<ConsoleWindow>();
+                window.consoleController = this;
+                window.OffsetX = lineOffsetX;
+                foreach (string line in consoleHistory)
                 {
-                    con.InstLine(c);
+                    window.InstLine(line);
                 }
             }
             else
