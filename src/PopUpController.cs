@@ -369,22 +369,22 @@ public class PopUpController : MonoBehaviour,
 
 	void SummonShelterIcon(PopUpUIWindow popup)
 	{
-		ShelterModule build = GetComponentInParent<ShelterModule>();
+		ShelterModule module = GetComponentInParent<ShelterModule>();
 		popup.additionalinfo = true;
-		if(build.myLevelSkill == "shelterLevel1")
+		if(module.myLevelSkill == "shelterLevel1")
 		{
 			popup.nameText.text = LocalizationSystem.GetInstance().GetText("Building:shelter").ToUpper();
 			popup.descText.text = LocalizationSystem.GetInstance().GetText("Building:shelter_Desc").ToUpper();
 		}
-		else if(build.myLevelSkill == "workshopLevel1")
+		else if(module.myLevelSkill == "workshopLevel1")
 		{
 			popup.nameText.text = LocalizationSystem.GetInstance().GetText("Building:workshop").ToUpper();
 			popup.descText.text = LocalizationSystem.GetInstance().GetText("Building:workshop_Desc").ToUpper();
 		}
 		else
 		{
-			popup.nameText.text = LocalizationSystem.GetInstance().GetText("Skill:" + build.myLevelSkill).ToUpper();
-			popup.descText.text = LocalizationSystem.GetInstance().GetText("Skill:" + build.myLevelSkill + "_Desc").ToUpper();
+			popup.nameText.text = LocalizationSystem.GetInstance().GetText("Skill:" + module.myLevelSkill).ToUpper();
+			popup.descText.text = LocalizationSystem.GetInstance().GetText("Skill:" + module.myLevelSkill + "_Desc").ToUpper();
 		}
 	}
 
