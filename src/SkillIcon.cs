@@ -128,8 +128,8 @@ public class SkillIcon : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, 
 							StopCoroutine("ButtonsShow");
 							StartCoroutine("ButtonsShow", true);
 							
-							SkillButtons[] buttons = GetComponentsInChildren<SkillButtons>();
-							foreach (var button in buttons) 
+							SkillButtons[] skillButtons = GetComponentsInChildren<SkillButtons>();
+							foreach (var button in skillButtons) 
 							{
 								button.parentButton = this;
 							}
