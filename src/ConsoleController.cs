@@ -28,17 +28,17 @@ public class ConsoleController : MonoBehaviour {
             if (!canvassoul.consoleOpen)
             {
                 canvassoul.consoleOpen = true;
-                console = Instantiate(consoleWindow, transform.position, Quaternion.identity) as GameObject;
+                console = Instantiate(consoleWindow, transform.position, Quaternion.identity);
                 console.transform.SetParent(gameObject.transform, true);
                 console.transform.localScale = Vector3.one;
                 console.transform.localPosition = instPosition;
 
-                ConsoleWindow con = console.GetComponent<ConsoleWindow>();
-                con.consoleController = this;
-                con.OffsetX = lineOffsetX;
-                foreach (string c in consoleHistory)
+                ConsoleWindow window = console.GetComponent<ConsoleWindow>();
+                window.consoleController = this;
+                window.OffsetX = lineOffsetX;
+                foreach (string line in consoleHistory)
                 {
-                    con.InstLine(c);
+                    window.InstLine(line);
                 }
             }
             else

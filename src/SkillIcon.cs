@@ -128,8 +128,8 @@ public class SkillIcon : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, 
 							StopCoroutine("ButtonsShow");
 							StartCoroutine("ButtonsShow", true);
 							
-							SkillButtons[] buttons = GetComponentsInChildren<SkillButtons>();
-							foreach (var button in buttons) 
+							SkillButtons[] skillButtons = GetComponentsInChildren<SkillButtons>();
+							foreach (var button in skillButtons) 
 							{
 								button.parentButton = this;
 							}
@@ -202,7 +202,7 @@ public class SkillIcon : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, 
 		cooldownImage.sprite = achievedSprite;
 		cooldownImage.rectTransform.anchoredPosition = new Vector2(-35f, -35f);
 		cooldownImage.rectTransform.sizeDelta = new Vector2(0f, 70f);
-		cooldownImage.rectTransform.pivot = new Vector2(0f, 0f);
+		cooldownImage.rectTransform.pivot = Vector2.zero;
 		
 		m_IsCooldownAnimating = true;
 		StartCoroutine(CooldownAnimate(cooldownImage));
