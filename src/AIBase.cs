@@ -144,7 +144,7 @@ public class AIBase : AIPath {
 				this.isEnabled = false;
 			}
 
-			Ccontroller.enabled = isEnabled;
+			CreatureController.enabled = isEnabled;
 
 			if(isEnabled && !preEnabled){
 				InGraph();
@@ -156,7 +156,7 @@ public class AIBase : AIPath {
         }
     }
 
-    public CreatureControlController Ccontroller
+    public CreatureControlController CreatureController
     {
         get
         {
@@ -210,7 +210,7 @@ public class AIBase : AIPath {
 
         if (CreatureManager.GetManager())
         {
-            string creatureId = ((CreatureLogic)Ccontroller.actorLogic).CreatureID;
+            string creatureId = ((CreatureLogic)CreatureController.actorLogic).CreatureID;
             CreatureManager.GetManager().CreatureGetHit(creatureId, message);
         }
 
@@ -410,7 +410,7 @@ public class AIBase : AIPath {
         if (graph != null)
         {
 
-            CreatureLogic creatureLogic = (CreatureLogic)Ccontroller.actorLogic;
+            CreatureLogic creatureLogic = (CreatureLogic)CreatureController.actorLogic;
             while (true)
             {
                 if (!this.enabled)

@@ -58,9 +58,9 @@ public class CreatureManager : NetworkBehaviour
 
     public void AddCreature( string creatureName, CreatureTransform creatureTransform )
     {
-        if ( Creatures.ContainsKey( creatureName + "!" + creatureTransform.AiBase.Ccontroller.actorLogic.startTilePos.ToString( ) ) )
+        if ( Creatures.ContainsKey( creatureName + "!" + creatureTransform.AiBase.CreatureController.actorLogic.startTilePos.ToString( ) ) )
             return;
-        Creatures.Add( creatureName + "!" + creatureTransform.AiBase.Ccontroller.actorLogic.startTilePos.ToString( ), creatureTransform );
+        Creatures.Add( creatureName + "!" + creatureTransform.AiBase.CreatureController.actorLogic.startTilePos.ToString( ), creatureTransform );
     }
 
     public void RemoveCreature( string creatureName )
@@ -205,7 +205,7 @@ public class CreatureManager : NetworkBehaviour
             return;
         if ( sender != localPlayerId )
         {
-            Creatures [name].AiBase.Ccontroller.Anim.SetFloat( param, val );
+            Creatures [name].AiBase.CreatureController.Anim.SetFloat( param, val );
         }
     }
 
@@ -216,7 +216,7 @@ public class CreatureManager : NetworkBehaviour
             return;
         if ( sender != localPlayerId )
         {
-            Creatures [name].AiBase.Ccontroller.Anim.SetTrigger( trigger );
+            Creatures [name].AiBase.CreatureController.Anim.SetTrigger( trigger );
         }
     }
 
@@ -227,7 +227,7 @@ public class CreatureManager : NetworkBehaviour
             return;
         if ( sender != localPlayerId )
         {
-            Creatures [name].AiBase.Ccontroller.Anim.ResetTrigger( trigger );
+            Creatures [name].AiBase.CreatureController.Anim.ResetTrigger( trigger );
         }
     }
 
@@ -252,7 +252,7 @@ public class CreatureManager : NetworkBehaviour
         string [] containedEffectsArray = effectsNames.ToArray( );
         if ( crOwningControl )
         {
-            crOwningControl.Cmd_CreatureGetHit( name, containedEffectsArray, attack.Value, Creatures [name].AiBase.Ccontroller.actorLogic.startTilePos);
+            crOwningControl.Cmd_CreatureGetHit( name, containedEffectsArray, attack.Value, Creatures [name].AiBase.CreatureController.actorLogic.startTilePos);
         }
 
     }
@@ -279,7 +279,7 @@ public class CreatureManager : NetworkBehaviour
         if ( !ClientScene.objects.TryGetValue( sender, out shooterIdentity ) || shooterIdentity == null )
             return;
         ActorLogic actorShooter = shooterIdentity.GetComponent<ActorLogic>();
-        AttackMessage attack = new AttackMessage(damage, actorShooter, Creatures[name].AiBase.Ccontroller.actorLogic);
+        AttackMessage attack = new AttackMessage(damage, actorShooter, Creatures[name].AiBase.CreatureController.actorLogic);
         
         List<Effect> containedEffectsList = new List<Effect>();
         foreach ( string containedEffectName in containedEffects )
@@ -301,6 +301,6 @@ public class CreatureManager : NetworkBehaviour
         {
             attack.WeaponType = ItemSystem.WeaponType.Fist;
         }
-        Creatures [name].AiBase.Ccontroller.actorLogic.Communication.ReceiveCommand( attack );
+        Creatures [name].AiBase.CreatureController.actorLogic.Communication.ReceiveCommand( attack );
     }
 }

@@ -74,7 +74,7 @@ public class CreatureTransform : MonoBehaviour
 
     IEnumerator SendPos()
     {
-        CreatureLogic creatureLogic = (CreatureLogic) AiBase.Ccontroller.actorLogic;
+        CreatureLogic creatureLogic = (CreatureLogic) AiBase.CreatureController.actorLogic;
         while ( true )
         {
             if ( !AiBase.IsEnabled )
@@ -84,7 +84,7 @@ public class CreatureTransform : MonoBehaviour
             }
             if ( ( tr.position - lastPos ).sqrMagnitude > treshold * treshold )
             {
-                CreatureManager.GetManager( ).SetPositions( creatureLogic.CreatureID, tr.position, AiBase.Ccontroller.actorLogic.tileSeed.Pos );
+                CreatureManager.GetManager( ).SetPositions( creatureLogic.CreatureID, tr.position, AiBase.CreatureController.actorLogic.tileSeed.Pos );
                 lastPos = tr.position;
             }
 
