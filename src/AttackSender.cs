@@ -31,7 +31,7 @@ public class AttackSender : MonoBehaviour {
 		hitedLogic.Add (otherLogic);
 		actorLogic.Attack (otherLogic);
 
-        if(other.CompareTag("Player")){
+        if(otherLogic is PlayerLogic){
             StatSynchronization statSync = actorLogic.GetComponent<StatSynchronization>();
             if(statSync) {
                 Stat health = otherLogic.Stat.GetStat("Health");

@@ -233,6 +233,22 @@ namespace Tests
         }
 
         [Fact]
+        public void AHostedGamesWolfBiteThatKillsThePlayerGoesOutAsAPlayersHitAndTheDeathScreenShows()
+        {
+            GameObject player = PlayHostedGame();
+            int errors = Engine.errorCount;
+            PlayerLogic logic = player.GetComponent<PlayerLogic>();
+            logic.Stat.GetStat("Health").Value = 1;
+            Game.GoTo(player, "WolfDen", Vector3.zero);
+            player.transform.position = UnityEngine.Object.FindObjectsOfType<WolfLogic>().OrderBy(w => Vector3.Distance(w.transform.position, player.transform.position)).First().transform.position + new Vector3(0f, 0f, -2f);
+            for (int i = 0; i < 100 && !logic.IsDead; i++) Game.Frames(30);
+
+            Assert.True(logic.IsDead);
+            Assert.NotNull(GameObject.Find("DeathMessage(Clone)"));
+            Assert.Equal(errors, Engine.errorCount);
+        }
+
+        [Fact]
         public void AHostedGamesDropsAreThrownOrPutDownWithTheirCountAndTheirDroppersForce()
         {
             GameObject player = PlayHostedGame();
