@@ -38,8 +38,8 @@ public class CreatureControlController : ControlController
     protected override void Update()
     {
         base.Update();
-        creatureLogic.currentTilePos = GetCurrentTilePosition();
         creatureLogic.tileSeed.UpdateTransform(gameObject.name, creatureTr.localPosition);
+        creatureLogic.currentTilePos = GetCurrentTilePosition();
     }
 
     public override void Rotation(float angle)

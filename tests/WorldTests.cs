@@ -281,6 +281,33 @@ namespace Tests
         }
 
         [Fact]
+        public void ACreatureThatRunsIntoATileNotShownIsRecordedWhereItStoodAndIsThereWhenTheTileIsShown()
+        {
+            GameObject player = StartStanding();
+            CreatureLogic hare = Object.FindObjectsOfType<CreatureLogic>().Where(c => c.ActorID == "Hare")
+                .OrderBy(c => Vector3.Distance(c.transform.position, player.transform.position)).First();
+            // near the player its AI is on
+            hare.transform.position = player.transform.position + new Vector3(10f, 0f, 0f);
+            Game.Frames(40);
+            // the tile beside the player's, turned a half turn, is not shown: the hare runs into it
+            TileSeed hidden = AdapterWorldManager.GetInstance().gameWorld[19, 19];
+            Assert.Null(hidden.worldTile);
+            Assert.Equal(Region.Direction.Left, hidden.direction);
+            Vector3 spot = new Vector3(998f, 0f, 995f);
+            string name = hare.name;
+            hare.transform.position = spot;
+            Game.Frames(1);
+            // in the tile's own frame, about its centre (975, 975) and turned back
+            Assert.True(Vector3.Distance(new Vector3(-23f, 0f, -20f), Bson.BSONTemplates.ToVector3(hidden.objectsData[name]["Transform"]["Position"])) < 0.01f);
+
+            player.transform.position = spot + new Vector3(-20f, 0f, -20f);
+            for (int i = 0; i < 60 && GameObject.Find(name) == null; i++) Game.Frames(1);
+            Assert.Same(GameObject.Find(name), hidden.worldTile.GetPoolObject(name).gameObject);
+            Assert.True(Vector3.Distance(spot, GameObject.Find(name).transform.position) < 0.5f);
+            Assert.Equal(s_Errors, Engine.errorCount);
+        }
+
+        [Fact]
         public void AThrownItemFliesLandsAndIsPickedUpByClickingIt()
         {
             GameObject player = StartStanding();

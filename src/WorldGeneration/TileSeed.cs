@@ -238,9 +238,19 @@ namespace WorldGeneration
 			if(m_WorldTile)
 				m_WorldTile.MovingTileObject(p_TileObject);
 
+			BSONObject l_Data = p_TileObject.GetData();
+			if(!m_WorldTile)
+			{
+				// A tile not shown has no transform: the record holds the object's place in the tile's own frame, as SetData reads it
+				Quaternion l_TileRotation = Quaternion.Inverse(Quaternion.Euler(0.0f, (int)m_Direction * 90, 0.0f));
+				Vector3 l_TileCenter = new Vector3((m_Pos.x + 0.5f) * AdapterWorldManager.GetInstance().tileWidth, 0.0f, (m_Pos.y + 0.5f) * AdapterWorldManager.GetInstance().tileHeight);
+				l_Data["Transform"]["Position"] = BSONTemplates.FromVector3(l_TileRotation * (p_TileObject.myTransform.position - l_TileCenter));
+				l_Data["Transform"]["Rotation"] = BSONTemplates.FromVector3((l_TileRotation * p_TileObject.myTransform.rotation).eulerAngles);
+			}
+
 			try
 			{
-				m_ObjectsData.Add(p_TileObject.name, p_TileObject.GetData());
+				m_ObjectsData.Add(p_TileObject.name, l_Data);
 			}
 			catch
 			{
