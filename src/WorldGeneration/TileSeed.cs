@@ -115,14 +115,22 @@ namespace WorldGeneration
 			m_WorldTile = null;
 		}
 
+		// Where the tile's WorldTile stands: the centre of its square
+		private Vector3 worldCenter
+		{
+			get
+			{
+				float l_TileWidth = AdapterWorldManager.GetInstance().tileWidth;
+				float l_TileHeight = AdapterWorldManager.GetInstance().tileHeight;
+
+				float l_TilePosX = (m_Pos.x) * l_TileWidth + l_TileWidth / 2.0f;
+				float l_TilePosZ = (m_Pos.y) * l_TileHeight + l_TileHeight / 2.0f;
+				return new Vector3(l_TilePosX, 0.0f, l_TilePosZ);
+			}
+		}
+
 		public void InitWorldTile(string p_WorldTileId, Transform p_ParentTransform)
 		{
-			float l_TileWidth = AdapterWorldManager.GetInstance().tileWidth;
-			float l_TileHeight = AdapterWorldManager.GetInstance().tileHeight;
-
-			float l_TilePosX = (m_Pos.x) * l_TileWidth + l_TileWidth / 2.0f;
-			float l_TilePosZ = (m_Pos.y) * l_TileHeight + l_TileHeight / 2.0f;
-
 			if(m_WorldTile == null)
 			{
 				WorldTile l_TilePrefab = WorldTileSystem.GetInstance().GetTilePrefab(p_WorldTileId);
@@ -131,7 +139,7 @@ namespace WorldGeneration
 
 				try
                 {
-    				m_WorldTile.SetTransform(new Vector3(l_TilePosX, 0.0f, l_TilePosZ), m_WorldTile.myTransform.rotation);
+    				m_WorldTile.SetTransform(worldCenter, m_WorldTile.myTransform.rotation);
 					m_WorldTile.myTransform.SetParent(p_ParentTransform);
 					m_WorldTile.tileSeed = this;
 					m_WorldTile.generateOption = m_GenerateOption;
@@ -243,8 +251,7 @@ namespace WorldGeneration
 			{
 				// A tile not shown has no transform: the record holds the object's place in the tile's own frame, as SetData reads it
 				Quaternion l_TileRotation = Quaternion.Inverse(Quaternion.Euler(0.0f, (int)m_Direction * 90, 0.0f));
-				Vector3 l_TileCenter = new Vector3((m_Pos.x + 0.5f) * AdapterWorldManager.GetInstance().tileWidth, 0.0f, (m_Pos.y + 0.5f) * AdapterWorldManager.GetInstance().tileHeight);
-				l_Data["Transform"]["Position"] = BSONTemplates.FromVector3(l_TileRotation * (p_TileObject.myTransform.position - l_TileCenter));
+				l_Data["Transform"]["Position"] = BSONTemplates.FromVector3(l_TileRotation * (p_TileObject.myTransform.position - worldCenter));
 				l_Data["Transform"]["Rotation"] = BSONTemplates.FromVector3((l_TileRotation * p_TileObject.myTransform.rotation).eulerAngles);
 			}
 
