@@ -83,6 +83,13 @@ namespace Tests
             return tile;
         }
 
+        /// <summary>The object of that type nearest the player, of those that match if a test is given.</summary>
+        public static T Nearest<T>(GameObject player, Func<T, bool> match = null) where T : Component
+        {
+            return UnityEngine.Object.FindObjectsOfType<T>().Where(o => match == null || match(o))
+                .OrderBy(o => Vector3.Distance(o.transform.position, player.transform.position)).First();
+        }
+
         public static GameObject Find(string path) { return Host.Program.Find(path); }
 
         public static void Click(string path)

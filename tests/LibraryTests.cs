@@ -31,7 +31,7 @@ namespace Tests
         {
             GameObject player = Game.StartStanding();
             Game.GoTo(player, "WolfDen", Vector3.zero);
-            WolfLogic wolf = Object.FindObjectsOfType<WolfLogic>().OrderBy(w => Vector3.Distance(w.transform.position, player.transform.position)).First();
+            WolfLogic wolf = Game.Nearest<WolfLogic>(player);
             var wall = new GameObject("Wall");
             wall.transform.position = wolf.transform.position + new Vector3(3f, 1f, 0f);
             Bounds blocked = new Bounds(wall.transform.position, new Vector3(1f, 2f, 8f));

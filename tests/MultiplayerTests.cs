@@ -209,7 +209,7 @@ namespace Tests
             }
             Assert.Equal(errors, Engine.errorCount);
 
-            WolfLogic wolf = UnityEngine.Object.FindObjectsOfType<WolfLogic>().OrderBy(w => Vector3.Distance(w.transform.position, player.transform.position)).First();
+            WolfLogic wolf = Game.Nearest<WolfLogic>(player);
             player.transform.position = wolf.transform.position + new Vector3(0f, 0f, -4f);
             Game.Frames(2);
             Host.Program.Run("hold Mouse1 10");
@@ -240,7 +240,7 @@ namespace Tests
             PlayerLogic logic = player.GetComponent<PlayerLogic>();
             logic.Stat.GetStat("Health").Value = 1;
             Game.GoTo(player, "WolfDen", Vector3.zero);
-            player.transform.position = UnityEngine.Object.FindObjectsOfType<WolfLogic>().OrderBy(w => Vector3.Distance(w.transform.position, player.transform.position)).First().transform.position + new Vector3(0f, 0f, -2f);
+            player.transform.position = Game.Nearest<WolfLogic>(player).transform.position + new Vector3(0f, 0f, -2f);
             for (int i = 0; i < 100 && !logic.IsDead; i++) Game.Frames(30);
 
             Assert.True(logic.IsDead);

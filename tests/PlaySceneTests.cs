@@ -109,8 +109,7 @@ namespace Tests
         public void ACreatureThatCrossesIntoAnUnloadingTileGoesToThePool()
         {
             GameObject player = Game.StartStanding();
-            CreatureLogic creature = Object.FindObjectsOfType<CreatureLogic>().Where(c => c.gameObject.activeInHierarchy)
-                .OrderBy(c => Vector3.Distance(c.transform.position, player.transform.position)).First();
+            CreatureLogic creature = Game.Nearest<CreatureLogic>(player, c => c.gameObject.activeInHierarchy);
             creature.transform.position = player.transform.position + new Vector3(5f, 0f, 5f);
             Game.Frames(40);
             // a step south-east: the three tiles west and north of the start tile unload together

@@ -43,8 +43,7 @@ namespace Tests
 
         static MiningLogic Nearest(GameObject player, string actorId)
         {
-            return Object.FindObjectsOfType<MiningLogic>().Where(m => m.ActorID == actorId && !m.IsDead)
-                .OrderBy(m => Vector3.Distance(m.transform.position, player.transform.position)).First();
+            return Game.Nearest<MiningLogic>(player, m => m.ActorID == actorId && !m.IsDead);
         }
 
         [Fact]
@@ -99,7 +98,7 @@ namespace Tests
         static CreatureLogic Bitten(GameObject player)
         {
             Game.GoTo(player, "WolfDen", Vector3.zero);
-            CreatureLogic wolf = Object.FindObjectsOfType<WolfLogic>().OrderBy(w => Vector3.Distance(w.transform.position, player.transform.position)).First();
+            CreatureLogic wolf = Game.Nearest<WolfLogic>(player);
             player.transform.position = wolf.transform.position + new Vector3(4.3f, 0f, 0f);
             Stat health = player.GetComponent<PlayerStats>().Health;
             float before = health.Value;
@@ -259,8 +258,7 @@ namespace Tests
         public void AHareRunsFromThePlayer()
         {
             GameObject player = StartStanding();
-            CreatureLogic hare = Object.FindObjectsOfType<CreatureLogic>().Where(c => c.ActorID == "Hare")
-                .OrderBy(c => Vector3.Distance(c.transform.position, player.transform.position)).First();
+            CreatureLogic hare = Game.Nearest<CreatureLogic>(player, c => c.ActorID == "Hare");
             player.transform.position = hare.transform.position + new Vector3(15f, 0f, 0f);
             Game.Frames(60);
             // a tree leaves its sight while it sees no one: no player lost, nothing to end
@@ -284,8 +282,7 @@ namespace Tests
         public void ACreatureThatRunsIntoATileNotShownIsRecordedWhereItStoodAndIsThereWhenTheTileIsShown()
         {
             GameObject player = StartStanding();
-            CreatureLogic hare = Object.FindObjectsOfType<CreatureLogic>().Where(c => c.ActorID == "Hare")
-                .OrderBy(c => Vector3.Distance(c.transform.position, player.transform.position)).First();
+            CreatureLogic hare = Game.Nearest<CreatureLogic>(player, c => c.ActorID == "Hare");
             // near the player its AI is on
             hare.transform.position = player.transform.position + new Vector3(10f, 0f, 0f);
             Game.Frames(40);
